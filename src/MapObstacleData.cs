@@ -1,0 +1,7 @@
+[System.Serializable]
+public class MapObstacleData
+{
+    public string UpgradeId;
+    public float X;
+    public float Y;
+}

@@ -1,0 +1,17 @@
+/// <summary>
+/// TT_None is -1, so TT_Normal_1 is 0 and default(TileType) is TT_Normal_1, not TT_None.
+/// </summary>
+public enum TileType
+{
+	TT_None = -1,
+	TT_Normal_1 = 0,
+	TT_Normal_2,
+	TT_Ground,
+	TT_Grass,
+	TT_Sand,
+	TT_Crate,
+	TT_Dirt,
+	TT_TopDirt, // delete grass too
+	TT_LevelTile,
+    TT_ItemRock	
+}
