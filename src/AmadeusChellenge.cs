@@ -1,7 +1,4 @@
 using UnityEngine;
-using GameData;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

@@ -7,8 +7,7 @@
  * artifact-collected popup, which can show further queued finds.
  */
 using System.Collections.Generic;
-using DataBase;
-using GameData;
+using static GameData;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,9 +6,7 @@
  * allowed only after a short delay and not while the pointer is over the view button.
  */
 using System.Collections.Generic;
-using DataBase;
-using GameData;
-using UI;
+using static GameData;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

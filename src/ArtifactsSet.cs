@@ -9,7 +9,6 @@
  */
 using System.Collections.Generic;
 using UnityEngine;
-using Melvedex.Core;
 using UnityEngine.UI;
 
 [System.Serializable]

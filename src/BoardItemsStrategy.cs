@@ -450,7 +450,7 @@ public class BoardItemsStrategy : IBoardStrategy
 		cellList1.AddRange(cellList7);
 
 		// cells on the ground
-		if (_board.MatchBoardData.LevelType == LevelType.LT_Standart)
+		if (_board.MatchBoardData.LevelType == LevelType.Normal)
 		{
 			int num5 = Mathf.FloorToInt(Mathf.Min(20f, cellListGround.Count * 0.025f));
 

@@ -10,7 +10,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using GameData;
+using static GameData;
 
 public class DailyRewardsUIController : BaseUIController 
 {

@@ -3,7 +3,7 @@
 /// </summary>
 public enum GameBoardState
 {
-	GBS_Normal = 0,
+	GBS_Default = 0,
 	GBS_LevelTilesCleared,
 	GBS_Failed,
 	GBS_Win,

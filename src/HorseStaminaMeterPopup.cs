@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GameData;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
+using static GameData;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using GameData.About;
 
 public class HorseStaminaMeterPopup : MonoBehaviour {
 

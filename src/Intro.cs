@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using GameData;
-using GameData.About;
+using static GameData;
 
 public class Intro : MonoBehaviour {
 

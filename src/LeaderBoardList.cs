@@ -1,11 +1,9 @@
 #region Using Directives
 
 using System.Collections.Generic;
-using FacebookService;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using XmlModels;
 
 #endregion
 

@@ -1,5 +1,3 @@
-using App42.Example.AchievementsLeaderboard;
-using App42.Example.UserGameStorage;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
-using GameData;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
+using static GameData;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

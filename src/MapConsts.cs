@@ -109,5 +109,14 @@ public class MapConsts
 	public static float MAP_POINTS_SCALE = 0.6f;
 	
 	public static int USER_NAME_MAX_LENGTH = 9;
+
+	// Map point states, in the order a point goes through them, and the point types of the map data.
+	public const int MPS_BLOCKED = 0;
+	public const int MPS_UNLOCKED = 1;
+	public const int MPS_ACTIVE = 2;
+	public const int MPS_WIN = 3;
+	public const string MPT_CAVE = "cave";
+	public const string MPT_CHALLENGE = "challenge";
+	public const int STARS_TO_WIN = 3;
 	
 }

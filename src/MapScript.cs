@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Prime31.TransitionKit;
 using UnityEngine.SceneManagement;
-using AppStrings;
 using UnityEngine.EventSystems;
 
 public class MapScript : MonoBehaviour
@@ -525,7 +524,7 @@ public class MapScript : MonoBehaviour
         }
     }
 
-    public void SetMapValue(MapValueType type, int id, float value, string str, Vector2 pos)
+    public void SetMapValue(MapValueType type, int id, float value, string str, Vector2 pos = default(Vector2))
     {
         for (int i = 0; i < _strategys.Count; i++) 
         {

@@ -80,7 +80,7 @@ public class MatchManager : MonoBehaviour
         var command = (string)e.Data["command"];
         if (command == "resurrect")
         {
-            _gameBoard.BoardState = GameBoardState.GBS_Normal;
+            _gameBoard.BoardState = GameBoardState.GBS_Default;
             _gameBoard.PauseType = BoardPauseType.BPT_None;
         }
         else if (command == "exitorretry_resurrect")

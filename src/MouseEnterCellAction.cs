@@ -3,7 +3,6 @@
  * registers itself as the cell's hover action, so leave, select and swap actions can finish it
  * early.
  */
-using MatchLogic;
 using UnityEngine;
 
 internal class MouseEnterCellAction : ZAction

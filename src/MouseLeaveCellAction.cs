@@ -2,7 +2,6 @@
  * Drops a hovered chip back to local height 0 with the same timing as the lift. It first completes
  * any hover action still on the cell, then holds that slot itself until its tween ends.
  */
-using MatchLogic;
 using UnityEngine;
 
 internal class MouseLeaveCellAction : ZAction

@@ -109,7 +109,7 @@ public class MovesCounter : MonoBehaviour
 		TotalMoves.gameObject.SetActive(true);
 		Icon.gameObject.SetActive(true);
 		Line.gameObject.SetActive(true);
-		if (ltype == LevelType.Default)
+		if (ltype == LevelType.Normal)
 		{
 			if (Singleton<GameManager>.Instance.Settings.User.HorseType >= 0)
 			{

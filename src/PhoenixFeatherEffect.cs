@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameData;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using LeaderBoard;
-using Sounds;
 
 public class PlayWindowUIController : BaseUIController
 {

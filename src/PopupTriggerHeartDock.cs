@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using GameData;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

@@ -160,7 +160,7 @@ public class PowerUpsBase : ZAction
 		Singleton<GameManager>.Instance.EventManager.CallOnRemoveMatch3Cursor(eventData);
 	}
 
-	public static void AttachPowerUpCursor(GameData.PowerUpType type, bool stuckedCursor)
+	public static void AttachPowerUpCursor(GameData.PowerUpType type, bool stuckedCursor = false)
 	{
 		EventData eventData2 = new EventData("OnSetMatch3Cursor");
 		eventData2.Data["cursor"] = type.ToString();

@@ -12,8 +12,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using Melvedex.Foundation;
-using Melvedex.Games.DelicousBakery;
 
 public class SlotMachineController : MonoBehaviour
 {

@@ -12,8 +12,6 @@ using System;
 
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
-using MovementEffects;
 
 public class TutorUIController : BaseUIController
 {

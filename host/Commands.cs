@@ -1,0 +1,140 @@
+/*
+ * The host's typed commands: wait, click, mouse, down, up, key, type, screen, quit.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Commands
+{
+    /// <summary>Runs one command line; false when the host should stop.</summary>
+    public static bool Run(string line)
+    {
+        string[] parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0)
+            return true;
+        string arg = parts.Length > 1 ? parts[1].Trim() : "";
+        Console.WriteLine("> " + line.Trim());
+        switch (parts[0])
+        {
+            case "wait": Program.Wait(Program.ParseFloat(arg)); break;
+            case "click": Click(arg); break;
+            case "mouse":
+                string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                Input.SetMousePosition(Program.ParseFloat(xy[0]), Program.ParseFloat(xy[1]));
+                Engine.Step(Program.FrameTime);
+                break;
+            case "down": Input.SetMouseButton(0, true); Engine.Step(Program.FrameTime); break;
+            case "up": Input.SetMouseButton(0, false); Engine.Step(Program.FrameTime); break;
+            case "key": Input.PressKey(arg); Engine.Step(Program.FrameTime); break;
+            case "type": Type(arg); break;
+            case "screen": Console.Write(Screen()); break;
+            case "quit": return false;
+            default: Console.WriteLine("unknown command: " + parts[0]); break;
+        }
+        return !Application.QuitRequested;
+    }
+
+    /// <summary>Finds an active object by its hierarchy path from a root.</summary>
+    public static GameObject FindPath(string path)
+    {
+        string[] names = path.Trim('/').Split('/', 2);
+        foreach (GameObject root in Engine.Roots())
+        {
+            if (root == null || !root.activeInHierarchy || root.name != names[0])
+                continue;
+            if (names.Length == 1)
+                return root;
+            Transform child = root.transform.Find(names[1]);
+            if (child != null && child.gameObject.activeInHierarchy)
+                return child.gameObject;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// A pointer click: down, up and click go, as the event system sends them, to the nearest
+    /// object up the hierarchy that handles each; then OnMouseDown and OnMouseUp.
+    /// </summary>
+    public static void Click(string path)
+    {
+        GameObject go = FindPath(path);
+        if (go == null)
+        {
+            Console.WriteLine("no active object at " + path);
+            return;
+        }
+        var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
+        Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+        Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+        Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+        go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+        Engine.Step(Program.FrameTime);
+    }
+
+    static void Send<T>(GameObject go, Action<T> call) where T : class
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            var handlers = t.GetComponents<Component>().OfType<T>().ToList();
+            if (handlers.Count == 0)
+                continue;
+            foreach (T h in handlers)
+                if (!(h is Behaviour b) || b.isActiveAndEnabled)
+                    call(h);
+            return;
+        }
+    }
+
+    /// <summary>Sets an InputField's text and raises its end-edit event.</summary>
+    static void Type(string arg)
+    {
+        string[] parts = arg.Split(' ', 2);
+        GameObject go = FindPath(parts[0]);
+        InputField field = go != null ? go.GetComponent<InputField>() : null;
+        if (field == null)
+        {
+            Console.WriteLine("no input field at " + parts[0]);
+            return;
+        }
+        field.text = parts.Length > 1 ? parts[1] : "";
+        field.onEndEdit.Invoke(field.text);
+        Engine.Step(Program.FrameTime);
+    }
+
+    /// <summary>The active objects of the open scene and forms, with what they show.</summary>
+    public static string Screen()
+    {
+        var sb = new StringBuilder();
+        foreach (GameObject root in Engine.Roots())
+            if (root != null && root.activeInHierarchy)
+                Print(sb, root.transform, 0);
+        return sb.ToString();
+    }
+
+    static void Print(StringBuilder sb, Transform t, int depth)
+    {
+        sb.Append(' ', depth * 2).Append(t.name);
+        foreach (Component c in t.GetComponents<Component>())
+        {
+            if (c is Text text) sb.Append(" text=\"").Append(text.text).Append('"');
+            else if (c is Image image) sb.Append(" image=").Append(image.sprite != null ? image.sprite.name : "none");
+            else if (c is Toggle toggle) sb.Append(toggle.isOn ? " [on]" : " [off]");
+            else if (c is Button button) sb.Append(button.interactable ? " [button]" : " [button disabled]");
+            else if (c is CanvasGroup group && group.alpha < 1f) sb.Append(" alpha=").Append(group.alpha.ToString("0.##"));
+        }
+        sb.AppendLine();
+        for (int i = 0; i < t.childCount; i++)
+        {
+            Transform child = t.GetChild(i);
+            if (child.gameObject.activeSelf)
+                Print(sb, child, depth + 1);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+/*
+ * Direction of a line blow (GetLineAction, GetTripleLineAction).
+ */
+public enum BlowLineType
+{
+    Horizontal,
+    Vertical
+}

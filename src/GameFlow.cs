@@ -1,0 +1,723 @@
+/*
+ * Scene and window flow, a component on the GameManager object (kept across scene loads).
+ * TransitToScene goes to a scene through the loading scene (TempScene, whose LoadingScene loads
+ * SceneToTransit); the first transit from the start scene passes the splash scene first. When a
+ * scene has loaded, its forms and popups are made under the scene's "UICanvas" from UIConsts: the prefab
+ * "Prefabs/UI/" + FORM_NAMES[id] (or POP_UP_NAMES[id]) named after its entry, with the
+ * CLASS_NAMES (CLASS_POP_UP_NAMES) component on it; the scene's main form is shown. Other forms are
+ * made the first time an OnOpenFormNeededEvent asks for them. An open request calls the form's
+ * OpenForm with the event data and, when it agrees, shows it; the windows shown are tracked until
+ * their OnHideWindowEvent, for IsSomeWindow and CurrentActiveWindowId.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class GameFlow : MonoBehaviour
+{
+	/// <summary>
+	/// The scene the loading scene loads next.
+	/// </summary>
+	public static string SceneToTransit = string.Empty;
+
+	/// <summary>
+	/// The scene between two others: its LoadingScene shows the load's progress and loads
+	/// SceneToTransit.
+	/// </summary>
+	public static readonly UIConsts.SCENE_ID LOADING_SCENE = UIConsts.SCENE_ID.TEMP_SCENE;
+
+	private const string UI_CANVAS_NAME = "UICanvas";
+	private const string UI_PREFABS_PATH = "Prefabs/UI/";
+
+	/// <summary>
+	/// The top window shown, NONE when no window is open.
+	/// </summary>
+	public static UIConsts.FORM_ID CurrentActiveWindowId
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				return UIConsts.FORM_ID.NONE;
+			}
+			_instance.PruneWindows();
+			int n = _instance._openWindows.Count;
+			return n > 0 ? _instance._openWindows[n - 1] : UIConsts.FORM_ID.NONE;
+		}
+	}
+
+	private static GameFlow _instance;
+
+	/// <summary>
+	/// Forms that are the scene's own screen rather than a window over it.
+	/// </summary>
+	private static readonly UIConsts.FORM_ID[] MAIN_FORMS = {
+		UIConsts.FORM_ID.MAIN_MENU,
+		UIConsts.FORM_ID.MAP_MAIN_MENU,
+		UIConsts.FORM_ID.MATCH3_MAIN_MENU,
+		UIConsts.FORM_ID.CHALLENGE_MAIN_MENU,
+		UIConsts.FORM_ID.CREDITS,
+		UIConsts.FORM_ID.TEMP_WINDOW,
+		UIConsts.FORM_ID.SPLASH_WINDOW,
+		UIConsts.FORM_ID.RESHUFFLE_ANIMATION
+	};
+
+	private readonly Dictionary<UIConsts.FORM_ID, BaseUIController> _forms = new Dictionary<UIConsts.FORM_ID, BaseUIController>();
+	private readonly Dictionary<UIConsts.POP_UP_ID, BasePopUpController> _popups = new Dictionary<UIConsts.POP_UP_ID, BasePopUpController>();
+	private readonly List<UIConsts.FORM_ID> _openWindows = new List<UIConsts.FORM_ID>();
+	private readonly HashSet<UIConsts.FORM_ID> _pending = new HashSet<UIConsts.FORM_ID>();
+	private readonly HashSet<BaseUIController> _wired = new HashSet<BaseUIController>();
+
+	private UIConsts.SCENE_ID _currentScene = UIConsts.SCENE_ID.NONE;
+	private bool _uiReady = false;
+	private bool _splashShown = false;
+	private int _sceneSerial = 0;
+
+	void Awake()
+	{
+		_instance = this;
+		SceneManager.sceneLoaded += OnSceneLoaded;
+		EventManager.OnOpenFormNeededEvent += OnOpenFormNeeded;
+		EventManager.OnShowWindowEvent += OnShowWindow;
+		EventManager.OnHideWindowEvent += OnHideWindow;
+		EventManager.OnShowPopUpEvent += OnShowPopUp;
+		EventManager.OnHidePopUpEvent += OnHidePopUp;
+	}
+
+	void Start()
+	{
+		// Made inside a scene's builder, the sceneLoaded of that scene may have been raised before
+		// this component subscribed.
+		if (_currentScene == UIConsts.SCENE_ID.NONE)
+		{
+			OnSceneLoaded(SceneManager.GetActiveScene(), LoadSceneMode.Single);
+		}
+	}
+
+	void OnDestroy()
+	{
+		if (_instance == this)
+		{
+			_instance = null;
+		}
+		SceneManager.sceneLoaded -= OnSceneLoaded;
+		EventManager.OnOpenFormNeededEvent -= OnOpenFormNeeded;
+		EventManager.OnShowWindowEvent -= OnShowWindow;
+		EventManager.OnHideWindowEvent -= OnHideWindow;
+		EventManager.OnShowPopUpEvent -= OnShowPopUp;
+		EventManager.OnHidePopUpEvent -= OnHidePopUp;
+	}
+
+	#region Scenes
+
+	/// <summary>
+	/// Goes to the scene through the loading scene; the first transit from the start scene shows
+	/// the splash scene first, which then goes on to the main menu.
+	/// </summary>
+	public void TransitToScene(UIConsts.SCENE_ID id)
+	{
+		if (id == UIConsts.SCENE_ID.NONE)
+		{
+			return;
+		}
+
+		if (!_splashShown && _currentScene == UIConsts.SCENE_ID.STARTSCENE && id != UIConsts.SCENE_ID.SPLASH_SCENE)
+		{
+			_splashShown = true;
+			if (TryLoadScene(UIConsts.SCENE_NAMES[(int)UIConsts.SCENE_ID.SPLASH_SCENE]))
+			{
+				return;
+			}
+		}
+		_splashShown = true;
+
+		SceneToTransit = UIConsts.SCENE_NAMES[(int)id];
+		_uiReady = false;
+		CloseAllWindows();
+
+		if (id != LOADING_SCENE && TryLoadScene(UIConsts.SCENE_NAMES[(int)LOADING_SCENE]))
+		{
+			return;
+		}
+
+		// No loading scene built: load the target directly, with the loader overlay.
+		AsyncOperation op = SceneManager.LoadSceneAsync(SceneToTransit);
+		EventData e = new EventData("OnSceneLoadEvent");
+		e.Data["loadAsync"] = op;
+		Singleton<GameManager>.Instance.EventManager.CallOnSceneLoadEvent(e);
+	}
+
+	private static bool TryLoadScene(string sceneName)
+	{
+		try
+		{
+			SceneManager.LoadScene(sceneName);
+			return true;
+		}
+		catch (ArgumentException)
+		{
+			return false;
+		}
+	}
+
+	public UIConsts.SCENE_ID GetCurrentScene()
+	{
+		return _currentScene;
+	}
+
+	private static UIConsts.SCENE_ID SceneIdFromName(string sceneName)
+	{
+		for (int i = 0; i < UIConsts.SCENE_NAMES.Length; i++)
+		{
+			if (string.Equals(UIConsts.SCENE_NAMES[i], sceneName, StringComparison.OrdinalIgnoreCase))
+			{
+				return (UIConsts.SCENE_ID)i;
+			}
+		}
+		return UIConsts.SCENE_ID.NONE;
+	}
+
+	private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+	{
+		_forms.Clear();
+		_popups.Clear();
+		_openWindows.Clear();
+		_pending.Clear();
+		_wired.Clear();
+		_sceneSerial++;
+
+		UIConsts.SCENE_ID id = SceneIdFromName(scene.name);
+		if (id == UIConsts.SCENE_ID.NONE)
+		{
+			// The loading scene (or one the game does not know) keeps the previous scene id.
+			_uiReady = false;
+			return;
+		}
+
+		_currentScene = id;
+		_uiReady = false;
+		StartCoroutine(CreateSceneUI(id, _sceneSerial));
+	}
+
+	/// <summary>
+	/// Forms made with each scene; the first is the scene's main form, which is shown.
+	/// </summary>
+	private static UIConsts.FORM_ID[] SceneForms(UIConsts.SCENE_ID id)
+	{
+		switch (id)
+		{
+			case UIConsts.SCENE_ID.MAINMENU:
+				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.MAIN_MENU, UIConsts.FORM_ID.PURCHASE_FADER };
+			case UIConsts.SCENE_ID.MAP:
+				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.MAP_MAIN_MENU, UIConsts.FORM_ID.PURCHASE_FADER };
+			case UIConsts.SCENE_ID.MATCH3:
+				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.MATCH3_MAIN_MENU, UIConsts.FORM_ID.PURCHASE_FADER };
+			case UIConsts.SCENE_ID.MATCH3_CHALLANGE:
+				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.MATCH3_MAIN_MENU, UIConsts.FORM_ID.PURCHASE_FADER };
+			case UIConsts.SCENE_ID.DEBUG_LEVELLIST:
+				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.CHALLENGE_MAIN_MENU };
+			case UIConsts.SCENE_ID.CREDITS_SCENE:
+				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.CREDITS };
+			case UIConsts.SCENE_ID.TEMP_SCENE:
+				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.TEMP_WINDOW };
+			case UIConsts.SCENE_ID.SPLASH_SCENE:
+				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.SPLASH_WINDOW };
+			default:
+				return new UIConsts.FORM_ID[0];
+		}
+	}
+
+	/// <summary>
+	/// Popups made with each scene.
+	/// </summary>
+	private static UIConsts.POP_UP_ID[] ScenePopUps(UIConsts.SCENE_ID id)
+	{
+		switch (id)
+		{
+			case UIConsts.SCENE_ID.MAP:
+				return new UIConsts.POP_UP_ID[] { UIConsts.POP_UP_ID.GATES_POP_UP, UIConsts.POP_UP_ID.CAUTION_POP_UP };
+			case UIConsts.SCENE_ID.MATCH3:
+			case UIConsts.SCENE_ID.MATCH3_CHALLANGE:
+				return new UIConsts.POP_UP_ID[] { UIConsts.POP_UP_ID.OBSTACLE_POP_UP, UIConsts.POP_UP_ID.TREASURE_CHEST_POP_UP };
+			default:
+				return new UIConsts.POP_UP_ID[0];
+		}
+	}
+
+	private IEnumerator CreateSceneUI(UIConsts.SCENE_ID id, int serial)
+	{
+		Transform canvas = FindCanvas();
+		if (canvas != null)
+		{
+			UIConsts.FORM_ID[] forms = SceneForms(id);
+			for (int i = 0; i < forms.Length; i++)
+			{
+				BaseUIController form = CreateForm(forms[i], canvas, false);
+				if (i == 0 && form != null)
+				{
+					form.gameObject.SetActive(true);
+					form.Show();
+				}
+			}
+			foreach (UIConsts.POP_UP_ID popup in ScenePopUps(id))
+			{
+				CreatePopUp(popup, canvas);
+			}
+		}
+
+		// One frame for the new forms' Start.
+		yield return null;
+
+		if (serial == _sceneSerial)
+		{
+			foreach (BaseUIController form in _forms.Values)
+			{
+				WireButtons(form);
+			}
+			foreach (BasePopUpController popup in _popups.Values)
+			{
+				WireButtons(popup);
+			}
+			_uiReady = true;
+		}
+	}
+
+	public bool IsUICreatorReady()
+	{
+		return _uiReady;
+	}
+
+	#endregion
+
+	#region Forms
+
+	private static Transform FindCanvas()
+	{
+		GameObject canvas = GameObject.Find(UI_CANVAS_NAME);
+		return canvas != null ? canvas.transform : null;
+	}
+
+	private static bool IsMainForm(UIConsts.FORM_ID id)
+	{
+		return Array.IndexOf(MAIN_FORMS, id) >= 0;
+	}
+
+	/// <summary>
+	/// Makes the form from its prefab under the canvas, with its controller added once FormID and
+	/// Dynamic are set (the object is inactive until then, so Awake sees them).
+	/// </summary>
+	private BaseUIController CreateForm(UIConsts.FORM_ID id, Transform canvas, bool dynamic)
+	{
+		int index = (int)id;
+		if (index < 0 || index >= UIConsts.FORM_NAMES.Length)
+		{
+			return null;
+		}
+
+		GameObject go = Instantiate(UIConsts.FORM_NAMES[index], canvas);
+		BaseUIController form = go.GetComponent(UIConsts.CLASS_NAMES[index]) as BaseUIController;
+		if (form == null)
+		{
+			form = go.AddComponent(UIConsts.CLASS_NAMES[index]) as BaseUIController;
+		}
+		form.FormID = id;
+		form.Dynamic = dynamic;
+		_forms[id] = form;
+
+		go.SetActive(true);
+		return form;
+	}
+
+	private BasePopUpController CreatePopUp(UIConsts.POP_UP_ID id, Transform canvas)
+	{
+		int index = (int)id;
+		if (index < 0 || index >= UIConsts.POP_UP_NAMES.Length)
+		{
+			return null;
+		}
+
+		GameObject go = Instantiate(UIConsts.POP_UP_NAMES[index], canvas);
+		BasePopUpController popup = go.GetComponent(UIConsts.CLASS_POP_UP_NAMES[index]) as BasePopUpController;
+		if (popup == null)
+		{
+			popup = go.AddComponent(UIConsts.CLASS_POP_UP_NAMES[index]) as BasePopUpController;
+		}
+		popup.PopUpID = id;
+		_popups[id] = popup;
+
+		go.SetActive(true);
+		return popup;
+	}
+
+	/// <summary>
+	/// An inactive copy of the prefab "Prefabs/UI/NAME", named NAME, under the canvas.
+	/// </summary>
+	private static GameObject Instantiate(string formName, Transform canvas)
+	{
+		UnityEngine.Object prefab = Resources.Load(UI_PREFABS_PATH + formName);
+		GameObject go = prefab != null ? UnityEngine.Object.Instantiate(prefab) as GameObject : null;
+		if (go == null)
+		{
+			go = new GameObject(formName, typeof(RectTransform));
+		}
+		go.SetActive(false);
+		go.name = formName;
+		go.transform.SetParent(canvas, false);
+		return go;
+	}
+
+	/// <summary>
+	/// The buttons the controller answers (a method "NameOnClick" for a child "Name", looked for
+	/// once the form has found its parts) get a UIButton, which calls the method when clicked; the
+	/// prefab's wiring in the editor.
+	/// </summary>
+	private void WireButtons(BaseUIController form)
+	{
+		if (form == null || !_wired.Add(form))
+		{
+			return;
+		}
+		HashSet<string> done = new HashSet<string>();
+		for (Type type = form.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+		{
+			MethodInfo[] methods = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			foreach (MethodInfo m in methods)
+			{
+				if (!m.Name.EndsWith("OnClick") || m.Name.Length <= "OnClick".Length || m.GetParameters().Length != 0)
+				{
+					continue;
+				}
+				string buttonName = m.Name.Substring(0, m.Name.Length - "OnClick".Length);
+				if (!done.Add(buttonName))
+				{
+					continue;
+				}
+				Transform button = FindDeep(form.transform, buttonName);
+				if (button == null)
+				{
+					button = form.transform.Find(buttonName);
+				}
+				if (button != null && button.GetComponent<UIButton>() == null)
+				{
+					button.gameObject.AddComponent<UIButton>();
+				}
+			}
+		}
+	}
+
+	private static Transform FindDeep(Transform parent, string childName)
+	{
+		for (int i = 0; i < parent.childCount; i++)
+		{
+			Transform child = parent.GetChild(i);
+			if (child.name == childName)
+			{
+				return child;
+			}
+		}
+		for (int i = 0; i < parent.childCount; i++)
+		{
+			Transform found = FindDeep(parent.GetChild(i), childName);
+			if (found != null)
+			{
+				return found;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The form's object, or null when the scene has not made it (yet).
+	/// </summary>
+	public GameObject GetFormFromID(UIConsts.FORM_ID id)
+	{
+		BaseUIController form;
+		if (_forms.TryGetValue(id, out form) && form != null)
+		{
+			return form.gameObject;
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Opens the form as an open request without data would.
+	/// </summary>
+	public void ShowFormFromID(UIConsts.FORM_ID id)
+	{
+		EventData e = new EventData("OnOpenFormNeededEvent");
+		e.Data["form"] = id;
+		OnOpenFormNeeded(e);
+	}
+
+	/// <summary>
+	/// A window (not the scene's main form) is open.
+	/// </summary>
+	public bool IsSomeWindow()
+	{
+		PruneWindows();
+		return _openWindows.Count > 0;
+	}
+
+	/// <summary>
+	/// Drops windows that were closed without their hide event.
+	/// </summary>
+	private void PruneWindows()
+	{
+		for (int i = _openWindows.Count - 1; i >= 0; i--)
+		{
+			BaseUIController form;
+			if (!_forms.TryGetValue(_openWindows[i], out form) || form == null || !form.gameObject.activeSelf)
+			{
+				_openWindows.RemoveAt(i);
+			}
+		}
+	}
+
+	private void CloseAllWindows()
+	{
+		foreach (UIConsts.FORM_ID id in new List<UIConsts.FORM_ID>(_openWindows))
+		{
+			BaseUIController form;
+			if (_forms.TryGetValue(id, out form) && form != null)
+			{
+				form.Hide();
+			}
+		}
+		_openWindows.Clear();
+	}
+
+	private void OnOpenFormNeeded(EventData e)
+	{
+		if (e == null || !e.Data.ContainsKey("form"))
+		{
+			return;
+		}
+		UIConsts.FORM_ID id = ToFormId(e.Data["form"]);
+		if (id == UIConsts.FORM_ID.NONE || _pending.Contains(id))
+		{
+			return;
+		}
+
+		BaseUIController form;
+		if (_forms.TryGetValue(id, out form) && form != null)
+		{
+			OpenForm(form, e);
+			return;
+		}
+
+		Transform canvas = FindCanvas();
+		if (canvas == null)
+		{
+			Debug.LogWarning("GameFlow: no " + UI_CANVAS_NAME + " for " + id);
+			return;
+		}
+
+		form = CreateForm(id, canvas, true);
+		if (form == null)
+		{
+			return;
+		}
+		// The new form opens after its Start has run.
+		_pending.Add(id);
+		StartCoroutine(OpenAfterStart(form, e, _sceneSerial));
+	}
+
+	private IEnumerator OpenAfterStart(BaseUIController form, EventData e, int serial)
+	{
+		yield return null;
+		if (serial != _sceneSerial || form == null)
+		{
+			yield break;
+		}
+		_pending.Remove(form.FormID);
+		OpenForm(form, e);
+	}
+
+	private void OpenForm(BaseUIController form, EventData e)
+	{
+		GameObject go = form.gameObject;
+		bool wasActive = go.activeSelf;
+		go.SetActive(true);
+
+		if (!form.OpenForm(e))
+		{
+			// A form that refused keeps its place unless it opened itself.
+			if (!wasActive && !IsShownWindow(form.FormID) && !IsMainForm(form.FormID))
+			{
+				go.SetActive(false);
+			}
+			return;
+		}
+
+		WireButtons(form);
+		go.SetActive(true);
+		go.transform.SetAsLastSibling();
+		form.Show();
+		MarkShown(form.FormID);
+	}
+
+	private bool IsShownWindow(UIConsts.FORM_ID id)
+	{
+		return _openWindows.Contains(id);
+	}
+
+	private void MarkShown(UIConsts.FORM_ID id)
+	{
+		if (IsMainForm(id))
+		{
+			return;
+		}
+
+		bool wasEmpty = _openWindows.Count == 0;
+		_openWindows.Remove(id);
+		_openWindows.Add(id);
+		if (wasEmpty)
+		{
+			SetMainFormsActive(false);
+		}
+
+		EventData e = new EventData("OnShowWindowEvent");
+		e.Data["form"] = id;
+		e.Data["flow"] = true;
+		Singleton<GameManager>.Instance.EventManager.CallOnShowWindowEvent(e);
+	}
+
+	private void SetMainFormsActive(bool on)
+	{
+		foreach (KeyValuePair<UIConsts.FORM_ID, BaseUIController> pair in _forms)
+		{
+			if (pair.Value != null && IsMainForm(pair.Key))
+			{
+				pair.Value.SetFormActive(on);
+			}
+		}
+	}
+
+	private static UIConsts.FORM_ID ToFormId(object value)
+	{
+		if (value is UIConsts.FORM_ID)
+		{
+			return (UIConsts.FORM_ID)value;
+		}
+		if (value is int)
+		{
+			return (UIConsts.FORM_ID)(int)value;
+		}
+		if (value is string)
+		{
+			int index = Array.IndexOf(UIConsts.FORM_NAMES, (string)value);
+			return index >= 0 ? (UIConsts.FORM_ID)index : UIConsts.FORM_ID.NONE;
+		}
+		return UIConsts.FORM_ID.NONE;
+	}
+
+	/// <summary>
+	/// A window that showed itself (not through an open request) is tracked as open.
+	/// </summary>
+	private void OnShowWindow(EventData e)
+	{
+		if (e == null || e.Data.ContainsKey("flow") || !e.Data.ContainsKey("form"))
+		{
+			return;
+		}
+		UIConsts.FORM_ID id = ToFormId(e.Data["form"]);
+		if (_forms.ContainsKey(id) && !IsMainForm(id) && !_openWindows.Contains(id))
+		{
+			bool wasEmpty = _openWindows.Count == 0;
+			_openWindows.Add(id);
+			if (wasEmpty)
+			{
+				SetMainFormsActive(false);
+			}
+		}
+	}
+
+	private void OnHideWindow(EventData e)
+	{
+		if (e == null || !e.Data.ContainsKey("form"))
+		{
+			return;
+		}
+		UIConsts.FORM_ID id = ToFormId(e.Data["form"]);
+		if (_openWindows.Remove(id) && _openWindows.Count == 0)
+		{
+			SetMainFormsActive(true);
+		}
+	}
+
+	#endregion
+
+	#region Popups
+
+	private static UIConsts.POP_UP_ID ToPopUpId(object value)
+	{
+		if (value is UIConsts.POP_UP_ID)
+		{
+			return (UIConsts.POP_UP_ID)value;
+		}
+		if (value is int)
+		{
+			return (UIConsts.POP_UP_ID)(int)value;
+		}
+		return UIConsts.POP_UP_ID.NONE;
+	}
+
+	/// <summary>
+	/// Data: "popup" (POP_UP_ID), optional "x" and "y" (floats) for where it shows.
+	/// </summary>
+	private void OnShowPopUp(EventData e)
+	{
+		if (e == null || !e.Data.ContainsKey("popup"))
+		{
+			return;
+		}
+		UIConsts.POP_UP_ID id = ToPopUpId(e.Data["popup"]);
+		BasePopUpController popup;
+		if (!_popups.TryGetValue(id, out popup) || popup == null)
+		{
+			Transform canvas = FindCanvas();
+			if (canvas == null || id == UIConsts.POP_UP_ID.NONE)
+			{
+				return;
+			}
+			popup = CreatePopUp(id, canvas);
+			if (popup == null)
+			{
+				return;
+			}
+		}
+
+		Vector3 pos = UIConsts.STOP_POSITION;
+		if (e.Data.ContainsKey("x") && e.Data.ContainsKey("y"))
+		{
+			pos = new Vector3(Convert.ToSingle(e.Data["x"]), Convert.ToSingle(e.Data["y"]), 0f);
+		}
+		popup.transform.SetAsLastSibling();
+		popup.Show(pos);
+	}
+
+	private void OnHidePopUp(EventData e)
+	{
+		if (e == null || !e.Data.ContainsKey("popup"))
+		{
+			foreach (BasePopUpController each in _popups.Values)
+			{
+				if (each != null && each.gameObject.activeSelf)
+				{
+					each.Hide();
+				}
+			}
+			return;
+		}
+		BasePopUpController popup;
+		if (_popups.TryGetValue(ToPopUpId(e.Data["popup"]), out popup) && popup != null)
+		{
+			popup.Hide();
+		}
+	}
+
+	#endregion
+}

@@ -1,0 +1,28 @@
+/*
+ * Stand-in for Unity's UnityEngine.Events.UnityEvent<T0, T1>: a two-argument event (the store
+ * button's purchase-failed event).
+ */
+using System;
+
+namespace UnityEngine.Events
+{
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call)
+        {
+            AddDelegate(call);
+        }
+
+        public void RemoveListener(UnityAction<T0, T1> call)
+        {
+            RemoveDelegate(call);
+        }
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (Delegate d in Snapshot())
+                ((UnityAction<T0, T1>)d)(arg0, arg1);
+        }
+    }
+}

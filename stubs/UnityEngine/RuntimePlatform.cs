@@ -1,0 +1,12 @@
+/* Stand-in for UnityEngine.RuntimePlatform (Unity engine platforms): the ones the game tests and the desktop players. */
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        IPhonePlayer = 8,
+        Android = 11,
+        LinuxPlayer = 13,
+    }
+}

@@ -1,0 +1,45 @@
+/*
+ * Stand-in for UnityEngine.TextAsset: a text file from the Resources folder (Resources.Load).
+ */
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+
+        public TextAsset() : this("")
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            data = Encoding.UTF8.GetBytes(text ?? "");
+        }
+
+        internal TextAsset(byte[] bytes)
+        {
+            data = bytes;
+        }
+
+        public string text
+        {
+            get
+            {
+                int skip = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
+                return Encoding.UTF8.GetString(data, skip, data.Length - skip);
+            }
+        }
+
+        public byte[] bytes
+        {
+            get { return (byte[])data.Clone(); }
+        }
+
+        public override string ToString()
+        {
+            return text;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+/*
+ * Stand-in for Unity's UnityEngine.UI.Navigation: how keyboard and pad navigation leaves a
+ * Selectable. Only the mode is kept; nothing navigates in the stand-in.
+ */
+using System;
+
+namespace UnityEngine.UI
+{
+    [Serializable]
+    public struct Navigation
+    {
+        [Flags]
+        public enum Mode
+        {
+            None = 0,
+            Horizontal = 1,
+            Vertical = 2,
+            Automatic = 3,
+            Explicit = 4
+        }
+
+        [SerializeField]
+        private Mode m_Mode;
+
+        public Mode mode
+        {
+            get { return m_Mode; }
+            set { m_Mode = value; }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+/*
+ * Stand-in for UnityEngine.WaitForSeconds: a coroutine waits that many seconds of scaled game time.
+ */
+namespace UnityEngine
+{
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            this.seconds = seconds;
+        }
+    }
+}
