@@ -25,6 +25,14 @@ public class AutosizedPopup : MonoBehaviour
 
 	private bool _showing = false;
 
+	/// <summary>
+	/// A popup starts hidden.
+	/// </summary>
+	void Awake()
+	{
+		HidePopupForce();
+	}
+
 	public bool IsShowing()
 	{
 		return _showing;

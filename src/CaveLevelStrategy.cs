@@ -1,10 +1,11 @@
 /*
- * Board strategy: the rules of a cave level. The way down is the level's goals (goal and ground
- * tiles, crates, rocks): the cave meter's marker (OnCaveMarkerPositionChangedEvent) follows the
- * share of them done. When all are done and the board is still, the marker drops to the bottom,
- * the lantern plays its final animation (OnPlayFinalCaveAnimation) and, after FINISH_DELAY, the
- * level is finished (BVT_CaveLevelFinished), which opens the cave statistic window. A cave level
- * with no goals at all is finished as soon as it is still.
+ * Board strategy: the rules of a cave level. A cave is played down to its last move: the lantern's
+ * oil is the moves (oil cans give more), and the cave meter's marker
+ * (OnCaveMarkerPositionChangedEvent) goes down with the share of the moves used. When the moves
+ * are out (BVT_OutOfMoves), or earlier when the cave has goals (goal and ground tiles, crates) and
+ * all are done while the board is still, the marker drops to the bottom, the lantern plays its
+ * final animation (OnPlayFinalCaveAnimation) and, after FINISH_DELAY, the level is finished
+ * (BVT_CaveLevelFinished), a win that opens the cave statistic window.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -35,19 +36,38 @@ public class CaveLevelStrategy : IBoardStrategy
     }
 
     /// <summary>
-    /// Share of the level's goals done, 0 to 1; 1 for a level without goals.
+    /// Share of the moves used, 0 to 1.
     /// </summary>
     public static float Progress(MatchBoardData data)
     {
+        int total = data.MovesUsed + Mathf.Max(0, data.MoveCount);
+        return total > 0 ? Mathf.Clamp01((float)data.MovesUsed / total) : 1f;
+    }
+
+    /// <summary>
+    /// True when the cave has goals and all of them are done.
+    /// </summary>
+    public static bool GoalsDone(MatchBoardData data)
+    {
         BadgeStatistic bs = data.BadgeStatistic;
-        int total = bs.TotalLevelTiles + bs.GroundTilesTotal + bs.TotalCrates + bs.ItemsInStonesTotal;
-        if (total <= 0)
+        int total = bs.TotalLevelTiles + bs.GroundTilesTotal + bs.TotalCrates;
+        return total > 0 && bs.ClearedLevelTiles >= bs.TotalLevelTiles && bs.GroundTilesCollected >= bs.GroundTilesTotal
+            && bs.ClearedCrates >= bs.TotalCrates;
+    }
+
+    /// <summary>
+    /// True while the board runs an action other than a chip's hover or selection.
+    /// </summary>
+    public static bool IsBusy(MatchBoard board)
+    {
+        foreach (ZAction a in board.GetAAction())
         {
-            return 1f;
+            if (!(a is MouseEnterCellAction) && !(a is MouseLeaveCellAction) && !(a is DefaultSelectCellAction))
+            {
+                return true;
+            }
         }
-        int done = Mathf.Min(bs.ClearedLevelTiles, bs.TotalLevelTiles) + Mathf.Min(bs.GroundTilesCollected, bs.GroundTilesTotal)
-            + Mathf.Min(bs.ClearedCrates, bs.TotalCrates) + Mathf.Min(bs.ItemsInStonesCollected, bs.ItemsInStonesTotal);
-        return Mathf.Clamp01((float)done / total);
+        return false;
     }
 
     public void Update(MatchBoard board, float dt)
@@ -68,31 +88,21 @@ public class CaveLevelStrategy : IBoardStrategy
         }
 
         bool still = FallCellAction.FallCount == 0 && !IsBusy(board) && board.PauseType == BoardPauseType.BPT_None;
-        if (progress >= 1f && still && board.BoardState != GameBoardState.GBS_Failed)
+        if (still && board.BoardState == GameBoardState.GBS_Default && GoalsDone(board.MatchBoardData))
         {
             Finish(board);
         }
     }
 
-    /// <summary>
-    /// True while the board runs an action other than a chip's hover or selection.
-    /// </summary>
-    public static bool IsBusy(MatchBoard board)
-    {
-        foreach (ZAction a in board.GetAAction())
-        {
-            if (!(a is MouseEnterCellAction) && !(a is MouseLeaveCellAction) && !(a is DefaultSelectCellAction))
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
     private void Finish(MatchBoard board)
     {
+        if (_finishing)
+        {
+            return;
+        }
         _finishing = true;
         board.PauseType = BoardPauseType.BPT_Input;
+        board.BoardState = GameBoardState.GBS_Win;
 
         EventData eData = new EventData("OnCaveMarkerPositionChangedEvent");
         eData.Data["MoveToBotoom"] = true;
@@ -107,7 +117,11 @@ public class CaveLevelStrategy : IBoardStrategy
 
     public void OnSetValue(MatchBoard board, BoardValueType type, int id, float value, BoardPos boardPos)
     {
-        if (type == BoardValueType.BVT_CaveLevelFinished)
+        if (type == BoardValueType.BVT_OutOfMoves)
+        {
+            Finish(board);
+        }
+        else if (type == BoardValueType.BVT_CaveLevelFinished)
         {
             OnLevelComplete(board);
         }

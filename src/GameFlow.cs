@@ -65,6 +65,17 @@ public class GameFlow : MonoBehaviour
 		UIConsts.FORM_ID.RESHUFFLE_ANIMATION
 	};
 
+	/// <summary>
+	/// Windows the back key does not close.
+	/// </summary>
+	private static readonly UIConsts.FORM_ID[] STAYING_WINDOWS = {
+		UIConsts.FORM_ID.NEW_USER_WINDOW,
+		UIConsts.FORM_ID.INPUT_WINDOW,
+		UIConsts.FORM_ID.HORSE_SELECTION,
+		UIConsts.FORM_ID.PURCHASE_FADER,
+		UIConsts.FORM_ID.TUTOR
+	};
+
 	private readonly Dictionary<UIConsts.FORM_ID, BaseUIController> _forms = new Dictionary<UIConsts.FORM_ID, BaseUIController>();
 	private readonly Dictionary<UIConsts.POP_UP_ID, BasePopUpController> _popups = new Dictionary<UIConsts.POP_UP_ID, BasePopUpController>();
 	private readonly List<UIConsts.FORM_ID> _openWindows = new List<UIConsts.FORM_ID>();
@@ -75,6 +86,7 @@ public class GameFlow : MonoBehaviour
 	private bool _uiReady = false;
 	private bool _splashShown = false;
 	private int _sceneSerial = 0;
+	private bool _escapeHeld = false;
 
 	void Awake()
 	{
@@ -94,6 +106,37 @@ public class GameFlow : MonoBehaviour
 		if (_currentScene == UIConsts.SCENE_ID.NONE)
 		{
 			OnSceneLoaded(SceneManager.GetActiveScene(), LoadSceneMode.Single);
+		}
+	}
+
+	/// <summary>
+	/// The back key (Escape) closes the top window; with none open it asks to leave the game (the
+	/// exit window). The windows of a new player's first steps stay.
+	/// </summary>
+	void Update()
+	{
+		bool escape = Input.GetKey("escape");
+		bool pressed = escape && !_escapeHeld;
+		_escapeHeld = escape;
+		if (!pressed || !_uiReady)
+		{
+			return;
+		}
+
+		UIConsts.FORM_ID top = CurrentActiveWindowId;
+		if (top == UIConsts.FORM_ID.NONE)
+		{
+			Singleton<GameManager>.Instance.TryApplicationQuit();
+			return;
+		}
+		if (Array.IndexOf(STAYING_WINDOWS, top) >= 0)
+		{
+			return;
+		}
+		BaseUIController form;
+		if (_forms.TryGetValue(top, out form) && form != null)
+		{
+			form.Hide();
 		}
 	}
 

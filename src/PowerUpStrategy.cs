@@ -63,7 +63,13 @@ public class PowerUpStrategy : IBoardStrategy
         {
             ReturnPowerUp(board, false);
         }
-        PowerUpsBase.FinishRunPowerUps();
+        foreach (ZAction action in board.PowerUpWorker.GetAAction())
+        {
+            if (action != null && !action.IsComplete())
+            {
+                action.SetComplete();
+            }
+        }
     }
 
     private static bool CanPlay(MatchBoard board)

@@ -7,8 +7,9 @@
  * opens the statistic window with the bonus for the moves left, a cleared challenge or cave level
  * its own statistic window. With no move left a normal or cave level reshuffles its chips under
  * the reshuffle banner (ChallengeLevelStrategy ends a challenge level instead). Out of moves
- * opens the resurrect window when the boots power-up is unlocked and the no-move window
- * otherwise; a resurrect plays on (the power-ups dock spends the boots, which give the moves).
+ * (but in a cave, which CaveLevelStrategy then finishes) opens the resurrect window when the
+ * boots power-up is unlocked and the no-move window otherwise; a resurrect plays on (the
+ * power-ups dock spends the boots, which give the moves).
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -184,8 +185,9 @@ public class StartEndSequenceStrategy : IBoardStrategy
 
     private void OnOutOfMoves(MatchBoard board)
     {
-        if (_ended)
+        if (_ended || board.MatchBoardData.LevelType == LevelType.Cave)
         {
+            // CaveLevelStrategy: a cave is played to its last move, and then won.
             return;
         }
         board.PauseType = BoardPauseType.BPT_Input;

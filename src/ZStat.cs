@@ -23,7 +23,7 @@ public class ZStat
     /// </summary>
     private Dictionary<string, string> _session; 
 
-    private string _url = "http://www.stats-server.example/stat/poststat.php?";
+    private string _url = System.Environment.GetEnvironmentVariable("ZSTAT_URL") ?? "http://localhost:8765/stat/poststat.php?";
 
     public ZStat()
     {

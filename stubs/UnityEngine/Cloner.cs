@@ -126,7 +126,7 @@ namespace UnityEngine
         /// <summary>Whether Unity would serialize the field (so Instantiate copies it and the inspector fills it).</summary>
         internal static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized)
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false))
                 return false;
             if (!f.IsPublic && !HasAttribute(f, "SerializeField"))
                 return false;
@@ -155,7 +155,7 @@ namespace UnityEngine
                 return t.IsValueType;
             if (t.IsValueType)
                 return true;
-            return t.IsSerializable && !t.IsAbstract && !t.IsGenericTypeDefinition;
+            return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericTypeDefinition;
         }
 
         static bool IsSystemType(Type t)

@@ -53,7 +53,7 @@ namespace UnityEngine
                 throw new NullReferenceException("routine is null");
             if (destroyed || !gameObject.activeInHierarchy)
             {
-                Engine.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Engine.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
             Coroutine c = new Coroutine(this, routine, methodName);
