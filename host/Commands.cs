@@ -39,19 +39,33 @@ public static class Commands
         return !Application.QuitRequested;
     }
 
-    /// <summary>Finds an active object by its hierarchy path from a root.</summary>
+    /// <summary>
+    /// Finds an active object by its hierarchy path from a root, walking the children that exist
+    /// (Transform.Find on a placeholder would make them).
+    /// </summary>
     public static GameObject FindPath(string path)
     {
-        string[] names = path.Trim('/').Split('/', 2);
+        string[] names = path.Trim('/').Split('/');
         foreach (GameObject root in Engine.Roots())
         {
             if (root == null || !root.activeInHierarchy || root.name != names[0])
                 continue;
-            if (names.Length == 1)
-                return root;
-            Transform child = root.transform.Find(names[1]);
-            if (child != null && child.gameObject.activeInHierarchy)
-                return child.gameObject;
+            Transform t = root.transform;
+            for (int i = 1; i < names.Length && t != null; i++)
+                t = Child(t, names[i]);
+            if (t != null)
+                return t.gameObject;
+        }
+        return null;
+    }
+
+    static Transform Child(Transform parent, string name)
+    {
+        for (int i = 0; i < parent.childCount; i++)
+        {
+            Transform child = parent.GetChild(i);
+            if (child.name == name && child.gameObject.activeSelf)
+                return child;
         }
         return null;
     }

@@ -15,11 +15,11 @@ public static class Scenes
     {
         { "StartGameScene", () => { Common(); Root("GameManager", false, typeof(GameManager)); } },
         { "MainMenu", Common },
-        { "MapScene", Common },
-        { "GameBoardScene", Common },
-        { "GameBoardChallengeScene", Common },
-        { "LevelsListScene", Common },
-        { "MapeditorScene", Common },
+        { "MapScene", () => Map(false) },
+        { "GameBoardScene", GameBoard },
+        { "GameBoardChallengeScene", GameBoardChallenge },
+        { "LevelsListScene", LevelsList },
+        { "MapeditorScene", () => Map(true) },
         { "CreditsScene", Common },
         { "TempScene", () => { Common(); Root("Loading", true, typeof(LoadingScene)); } },
         { "SplashScene", Common },
@@ -53,5 +53,152 @@ public static class Scenes
         foreach (Type type in components)
             go.AddComponent(type);
         return go;
+    }
+
+    /// <summary>
+    /// The match-3 board: the common roots, the camera scaled for the board, and MatchManager with
+    /// its MapLoader, the board and background objects, the board shaker and MatchPrefabsCache,
+    /// whose prefab list (blank placeholders, kept under an inactive holder) is filled before
+    /// Awake. MatchManager loads the level; GameFlow makes the match-3 forms in the UICanvas.
+    /// </summary>
+    private static void GameBoard()
+    {
+        Common();
+        GameObject camera = GameObject.Find("Main Camera");
+        camera.AddComponent<BoardCameraScaler>();
+
+        var names = new List<string> {
+            "StartLevelAnim", "LastLevelTileEffect", "ComboBlowH", "ComboBlowV", "FireAnimation", "Ash",
+            "Lightning", "Bulava_particle", "CellHighlighter", "WindPowerup", "BaseTile_1", "BaseTile_2",
+            "BaseTile_tutor_8_outlinr", "BootsTrail_particle", "FreePowerupArrowNew", "CaveBackground",
+            "tile2_destroy_anim", "tile3_destroy_anim", "tile4_destroy_anim", "tile5_destroy_anim",
+            "tile6_destroy_anim", "tile7_destroy_anim", "tile8_destroy_anim", "itemsinrock_destroy_anim" };
+        for (int chip = 1; chip <= MatchConsts.MaxChipsCount; chip++)
+            for (int level = 1; level <= 5; level++)
+                names.Add(string.Format("Chip_{0}_{1}", chip, level));
+        for (int chip = MatchConsts.MaxChipsCount + 1; chip <= Cell.GEM_CHIP_TYPE + MatchConsts.MaxGemsChipCount; chip++)
+            names.Add(string.Format("Chip_{0}", chip));
+        for (int lantern = 0; lantern <= 5; lantern++)
+            names.Add(string.Format("lantern_{0}_board", lantern));
+        GameData data = GameManager.Instance != null ? GameManager.Instance.GameData : null;
+        int backgrounds = names.Count;
+        if (data != null && data.XMLmapData != null && data.XMLmapData.BacksData != null)
+            foreach (var back in data.XMLmapData.BacksData)
+                if (!string.IsNullOrEmpty(back.BackId) && !names.Contains(back.BackId))
+                    names.Add(back.BackId);
+
+        var holder = new GameObject("MatchPrefabs");
+        holder.SetActive(false);
+        var prefabs = new List<GameObject>();
+        foreach (string name in names)
+        {
+            var prefab = new GameObject(name);
+            prefab.transform.SetParent(holder.transform, false);
+            // A background's sprite has the size of the editor's backgrounds, others a cell's.
+            bool back = name == "CaveBackground" || names.IndexOf(name) >= backgrounds;
+            int w = back ? 2048 : 62, h = back ? 1024 : 62;
+            Sprite sprite = Sprite.Create(new Texture2D(w, h), new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            prefab.AddComponent<SpriteRenderer>().sprite = sprite;
+            Engine.MarkPlaceholder(prefab);
+            prefabs.Add(prefab);
+        }
+        if (names.Contains("StartLevelAnim"))
+            prefabs[names.IndexOf("StartLevelAnim")].AddComponent<StartLevelAnim>();
+
+        GameObject map = Root("Map", false, typeof(MapLoader));
+        GameObject board = Root("Board", false, typeof(MatchBoardShaker));
+        GameObject background = Root("BoardBackground", false);
+
+        var manager = new GameObject("MatchManager");
+        manager.SetActive(false);
+        manager.AddComponent<MatchPrefabsCache>().Prefabs = prefabs.ToArray();
+        MatchManager match = manager.AddComponent<MatchManager>();
+        match.Map = map.GetComponent<MapLoader>();
+        match.BoardGameObject = board;
+        match.BoardBackgroundObject = background;
+        match.Camera = camera.GetComponent<Camera>();
+        manager.SetActive(true);
+    }
+
+    /// <summary>The challenge board is built as the normal one; its level says it is a challenge.</summary>
+    private static void GameBoardChallenge()
+    {
+        GameBoard();
+    }
+
+    /// <summary>
+    /// The world map (and, with editor set, the map editor): the common roots, a UI camera that the
+    /// UICanvas draws with (the gates popup reads it), and MapScript (MapEditorScript) on the main
+    /// camera, its fields set before Awake: the map content (point prefabs, bubbles, particles,
+    /// the dialogues viewer, the cloud zones, the upgrades, the boat and the caution marker) is
+    /// blank placeholders; the points and gates are made under "Points" by the map's strategies.
+    /// MapEditorScript's own Start only inits the map, so the editor's map is created here, as
+    /// its scene would.
+    /// </summary>
+    static void Map(bool editor)
+    {
+        Common();
+        GameObject uiCamera = Root("UICamera", false, typeof(Camera));
+        GameObject.Find("UICanvas").GetComponent<Canvas>().worldCamera = uiCamera.GetComponent<Camera>();
+
+        GameObject camera = GameObject.Find("Main Camera");
+        camera.transform.position = new Vector3(0f, 0f, -10f);
+        camera.SetActive(false);
+        MapScript map = editor ? camera.AddComponent<MapEditorScript>() : camera.AddComponent<MapScript>();
+        Func<string, GameObject> prefab = name => Resources.Load<GameObject>("Prefabs/Map/" + name);
+        map.ACamera = camera.GetComponent<Camera>();
+        map.UICamera = uiCamera.GetComponent<Camera>();
+        map.AvailablePoints = new List<GameObject> { prefab("MapPoint"), prefab("MapPointCave"), prefab("MapPointChallenge") };
+        foreach (GameObject point in map.AvailablePoints)
+        {
+            // a point has three stars, normal and grayed
+            MapPoint mp = point.GetComponent<MapPoint>();
+            foreach (List<GameObject> stars in new[] { mp.StarsNormal, mp.StarsGrayed })
+                while (stars.Count > MapConsts.STARS_TO_WIN)
+                {
+                    UnityEngine.Object.DestroyImmediate(stars[stars.Count - 1]);
+                    stars.RemoveAt(stars.Count - 1);
+                }
+        }
+        map.UnlockParticlePrefab = prefab("UnlockParticle");
+        map.AddQuestPopupParticlePrefab = prefab("AddQuestPopupParticle");
+        map.UnlockClip = Resources.Load<AudioClip>("Sounds/unlock_upgrade");
+        map.DialogsViewerPrefab = prefab("DialogsViewer");
+        map.QuestPopupPrefab = prefab("QuestPopup");
+        map.BlacksmithBubblePrefab = prefab("BlacksmithBubble");
+        map.ArtifactsBubblePrefab = prefab("ArtifactsBubble");
+        map.SlotMachineBubblePrefab = prefab("SlotMachineBubble");
+        map.NewQuestBubblePrefab = prefab("NewQuestBubble");
+        map.QuestBubblePrefab = prefab("QuestBubble");
+        map.SunburstPrefab = prefab("Sunburst");
+        map.SunburstQuestPrefab = prefab("SunburstQuest");
+
+        // The clouds over the zones not reached yet; the code reads up to zone 9.
+        GameObject zones = Root("Zones", false);
+        map.Zones = new List<GameObject>();
+        for (int i = 0; i < 10; i++)
+        {
+            var zone = new GameObject("zone_" + i);
+            Engine.MarkPlaceholder(zone);
+            zone.transform.SetParent(zones.transform, false);
+            map.Zones.Add(zone);
+        }
+        map.UpgradesBaseTransform = Root("Upgrades", true).transform;
+        map.PointsBaseTransform = Root("Points", false).transform;
+        map.BoatUpgrade = Root("Boat", true, typeof(BoatUpgrade));
+        map.Caution = Root("Caution", true, typeof(MapCaution));
+        if (editor)
+            ((MapEditorScript)map).ArrowPrefab = prefab("ConnectionArrow");
+        camera.SetActive(true);
+        if (editor)
+            map.CreateMap();
+    }
+
+    /// <summary>The debug levels list: the common roots and LevelsListGUI, which makes its level buttons.</summary>
+    static void LevelsList()
+    {
+        Common();
+        Root("LevelsList", false, typeof(Canvas), typeof(LevelsListGUI));
     }
 }

@@ -576,16 +576,34 @@ public class GameFlow : MonoBehaviour
 			yield break;
 		}
 		_pending.Remove(form.FormID);
-		OpenForm(form, e);
+		OpenForm(form, e, true);
 	}
 
-	private void OpenForm(BaseUIController form, EventData e)
+	/// <summary>
+	/// OpenForm with the request; a form made for it (fresh) counts as closed before.
+	/// </summary>
+	private void OpenForm(BaseUIController form, EventData e, bool fresh = false)
 	{
 		GameObject go = form.gameObject;
-		bool wasActive = go.activeSelf;
+		bool wasActive = go.activeSelf && !fresh;
 		go.SetActive(true);
 
-		if (!form.OpenForm(e))
+		bool opened;
+		try
+		{
+			opened = form.OpenForm(e);
+		}
+		catch (Exception)
+		{
+			// A form that could not take the request is not left open and untracked.
+			if (!wasActive && !IsShownWindow(form.FormID) && !IsMainForm(form.FormID))
+			{
+				go.SetActive(false);
+			}
+			throw;
+		}
+
+		if (!opened)
 		{
 			// A form that refused keeps its place unless it opened itself.
 			if (!wasActive && !IsShownWindow(form.FormID) && !IsMainForm(form.FormID))
@@ -630,11 +648,19 @@ public class GameFlow : MonoBehaviour
 
 	private void SetMainFormsActive(bool on)
 	{
-		foreach (KeyValuePair<UIConsts.FORM_ID, BaseUIController> pair in _forms)
+		foreach (KeyValuePair<UIConsts.FORM_ID, BaseUIController> pair in new List<KeyValuePair<UIConsts.FORM_ID, BaseUIController>>(_forms))
 		{
 			if (pair.Value != null && IsMainForm(pair.Key))
 			{
-				pair.Value.SetFormActive(on);
+				// A main form that fails here must not stop the window's opening or closing.
+				try
+				{
+					pair.Value.SetFormActive(on);
+				}
+				catch (Exception ex)
+				{
+					Debug.LogError(ex);
+				}
 			}
 		}
 	}

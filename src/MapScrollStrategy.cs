@@ -1,44 +1,168 @@
 /*
- * Map strategy: Scrolls the world map with the mouse, within the map's bounds.
- * Declared for the build; its work comes with the map issue.
+ * Map strategy: scrolls the world map by dragging it with the mouse, keeping the camera inside
+ * the map's bounds (MapScript.ValidatePoint). A drag that moves the map sends MVT_MapScrollStart,
+ * MVT_Scroll with the camera position on each step and MVT_MapScrollEnd on release.
+ * MVT_MoveMapToPos glides the camera to a position over MapConsts.MAP_MOVE_TIME seconds, and
+ * MVT_Save (and every drag's end) stores the camera position in the player's data.
  */
-using System;
 using UnityEngine;
 
 public class MapScrollStrategy : IMapStrategy
 {
+    /// <summary>World distance the mouse must travel before a press becomes a drag.</summary>
+    private const float DRAG_THRESHOLD = 0.1f;
+
+    private bool _pressed;
+    private bool _dragging;
+    /// <summary>The map point grabbed on press; dragging keeps it under the mouse.</summary>
+    private Vector2 _grabPos;
+
+    private bool _moving;
+    private Vector2 _moveFrom;
+    private Vector2 _moveTo;
+    private float _moveTime;
+
+    /// <summary>Camera x when the tutorial 30 arrow asked to scroll right.</summary>
+    private float _tutor30StartX = float.NaN;
+
     public void OnCreate(MapScript map)
     {
-        throw new NotImplementedException("MapScrollStrategy.OnCreate");
+        _pressed = false;
+        _dragging = false;
+        _moving = false;
     }
 
     public void OnInit(MapScript map)
     {
-        throw new NotImplementedException("MapScrollStrategy.OnInit");
     }
 
     public void Update(MapScript map, float dt)
     {
-        throw new NotImplementedException("MapScrollStrategy.Update");
+        if (_moving)
+        {
+            _moveTime += dt;
+            float t = MapConsts.MAP_MOVE_TIME > 0f ? Mathf.Clamp01(_moveTime / MapConsts.MAP_MOVE_TIME) : 1f;
+            // ease in and out
+            float k = t * t * (3f - 2f * t);
+            SetCameraPos(map, _moveFrom + (_moveTo - _moveFrom) * k);
+            if (t >= 1f)
+            {
+                _moving = false;
+                SavePosition(map);
+            }
+        }
+
+        CheckTutor30(map);
     }
 
     public void OnSetValue(MapScript map, MapValueType type, int id, float value, string str, Vector2 pos)
     {
-        throw new NotImplementedException("MapScrollStrategy.OnSetValue");
+        if (type == MapValueType.MVT_MoveMapToPos)
+        {
+            if (_dragging)
+            {
+                return;
+            }
+            _moveFrom = map.ACamera.transform.position;
+            _moveTo = map.ValidatePoint(pos);
+            _moveTime = 0f;
+            _moving = true;
+        }
+        else if (type == MapValueType.MVT_Save)
+        {
+            SavePosition(map);
+        }
     }
 
     public void OnMouseDown(MapScript map, Vector2 pos)
     {
-        throw new NotImplementedException("MapScrollStrategy.OnMouseDown");
+        _pressed = true;
+        _dragging = false;
+        _grabPos = pos;
     }
 
     public void OnMouseMove(MapScript map, Vector2 pos)
     {
-        throw new NotImplementedException("MapScrollStrategy.OnMouseMove");
+        if (!_pressed)
+        {
+            return;
+        }
+
+        Vector2 delta = _grabPos - pos;
+        if (!_dragging)
+        {
+            if (delta.magnitude < DRAG_THRESHOLD)
+            {
+                return;
+            }
+            _dragging = true;
+            _moving = false;
+            if (map.Tutor30CheckStartScroll)
+            {
+                map.HideArrowAtRight();
+            }
+            map.SetMapValue(MapValueType.MVT_MapScrollStart, 0, 0f, string.Empty, map.ACamera.transform.position);
+        }
+
+        Vector2 camPos = map.ACamera.transform.position;
+        SetCameraPos(map, camPos + delta);
+        map.SetMapValue(MapValueType.MVT_Scroll, 0, 0f, string.Empty, map.ACamera.transform.position);
     }
 
     public void OnMouseUp(MapScript map, Vector2 pos)
     {
-        throw new NotImplementedException("MapScrollStrategy.OnMouseUp");
+        if (_dragging)
+        {
+            map.SetMapValue(MapValueType.MVT_MapScrollEnd, 0, 0f, string.Empty, map.ACamera.transform.position);
+            SavePosition(map);
+        }
+        _pressed = false;
+        _dragging = false;
+    }
+
+    private void SetCameraPos(MapScript map, Vector2 pos)
+    {
+        Vector2 valid = map.ValidatePoint(pos);
+        Transform cam = map.ACamera.transform;
+        cam.position = new Vector3(valid.x, valid.y, cam.position.z);
+    }
+
+    private void SavePosition(MapScript map)
+    {
+        if (map.IsEditor)
+        {
+            return;
+        }
+        Vector3 camPos = map.ACamera.transform.position;
+        Singleton<GameManager>.Instance.Settings.User.MapLastPosX = camPos.x;
+        Singleton<GameManager>.Instance.Settings.User.MapLastPosY = camPos.y;
+    }
+
+    /// <summary>
+    /// While tutorial 30 waits for the player to look right, reaching half a screen to the right
+    /// of where the arrow appeared (or the right edge) hides the arrow.
+    /// </summary>
+    private void CheckTutor30(MapScript map)
+    {
+        if (!map.Tutor30CheckForPos)
+        {
+            _tutor30StartX = float.NaN;
+            return;
+        }
+
+        float x = map.ACamera.transform.position.x;
+        if (float.IsNaN(_tutor30StartX))
+        {
+            _tutor30StartX = x;
+            return;
+        }
+
+        float halfWidth = map.ACamera.orthographicSize * Screen.width / Screen.height;
+        float rightEdge = map.ValidatePoint(new Vector2(float.MaxValue, 0f)).x;
+        if (x >= _tutor30StartX + halfWidth || (x > _tutor30StartX && x >= rightEdge))
+        {
+            _tutor30StartX = float.NaN;
+            map.HideArrowAtRight();
+        }
     }
 }

@@ -5,7 +5,8 @@
  * chests, depleted veins, unlocked obstacles) and every cell's chip, tile, blocker, ice, chain and
  * hidden item as JSON to PlayerPrefs under SAVE_KEY, puts a copy of the board data into the user's
  * SavedLevelData and has the obstacle dock save its items. A level already won or lost is not
- * saved but cleared. When a saved level is loaded (BVT_RestoreLevel) it puts all of this back.
+ * saved but cleared. When a saved level is loaded (BVT_RestoreLevel) it puts all of this back;
+ * a quick restart (BVT_QuickReloadLevel) forgets the save, so the level starts afresh.
  * The user's settings keep SavedLevelData without its board data (MatchBoardData is not
  * serializable), so the constructor, which runs before MatchBoard.Init reads the saved moves,
  * rebuilds that from PlayerPrefs, or forgets a save that cannot be found.
@@ -116,6 +117,12 @@ public class SaveLoadStrategy : IBoardStrategy
         else if (type == BoardValueType.BVT_RestoreLevel)
         {
             Restore(board);
+        }
+        else if (type == BoardValueType.BVT_QuickReloadLevel)
+        {
+            // A restart plays the level afresh, not from its save.
+            Singleton<GameManager>.Instance.Settings.User.ClearSavedLevel();
+            PlayerPrefs.DeleteKey(SAVE_KEY);
         }
     }
 

@@ -1,7 +1,8 @@
 /*
  * The stand-in engine's frame loop (not a Unity class): it keeps the root objects, the live
  * scripts, their coroutines, Invokes and pending destroys, and runs one frame per Step in Unity's
- * order. The host drives it: Step(dt), Roots(), MarkPlaceholder(go), ResourcesPath.
+ * order (OnApplicationQuit goes out at the end of the frame in which Application.Quit was called).
+ * The host drives it: Step(dt), Roots(), MarkPlaceholder(go), ResourcesPath.
  */
 using System;
 using System.Collections;
@@ -37,6 +38,7 @@ namespace UnityEngine
         static readonly List<DestroyEntry> destroys = new List<DestroyEntry>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static float fixedTime;
+        static bool quitSent;
 
         /// <summary>Frames run so far (Step calls).</summary>
         internal static int frame;
@@ -72,6 +74,11 @@ namespace UnityEngine
             RunCoroutines(true);
             inEndOfFrame = false;
             RunDestroys();
+            if (Application.QuitRequested && !quitSent)
+            {
+                quitSent = true;
+                RunMessage("OnApplicationQuit");
+            }
             Input.EndFrame();
         }
 

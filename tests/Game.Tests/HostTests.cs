@@ -5,27 +5,33 @@ namespace Game.Tests
 {
     public class HostTests
     {
+        const string NameField = "UICanvas/new_user_window/NewUserWindowFon/InputField";
+        const string NameOk = "UICanvas/new_user_window/NewUserButtonOkForce";
+
         [Fact]
-        public void StartShowsTheFirstSceneAndSavesNewSettings()
+        public void FirstStartSavesNewSettingsAndShowsTheMainMenu()
         {
             string prefs = HostProcess.NewPrefs();
-            string output = HostProcess.Run(prefs, "wait 1", "screen");
+            string output = HostProcess.Run(prefs, "wait 5", "screen");
 
-            Assert.Contains("GameManager", output);
-            Assert.Contains("UICanvas", output);
+            Assert.Contains("No saved settings found", output);
+            Assert.Contains("main_menu", output);
+            Assert.Contains("new_user_window", output);
             Assert.DoesNotContain("Exception", output);
             Assert.True(File.Exists(prefs));
         }
 
         [Fact]
-        public void SecondStartLoadsTheSavedUserBack()
+        public void NewUserWithATypedNameIsSavedAndLoadedBack()
         {
             string prefs = HostProcess.NewPrefs();
-            HostProcess.Run(prefs, "wait 1");
-            string output = HostProcess.Run(prefs, "wait 1");
+            string first = HostProcess.Run(prefs, "wait 5", "type " + NameField + " Alice", "click " + NameOk, "wait 1", "screen");
+            string second = HostProcess.Run(prefs, "wait 5", "screen");
 
-            Assert.Contains("No saved settings found", HostProcess.Run(HostProcess.NewPrefs(), "wait 1"));
-            Assert.DoesNotContain("No saved settings found", output);
+            Assert.Contains("Welcome, Alice!", first);
+            Assert.DoesNotContain("No saved settings found", second);
+            Assert.Contains("Welcome, Alice!", second);
+            Assert.DoesNotContain("new_user_window", second);
         }
     }
 }
