@@ -70,9 +70,13 @@ public static class Commands
         return null;
     }
 
+    static GameObject hovered;
+
     /// <summary>
-    /// A pointer click: down, up and click go, as the event system sends them, to the nearest
-    /// object up the hierarchy that handles each; then OnMouseDown and OnMouseUp.
+    /// A pointer click: the pointer enters the object (OnMouseEnter, and OnMouseExit on the one it
+    /// left), the button goes down for a frame (pointer down, OnMouseDown) and up for the next
+    /// (pointer up and click, OnMouseUp, OnMouseUpAsButton). Pointer events go, as the event
+    /// system sends them, to the nearest object up the hierarchy that handles each.
     /// </summary>
     public static void Click(string path)
     {
@@ -82,11 +86,23 @@ public static class Commands
             Console.WriteLine("no active object at " + path);
             return;
         }
+        if (hovered != go)
+        {
+            if (hovered != null)
+                hovered.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+            hovered = go;
+            go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+        }
         var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
+        Input.SetMouseButton(0, true);
         Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+        go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+        Engine.Step(Program.FrameTime);
+        Input.SetMouseButton(0, false);
+        if (go == null)
+            return;
         Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
         Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
-        go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
         Engine.Step(Program.FrameTime);

@@ -173,6 +173,11 @@ public static class Scenes
         map.QuestBubblePrefab = prefab("QuestBubble");
         map.SunburstPrefab = prefab("Sunburst");
         map.SunburstQuestPrefab = prefab("SunburstQuest");
+        // a new-quest bubble shows its giver: an icon per character
+        MapBubble newQuest = map.NewQuestBubblePrefab.GetComponent<MapBubble>();
+        newQuest.IconNames = new List<string>(GameManager.Instance.GameData.CharactersNames);
+        newQuest.IconSprites = newQuest.IconNames.ConvertAll(name => Resources.Load<Sprite>("Sprites/Map/Characters/" + name));
+        newQuest.IconPositions = newQuest.IconNames.ConvertAll(name => Vector2.zero);
 
         // The clouds over the zones not reached yet; the code reads up to zone 9.
         GameObject zones = Root("Zones", false);
@@ -188,6 +193,7 @@ public static class Scenes
         map.PointsBaseTransform = Root("Points", false).transform;
         map.BoatUpgrade = Root("Boat", true, typeof(BoatUpgrade));
         map.Caution = Root("Caution", true, typeof(MapCaution));
+        map.Caution.transform.position = new Vector3(0f, 0f, -4.6f);
         if (editor)
             ((MapEditorScript)map).ArrowPrefab = prefab("ConnectionArrow");
         camera.SetActive(true);

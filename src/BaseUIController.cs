@@ -64,6 +64,8 @@ public class BaseUIController : MonoBehaviour
 	protected float _dWidth = 0f;
 	protected float _dHeight = 0f;
 
+	private int _lastInputFrame = -10;
+
 	protected virtual void Awake()
 	{
 	}
@@ -85,6 +87,8 @@ public class BaseUIController : MonoBehaviour
 	/// </summary>
 	public virtual void Show()
 	{
+		// A hide still sliding would deactivate the form at its end.
+		LeanTween.cancel(gameObject);
 		_isHiding = false;
 		RectTransform rt = GetComponent<RectTransform>();
 		if (rt != null)
@@ -129,6 +133,8 @@ public class BaseUIController : MonoBehaviour
 			return;
 		}
 
+		// A show still sliding would mark the form active at its end.
+		LeanTween.cancel(gameObject);
 		_isHiding = true;
 		MusicManager.playSound("menu_slide_in");
 		RectTransform rt = GetComponent<RectTransform>();
@@ -237,8 +243,18 @@ public class BaseUIController : MonoBehaviour
 			return;
 		}
 
+		// The first check after the form (re)appeared only notes where the pointer is, so the
+		// release of the click that opened it does not close it again.
+		int frame = Time.frameCount;
+		bool fresh = frame - _lastInputFrame > 1;
+		_lastInputFrame = frame;
+
 		bool wasOver = _isOver;
 		_isOver = IsPointerOver();
+		if (fresh)
+		{
+			return;
+		}
 
 		if (ClickOutside && !_isOver && Input.GetMouseButtonUp(0))
 		{

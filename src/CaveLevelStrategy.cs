@@ -55,21 +55,6 @@ public class CaveLevelStrategy : IBoardStrategy
             && bs.ClearedCrates >= bs.TotalCrates;
     }
 
-    /// <summary>
-    /// True while the board runs an action other than a chip's hover or selection.
-    /// </summary>
-    public static bool IsBusy(MatchBoard board)
-    {
-        foreach (ZAction a in board.GetAAction())
-        {
-            if (!(a is MouseEnterCellAction) && !(a is MouseLeaveCellAction) && !(a is DefaultSelectCellAction))
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
     public void Update(MatchBoard board, float dt)
     {
         if (_finishing || board.BoardState == GameBoardState.GBS_StartLevelAnimation)
@@ -87,8 +72,11 @@ public class CaveLevelStrategy : IBoardStrategy
             _lastProgress = progress;
         }
 
-        bool still = FallCellAction.FallCount == 0 && !IsBusy(board) && board.PauseType == BoardPauseType.BPT_None;
-        if (still && board.BoardState == GameBoardState.GBS_Default && GoalsDone(board.MatchBoardData))
+        bool still = FallCellAction.FallCount == 0 && !StartEndSequenceStrategy.IsBusy(board) && board.PauseType == BoardPauseType.BPT_None;
+        // The board reports BVT_OutOfMoves only from a refresh that finds no other news, so a
+        // still board without moves is finished here too.
+        if (still && board.BoardState == GameBoardState.GBS_Default
+            && (GoalsDone(board.MatchBoardData) || board.MatchBoardData.MoveCount <= 0))
         {
             Finish(board);
         }

@@ -1,20 +1,23 @@
 /*
- * Board strategy: board effects. A charged chip that blows along its lines (BVT_GlowChipExplosion
- * with MatchStrategy.EXPLOSION_LINES) shows the horizontal and vertical combo blows, a bomb or an
- * amphora shakes the board; a cascade of four or more matches shakes it lightly. The effects are
- * made from the prefabs cache under the board's effects container and destroyed after
- * EFFECT_LIFE_TIME. An item found on the board plays its sound.
+ * Board strategy: board effects. An explosion (BVT_GlowChipExplosion) shakes the board: lightly
+ * for a charged chip blowing its lines (whose line actions show the combo blows themselves), hard
+ * for a bomb, an amphora or the bomb power-up; a cascade of CASCADE_SHAKE_COUNT matches in a row
+ * shakes it lightly. A hidden item found plays its sound, and the cells still holding hidden items
+ * give a short flash (CellHighlighter from the prefabs cache, destroyed after FLASH_TIME) when
+ * the level's goal tiles are all cleared, as a pointer to what is left.
  */
 using System.Collections.Generic;
 using UnityEngine;
 
 public class EffectsStrategy : IBoardStrategy
 {
-    private const float EFFECT_LIFE_TIME = 1.5f;
+    private const float FLASH_TIME = 1f;
     private const float BOMB_SHAKE_STRENGTH = 0.1f;
     private const float BOMB_SHAKE_TIME = 0.4f;
-    private const float CASCADE_SHAKE_STRENGTH = 0.04f;
-    private const float CASCADE_SHAKE_TIME = 0.2f;
+    private const float LIGHT_SHAKE_STRENGTH = 0.04f;
+    private const float LIGHT_SHAKE_TIME = 0.2f;
+    private const int CASCADE_SHAKE_COUNT = 4;
+    private const string FLASH_EFFECT = "CellHighlighter";
 
     private int _cascade;
 
@@ -34,9 +37,9 @@ public class EffectsStrategy : IBoardStrategy
     public void OnMatch(MatchBoard board, RefreshType type, BoardPos lastCell, List<Cell> aCell)
     {
         _cascade++;
-        if (_cascade == 4)
+        if (_cascade == CASCADE_SHAKE_COUNT)
         {
-            Shake(board, CASCADE_SHAKE_STRENGTH, CASCADE_SHAKE_TIME);
+            Shake(board, LIGHT_SHAKE_STRENGTH, LIGHT_SHAKE_TIME);
         }
     }
 
@@ -49,21 +52,13 @@ public class EffectsStrategy : IBoardStrategy
         switch (type)
         {
             case BoardValueType.BVT_GlowChipExplosion:
+                if (id == MatchStrategy.EXPLOSION_LINES)
                 {
-                    Cell cell = board.GetCell(boardPos);
-                    if (cell == null)
-                    {
-                        break;
-                    }
-                    if (id == MatchStrategy.EXPLOSION_LINES)
-                    {
-                        SpawnEffect(board, "ComboBlowH", cell);
-                        SpawnEffect(board, "ComboBlowV", cell);
-                    }
-                    else
-                    {
-                        Shake(board, BOMB_SHAKE_STRENGTH, BOMB_SHAKE_TIME);
-                    }
+                    Shake(board, LIGHT_SHAKE_STRENGTH, LIGHT_SHAKE_TIME);
+                }
+                else
+                {
+                    Shake(board, BOMB_SHAKE_STRENGTH, BOMB_SHAKE_TIME);
                 }
                 break;
 
@@ -73,6 +68,10 @@ public class EffectsStrategy : IBoardStrategy
 
             case BoardValueType.BVT_HiddenItemFound:
                 MusicManager.playSound("item_found");
+                break;
+
+            case BoardValueType.BVT_AllLevelTilesCleared:
+                FlashHiddenItems(board);
                 break;
         }
     }
@@ -89,18 +88,24 @@ public class EffectsStrategy : IBoardStrategy
         }
     }
 
-    private static void SpawnEffect(MatchBoard board, string name, Cell cell)
+    private static void FlashHiddenItems(MatchBoard board)
     {
         MatchPrefabsCache cache = Singleton<GameManager>.Instance.PrefabsCache;
-        if (cache == null || cache.GetPrefab(name) == null)
+        if (cache == null || cache.GetPrefab(FLASH_EFFECT) == null)
         {
             return;
         }
-        GameObject effect = MatchAnimFabrik.InstantiateBoardEffect(board, name, cell.gameObject);
-        if (board.EffectsContainer != null)
+        for (int x = 0; x < board.BoardSize.x; x++)
         {
-            effect.transform.SetParent(board.EffectsContainer.transform, true);
+            for (int y = 0; y < board.BoardSize.y; y++)
+            {
+                Cell cell = board.GetCell(x, y);
+                if (cell != null && cell.AreaIndex == board.MatchBoardData.ActiveArea && cell.HiddenItem != GameData.ItemType.None)
+                {
+                    GameObject effect = MatchAnimFabrik.InstantiateBoardEffect(board, FLASH_EFFECT, cell.gameObject);
+                    Object.Destroy(effect, FLASH_TIME);
+                }
+            }
         }
-        Object.Destroy(effect, EFFECT_LIFE_TIME);
     }
 }

@@ -79,7 +79,10 @@ public class GameFlow : MonoBehaviour
 	private readonly Dictionary<UIConsts.FORM_ID, BaseUIController> _forms = new Dictionary<UIConsts.FORM_ID, BaseUIController>();
 	private readonly Dictionary<UIConsts.POP_UP_ID, BasePopUpController> _popups = new Dictionary<UIConsts.POP_UP_ID, BasePopUpController>();
 	private readonly List<UIConsts.FORM_ID> _openWindows = new List<UIConsts.FORM_ID>();
-	private readonly HashSet<UIConsts.FORM_ID> _pending = new HashSet<UIConsts.FORM_ID>();
+	/// <summary>
+	/// Open requests waiting for the form made for the first of them.
+	/// </summary>
+	private readonly Dictionary<UIConsts.FORM_ID, List<EventData>> _pending = new Dictionary<UIConsts.FORM_ID, List<EventData>>();
 	private readonly HashSet<BaseUIController> _wired = new HashSet<BaseUIController>();
 
 	private UIConsts.SCENE_ID _currentScene = UIConsts.SCENE_ID.NONE;
@@ -360,7 +363,7 @@ public class GameFlow : MonoBehaviour
 			return null;
 		}
 
-		GameObject go = Instantiate(UIConsts.FORM_NAMES[index], canvas);
+		GameObject go = MakeFromPrefab(UIConsts.FORM_NAMES[index], canvas);
 		BaseUIController form = go.GetComponent(UIConsts.CLASS_NAMES[index]) as BaseUIController;
 		if (form == null)
 		{
@@ -382,7 +385,7 @@ public class GameFlow : MonoBehaviour
 			return null;
 		}
 
-		GameObject go = Instantiate(UIConsts.POP_UP_NAMES[index], canvas);
+		GameObject go = MakeFromPrefab(UIConsts.POP_UP_NAMES[index], canvas);
 		BasePopUpController popup = go.GetComponent(UIConsts.CLASS_POP_UP_NAMES[index]) as BasePopUpController;
 		if (popup == null)
 		{
@@ -398,7 +401,7 @@ public class GameFlow : MonoBehaviour
 	/// <summary>
 	/// An inactive copy of the prefab "Prefabs/UI/NAME", named NAME, under the canvas.
 	/// </summary>
-	private static GameObject Instantiate(string formName, Transform canvas)
+	private static GameObject MakeFromPrefab(string formName, Transform canvas)
 	{
 		UnityEngine.Object prefab = Resources.Load(UI_PREFABS_PATH + formName);
 		GameObject go = prefab != null ? UnityEngine.Object.Instantiate(prefab) as GameObject : null;
@@ -539,8 +542,14 @@ public class GameFlow : MonoBehaviour
 			return;
 		}
 		UIConsts.FORM_ID id = ToFormId(e.Data["form"]);
-		if (id == UIConsts.FORM_ID.NONE || _pending.Contains(id))
+		if (id == UIConsts.FORM_ID.NONE)
 		{
+			return;
+		}
+		List<EventData> waiting;
+		if (_pending.TryGetValue(id, out waiting))
+		{
+			waiting.Add(e);
 			return;
 		}
 
@@ -564,19 +573,23 @@ public class GameFlow : MonoBehaviour
 			return;
 		}
 		// The new form opens after its Start has run.
-		_pending.Add(id);
-		StartCoroutine(OpenAfterStart(form, e, _sceneSerial));
+		_pending[id] = new List<EventData> { e };
+		StartCoroutine(OpenAfterStart(form, _sceneSerial));
 	}
 
-	private IEnumerator OpenAfterStart(BaseUIController form, EventData e, int serial)
+	private IEnumerator OpenAfterStart(BaseUIController form, int serial)
 	{
 		yield return null;
 		if (serial != _sceneSerial || form == null)
 		{
 			yield break;
 		}
+		List<EventData> requests = _pending[form.FormID];
 		_pending.Remove(form.FormID);
-		OpenForm(form, e, true);
+		for (int i = 0; i < requests.Count; i++)
+		{
+			OpenForm(form, requests[i], i == 0);
+		}
 	}
 
 	/// <summary>

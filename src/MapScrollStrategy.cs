@@ -1,6 +1,7 @@
 /*
- * Map strategy: scrolls the world map by dragging it with the mouse, keeping the camera inside
- * the map's bounds (MapScript.ValidatePoint). A drag that moves the map sends MVT_MapScrollStart,
+ * Map strategy: scrolls the world map by dragging it with the mouse (Input.mousePosition while
+ * the button is held after a press on the map), keeping the camera inside the map's bounds
+ * (MapScript.ValidatePoint). A drag that moves the map sends MVT_MapScrollStart,
  * MVT_Scroll with the camera position on each step and MVT_MapScrollEnd on release.
  * MVT_MoveMapToPos glides the camera to a position over MapConsts.MAP_MOVE_TIME seconds, and
  * MVT_Save (and every drag's end) stores the camera position in the player's data.
@@ -9,13 +10,13 @@ using UnityEngine;
 
 public class MapScrollStrategy : IMapStrategy
 {
-    /// <summary>World distance the mouse must travel before a press becomes a drag.</summary>
-    private const float DRAG_THRESHOLD = 0.1f;
+    /// <summary>Screen pixels the mouse must travel before a press becomes a drag.</summary>
+    private const float DRAG_THRESHOLD = 8f;
 
     private bool _pressed;
     private bool _dragging;
-    /// <summary>The map point grabbed on press; dragging keeps it under the mouse.</summary>
-    private Vector2 _grabPos;
+    private Vector2 _pressScreenPos;
+    private Vector2 _lastScreenPos;
 
     private bool _moving;
     private Vector2 _moveFrom;
@@ -38,6 +39,11 @@ public class MapScrollStrategy : IMapStrategy
 
     public void Update(MapScript map, float dt)
     {
+        if (_pressed)
+        {
+            UpdateDrag(map);
+        }
+
         if (_moving)
         {
             _moveTime += dt;
@@ -78,20 +84,35 @@ public class MapScrollStrategy : IMapStrategy
     {
         _pressed = true;
         _dragging = false;
-        _grabPos = pos;
+        _pressScreenPos = Input.mousePosition;
+        _lastScreenPos = _pressScreenPos;
     }
 
     public void OnMouseMove(MapScript map, Vector2 pos)
     {
-        if (!_pressed)
-        {
-            return;
-        }
+    }
 
-        Vector2 delta = _grabPos - pos;
+    public void OnMouseUp(MapScript map, Vector2 pos)
+    {
+        if (_dragging)
+        {
+            map.SetMapValue(MapValueType.MVT_MapScrollEnd, 0, 0f, string.Empty, map.ACamera.transform.position);
+            SavePosition(map);
+        }
+        _pressed = false;
+        _dragging = false;
+    }
+
+    /// <summary>
+    /// The map follows the mouse while the button is held: the screen movement since the last
+    /// frame, in world units of the orthographic camera, moves the camera the other way.
+    /// </summary>
+    private void UpdateDrag(MapScript map)
+    {
+        Vector2 screenPos = Input.mousePosition;
         if (!_dragging)
         {
-            if (delta.magnitude < DRAG_THRESHOLD)
+            if ((screenPos - _pressScreenPos).magnitude < DRAG_THRESHOLD)
             {
                 return;
             }
@@ -104,20 +125,16 @@ public class MapScrollStrategy : IMapStrategy
             map.SetMapValue(MapValueType.MVT_MapScrollStart, 0, 0f, string.Empty, map.ACamera.transform.position);
         }
 
-        Vector2 camPos = map.ACamera.transform.position;
-        SetCameraPos(map, camPos + delta);
-        map.SetMapValue(MapValueType.MVT_Scroll, 0, 0f, string.Empty, map.ACamera.transform.position);
-    }
-
-    public void OnMouseUp(MapScript map, Vector2 pos)
-    {
-        if (_dragging)
+        Vector2 delta = _lastScreenPos - screenPos;
+        _lastScreenPos = screenPos;
+        if (delta == Vector2.zero)
         {
-            map.SetMapValue(MapValueType.MVT_MapScrollEnd, 0, 0f, string.Empty, map.ACamera.transform.position);
-            SavePosition(map);
+            return;
         }
-        _pressed = false;
-        _dragging = false;
+        float worldPerPixel = 2f * map.ACamera.orthographicSize / Screen.height;
+        Vector2 camPos = map.ACamera.transform.position;
+        SetCameraPos(map, camPos + delta * worldPerPixel);
+        map.SetMapValue(MapValueType.MVT_Scroll, 0, 0f, string.Empty, map.ACamera.transform.position);
     }
 
     private void SetCameraPos(MapScript map, Vector2 pos)

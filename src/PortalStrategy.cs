@@ -42,7 +42,7 @@ public class PortalStrategy : IBoardStrategy
         {
             return;
         }
-        if (board.PauseType != BoardPauseType.BPT_None || FallCellAction.FallCount > 0 || CaveLevelStrategy.IsBusy(board))
+        if (board.PauseType != BoardPauseType.BPT_None || FallCellAction.FallCount > 0 || StartEndSequenceStrategy.IsBusy(board))
         {
             return;
         }
@@ -51,8 +51,7 @@ public class PortalStrategy : IBoardStrategy
         {
             return;
         }
-        active.BadgeStatistic.CheckBadge();
-        if (!active.BadgeStatistic.Badge || board.MatchCore.IsFieldContainsPortalGems(board))
+        if (!IsCleared(active.BadgeStatistic) || board.MatchCore.IsFieldContainsPortalGems(board))
         {
             return;
         }
@@ -95,15 +94,23 @@ public class PortalStrategy : IBoardStrategy
         for (int i = 1; i < areas.Count; i++)
         {
             int area = areas[(start + i + areas.Count) % areas.Count];
-            BadgeStatistic bs = data.AreaData[area].BadgeStatistic;
-            bs.CheckBadge();
-            if (bs.Badge || IsClosed(data, area))
+            if (IsCleared(data.AreaData[area].BadgeStatistic) || IsClosed(data, area))
             {
                 continue;
             }
             return area;
         }
         return -1;
+    }
+
+    /// <summary>
+    /// The badge condition of BadgeStatistic.CheckBadge, without setting its flags.
+    /// </summary>
+    public static bool IsCleared(BadgeStatistic bs)
+    {
+        return bs.ClearedLevelTiles >= bs.TotalLevelTiles && bs.TrasureChestsOpened >= bs.TrasureChestsTotal
+            && bs.ResourceVeinsDepleted >= bs.ResourceVeinsTotal && bs.ItemsInStonesCollected >= bs.ItemsInStonesTotal
+            && bs.ClearedCrates >= bs.TotalCrates && bs.GroundTilesCollected >= bs.GroundTilesTotal;
     }
 
     private static bool IsClosed(MatchBoardData data, int area)

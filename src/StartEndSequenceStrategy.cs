@@ -18,12 +18,16 @@ public class StartEndSequenceStrategy : IBoardStrategy
 {
     private const float START_FALLBACK_TIME = 6f;
     private const float RESHUFFLE_DELAY = 0.5f;
+    private const float OUT_OF_MOVES_WAIT = 1.5f;
+    private const float BLOWING_WAIT = 1f;
 
     private bool _reloaded;
     private MatchBoard _board;
     private bool _started;
     private float _startTimer;
     private bool _ended;
+    private float _outOfMovesTimer;
+    private float _blowingTimer;
 
     public StartEndSequenceStrategy(bool reloaded)
     {
@@ -67,6 +71,53 @@ public class StartEndSequenceStrategy : IBoardStrategy
                 StartPlay();
             }
         }
+
+        // Before a win the board blows the glowing chips left; one already waiting in
+        // JustSwapedCells is not scheduled again, so a still board gets the refresh that blows it.
+        bool blowing = board.BoardState == GameBoardState.GBS_BlowingAllBeforeFinish && FallCellAction.FallCount == 0
+            && !IsBusy(board);
+        _blowingTimer = blowing ? _blowingTimer + dt : 0f;
+        if (_blowingTimer >= BLOWING_WAIT)
+        {
+            _blowingTimer = 0f;
+            board.SetMustRefresh(board.MatchBoardData.ActiveArea, RefreshType.RT_Normal);
+        }
+
+        // The board ends a level out of moves from the refresh after the last move, unless that
+        // refresh reported something else (all goal tiles just cleared); then it is ended here
+        // once the board has stayed still for OUT_OF_MOVES_WAIT.
+        bool waiting = !_ended && board.MatchBoardData.LevelType == LevelType.Normal && board.MatchBoardData.MoveCount <= 0
+            && (board.BoardState == GameBoardState.GBS_Default || board.BoardState == GameBoardState.GBS_LevelTilesCleared)
+            && board.PauseType == BoardPauseType.BPT_None && FallCellAction.FallCount == 0 && !IsBusy(board);
+        _outOfMovesTimer = waiting ? _outOfMovesTimer + dt : 0f;
+        if (_outOfMovesTimer >= OUT_OF_MOVES_WAIT)
+        {
+            _outOfMovesTimer = 0f;
+            if (board.BoardState == GameBoardState.GBS_LevelTilesCleared)
+            {
+                board.FinishLevel(BoardValueType.BVT_AllLevelStuffCleared);
+            }
+            else
+            {
+                board.BoardState = GameBoardState.GBS_Failed;
+                board.SetBoardValue(BoardValueType.BVT_OutOfMoves);
+            }
+        }
+    }
+
+    /// <summary>
+    /// True while the board runs an action other than a chip's hover or selection.
+    /// </summary>
+    public static bool IsBusy(MatchBoard board)
+    {
+        foreach (ZAction a in board.GetAAction())
+        {
+            if (!(a is MouseEnterCellAction) && !(a is MouseLeaveCellAction) && !(a is DefaultSelectCellAction))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     public void OnSetValue(MatchBoard board, BoardValueType type, int id, float value, BoardPos boardPos)
