@@ -103,7 +103,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
 
 		internal static void Succeed(App42CallBack callBack, object response)
 		{
-			App42CallbackRunner.Post(() =>
+			CallbackRunner.Post(() =>
 			{
 				if (callBack != null)
 				{
@@ -115,7 +115,7 @@ namespace com.shephertz.app42.paas.sdk.csharp
 		internal static void Fail(App42CallBack callBack, App42Exception exception)
 		{
 			Debug.Log("App42 stand-in: " + exception.Message);
-			App42CallbackRunner.Post(() =>
+			CallbackRunner.Post(() =>
 			{
 				if (callBack != null)
 				{

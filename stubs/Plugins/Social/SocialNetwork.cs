@@ -32,7 +32,7 @@ namespace Social
 		/// </summary>
 		public static void LogIn(Action<bool> answer)
 		{
-			SocialCallbackRunner.Post(() =>
+			CallbackRunner.Post(() =>
 			{
 				JsonObject root = SocialStore.Load();
 				bool accepted = SocialStore.Flag(root, "acceptLogin", true);
