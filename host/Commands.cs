@@ -159,6 +159,9 @@ public static class Commands
             else if (c is Button button) sb.Append(button.interactable ? " [button]" : " [button disabled]");
             else if (c is CanvasGroup group && group.alpha < 1f) sb.Append(" alpha=").Append(group.alpha.ToString("0.##"));
         }
+        // A form or popup under the canvas shows where its slide tween has put it.
+        if (depth == 1 && t.parent.GetComponent<Canvas>() != null && t.localPosition != Vector3.zero)
+            sb.Append(" at=(").Append(t.localPosition.x.ToString("0.#")).Append(", ").Append(t.localPosition.y.ToString("0.#")).Append(')');
         sb.AppendLine();
         for (int i = 0; i < t.childCount; i++)
         {
