@@ -22,7 +22,7 @@ public static class Scenes
         { "MapeditorScene", () => Map(true) },
         { "CreditsScene", Common },
         { "TempScene", () => { Common(); Root("Loading", true, typeof(LoadingScene)); } },
-        { "SplashScene", Common },
+        { "SplashScene", Splash },
     };
 
     public static void Register()
@@ -206,5 +206,17 @@ public static class Scenes
     {
         Common();
         Root("LevelsList", false, typeof(Canvas), typeof(LevelsListGUI));
+    }
+
+    /// <summary>
+    /// The splash: the common roots, GlowAPI (which asks the Glow device SDK for its version, then
+    /// polls its touches and clients each frame) and a GlowMultiScreenCamera on the main camera,
+    /// which finds that GlowAPI. GameFlow makes the splash window in the UICanvas.
+    /// </summary>
+    static void Splash()
+    {
+        Common();
+        GameObject.Find("Main Camera").AddComponent<GlowMultiScreenCamera>();
+        Root("GlowAPI", false, typeof(GlowAPI));
     }
 }

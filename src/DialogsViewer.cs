@@ -4,8 +4,8 @@
  * speaker) with the speech's portrait and side, and its localised text ("DIALOG_text") in the
  * speaker's bubble, with its voice from "Sounds/Dialogs/DIALOG_text". A click (or, with auto
  * dialogues on, the end of the voice) goes to the next speech. The map hears
- * MVT_DialogsStarted when it begins and MVT_DialogsEnded (with the last speech's "add" marker) when
- * it ends.
+ * MVT_DialogsStarted with the dialogue's name when it begins (its strategies queue the quests the
+ * dialogue offers) and MVT_DialogsEnded (with the last speech's "add" marker) when it ends.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -59,7 +59,7 @@ public class DialogsViewer : MonoBehaviour
 		_canClick = false;
 		gameObject.SetActive(true);
 
-		SetMapValue(MapValueType.MVT_DialogsStarted, string.Empty);
+		SetMapValue(MapValueType.MVT_DialogsStarted, _dialogName);
 		ShowNextSpeech();
 	}
 

@@ -4,10 +4,15 @@
  * SceneToTransit); the first transit from the start scene passes the splash scene first. When a
  * scene has loaded, its forms and popups are made under the scene's "UICanvas" from UIConsts: the prefab
  * "Prefabs/UI/" + FORM_NAMES[id] (or POP_UP_NAMES[id]) named after its entry, with the
- * CLASS_NAMES (CLASS_POP_UP_NAMES) component on it; the scene's main form is shown. Other forms are
+ * CLASS_NAMES (CLASS_POP_UP_NAMES) component on it; the scene's main form is shown, and the scene's
+ * windows that hide themselves after their setup are made with it, so that they are ready before
+ * their first event (an open request that comes before their setup waits for it). Other forms are
  * made the first time an OnOpenFormNeededEvent asks for them. An open request calls the form's
  * OpenForm with the event data and, when it agrees, shows it; the windows shown are tracked until
- * their OnHideWindowEvent, for IsSomeWindow and CurrentActiveWindowId.
+ * their OnHideWindowEvent, for IsSomeWindow and CurrentActiveWindowId. Buttons are wired as the
+ * editor would: a child "Name" of a form, or of a game component inside it, gets a UIButton when the
+ * component has a method "NameOnClick". On the map, the narrated intro that the main form puts up
+ * for a player without a horse is started, and after it and its dialogue the horse selection opens.
  */
 using System;
 using System.Collections;
@@ -83,7 +88,16 @@ public class GameFlow : MonoBehaviour
 	/// Open requests waiting for the form made for the first of them.
 	/// </summary>
 	private readonly Dictionary<UIConsts.FORM_ID, List<EventData>> _pending = new Dictionary<UIConsts.FORM_ID, List<EventData>>();
-	private readonly HashSet<BaseUIController> _wired = new HashSet<BaseUIController>();
+	/// <summary>
+	/// Button names ("Name" for each method "NameOnClick") of each component type.
+	/// </summary>
+	private static readonly Dictionary<Type, string[]> _buttonNames = new Dictionary<Type, string[]>();
+
+	/// <summary>
+	/// The intro prefab that MapMainMenuWindowUIController puts under the canvas.
+	/// </summary>
+	private const string INTRO_PREFAB_NAME = "intro";
+	private const int WIRE_EVERY_FRAMES = 30;
 
 	private UIConsts.SCENE_ID _currentScene = UIConsts.SCENE_ID.NONE;
 	private bool _uiReady = false;
@@ -100,6 +114,7 @@ public class GameFlow : MonoBehaviour
 		EventManager.OnHideWindowEvent += OnHideWindow;
 		EventManager.OnShowPopUpEvent += OnShowPopUp;
 		EventManager.OnHidePopUpEvent += OnHidePopUp;
+		EventManager.OnIntroCompleteEvent += OnIntroComplete;
 	}
 
 	void Start()
@@ -118,6 +133,12 @@ public class GameFlow : MonoBehaviour
 	/// </summary>
 	void Update()
 	{
+		// Parts made after the scene's start (list items, docks) get their buttons too.
+		if (_uiReady && Time.frameCount % WIRE_EVERY_FRAMES == 0)
+		{
+			WireAll();
+		}
+
 		bool escape = Input.GetKey("escape");
 		bool pressed = escape && !_escapeHeld;
 		_escapeHeld = escape;
@@ -155,6 +176,7 @@ public class GameFlow : MonoBehaviour
 		EventManager.OnHideWindowEvent -= OnHideWindow;
 		EventManager.OnShowPopUpEvent -= OnShowPopUp;
 		EventManager.OnHidePopUpEvent -= OnHidePopUp;
+		EventManager.OnIntroCompleteEvent -= OnIntroComplete;
 	}
 
 	#region Scenes
@@ -232,7 +254,6 @@ public class GameFlow : MonoBehaviour
 		_popups.Clear();
 		_openWindows.Clear();
 		_pending.Clear();
-		_wired.Clear();
 		_sceneSerial++;
 
 		UIConsts.SCENE_ID id = SceneIdFromName(scene.name);
@@ -277,6 +298,40 @@ public class GameFlow : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Windows made hidden with each scene: the ones whose controller hides itself after its setup
+	/// when it was not made on demand (Dynamic false), so that they have done their setup before
+	/// their first open request or the events that follow it.
+	/// </summary>
+	private static UIConsts.FORM_ID[] SceneWindows(UIConsts.SCENE_ID id)
+	{
+		switch (id)
+		{
+			case UIConsts.SCENE_ID.MAINMENU:
+				return new UIConsts.FORM_ID[] {
+					UIConsts.FORM_ID.OPTIONS_WINDOW, UIConsts.FORM_ID.EXIT_GAME_WINDOW, UIConsts.FORM_ID.HELP,
+					UIConsts.FORM_ID.CONFIRM_WINDOW, UIConsts.FORM_ID.INPUT_WINDOW, UIConsts.FORM_ID.USER_SELECTION_WINDOW,
+					UIConsts.FORM_ID.MORE_GAMES, UIConsts.FORM_ID.REMOVE_ADS_WINDOW
+				};
+			case UIConsts.SCENE_ID.MAP:
+				return new UIConsts.FORM_ID[] {
+					UIConsts.FORM_ID.PLAY_WINDOW, UIConsts.FORM_ID.SPECIAL_PLAY_WINDOW, UIConsts.FORM_ID.CHALLENGE_PLAY_WINDOW,
+					UIConsts.FORM_ID.HORSE_SELECTION, UIConsts.FORM_ID.INPUT_WINDOW, UIConsts.FORM_ID.AFTERQUEST_WINDOW,
+					UIConsts.FORM_ID.SLOT_MACHINE, UIConsts.FORM_ID.SIMPLE_SLOT_MACHINE,
+					UIConsts.FORM_ID.SELECTFRIENDS_WINDOW, UIConsts.FORM_ID.OPTIONS_WINDOW, UIConsts.FORM_ID.HELP,
+					UIConsts.FORM_ID.CONFIRM_WINDOW, UIConsts.FORM_ID.EXIT_GAME_WINDOW, UIConsts.FORM_ID.REMOVE_ADS_WINDOW
+				};
+			case UIConsts.SCENE_ID.MATCH3:
+			case UIConsts.SCENE_ID.MATCH3_CHALLANGE:
+				return new UIConsts.FORM_ID[] {
+					UIConsts.FORM_ID.NOMOVE_WINDOW, UIConsts.FORM_ID.SELECTFRIENDS_WINDOW, UIConsts.FORM_ID.OPTIONS_WINDOW,
+					UIConsts.FORM_ID.HELP, UIConsts.FORM_ID.CONFIRM_WINDOW, UIConsts.FORM_ID.EXIT_GAME_WINDOW
+				};
+			default:
+				return new UIConsts.FORM_ID[0];
+		}
+	}
+
+	/// <summary>
 	/// Popups made with each scene.
 	/// </summary>
 	private static UIConsts.POP_UP_ID[] ScenePopUps(UIConsts.SCENE_ID id)
@@ -296,6 +351,7 @@ public class GameFlow : MonoBehaviour
 	private IEnumerator CreateSceneUI(UIConsts.SCENE_ID id, int serial)
 	{
 		Transform canvas = FindCanvas();
+		List<UIConsts.FORM_ID> windows = new List<UIConsts.FORM_ID>();
 		if (canvas != null)
 		{
 			UIConsts.FORM_ID[] forms = SceneForms(id);
@@ -306,6 +362,15 @@ public class GameFlow : MonoBehaviour
 				{
 					form.gameObject.SetActive(true);
 					form.Show();
+				}
+			}
+			foreach (UIConsts.FORM_ID window in SceneWindows(id))
+			{
+				if (!_forms.ContainsKey(window) && CreateForm(window, canvas, false) != null)
+				{
+					// Open requests wait for the window's setup.
+					_pending[window] = new List<EventData>();
+					windows.Add(window);
 				}
 			}
 			foreach (UIConsts.POP_UP_ID popup in ScenePopUps(id))
@@ -319,15 +384,22 @@ public class GameFlow : MonoBehaviour
 
 		if (serial == _sceneSerial)
 		{
-			foreach (BaseUIController form in _forms.Values)
-			{
-				WireButtons(form);
-			}
-			foreach (BasePopUpController popup in _popups.Values)
-			{
-				WireButtons(popup);
-			}
 			_uiReady = true;
+			StartIntro(canvas);
+			WireAll();
+			foreach (UIConsts.FORM_ID window in windows)
+			{
+				List<EventData> requests;
+				BaseUIController form;
+				if (_pending.TryGetValue(window, out requests) && _forms.TryGetValue(window, out form) && form != null)
+				{
+					_pending.Remove(window);
+					foreach (EventData e in requests)
+					{
+						OpenForm(form, e);
+					}
+				}
+			}
 		}
 	}
 
@@ -416,18 +488,68 @@ public class GameFlow : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The buttons the controller answers (a method "NameOnClick" for a child "Name", looked for
-	/// once the form has found its parts) get a UIButton, which calls the method when clicked; the
-	/// prefab's wiring in the editor.
+	/// Wires the buttons of every form and popup of the scene.
 	/// </summary>
-	private void WireButtons(BaseUIController form)
+	private void WireAll()
 	{
-		if (form == null || !_wired.Add(form))
+		foreach (BaseUIController form in new List<BaseUIController>(_forms.Values))
+		{
+			WireButtons(form);
+		}
+		foreach (BasePopUpController popup in new List<BasePopUpController>(_popups.Values))
+		{
+			WireButtons(popup);
+		}
+	}
+
+	/// <summary>
+	/// The buttons that the form's controller and the game's components inside the form answer (a
+	/// method "NameOnClick" for a child "Name" of the component, looked for once they have found
+	/// their parts) get a UIButton, which calls the nearest such method when clicked; the prefab's
+	/// wiring in the editor. A button that has its UIButton is left as it is.
+	/// </summary>
+	private static void WireButtons(Component root)
+	{
+		if (root == null)
 		{
 			return;
 		}
-		HashSet<string> done = new HashSet<string>();
-		for (Type type = form.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+		Assembly game = typeof(GameFlow).Assembly;
+		foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			if (mb != null && !(mb is UIButton) && mb.GetType().Assembly == game)
+			{
+				WireComponent(mb);
+			}
+		}
+	}
+
+	private static void WireComponent(MonoBehaviour owner)
+	{
+		foreach (string buttonName in ButtonNames(owner.GetType()))
+		{
+			// A component on the button itself answers its own clicks.
+			Transform button = owner.name == buttonName ? owner.transform : FindDeep(owner.transform, buttonName);
+			if (button == null)
+			{
+				button = owner.transform.Find(buttonName);
+			}
+			if (button != null && button.GetComponent<UIButton>() == null)
+			{
+				button.gameObject.AddComponent<UIButton>();
+			}
+		}
+	}
+
+	private static string[] ButtonNames(Type componentType)
+	{
+		string[] names;
+		if (_buttonNames.TryGetValue(componentType, out names))
+		{
+			return names;
+		}
+		List<string> found = new List<string>();
+		for (Type type = componentType; type != null && type != typeof(MonoBehaviour); type = type.BaseType)
 		{
 			MethodInfo[] methods = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
 			foreach (MethodInfo m in methods)
@@ -437,21 +559,15 @@ public class GameFlow : MonoBehaviour
 					continue;
 				}
 				string buttonName = m.Name.Substring(0, m.Name.Length - "OnClick".Length);
-				if (!done.Add(buttonName))
+				if (!found.Contains(buttonName))
 				{
-					continue;
-				}
-				Transform button = FindDeep(form.transform, buttonName);
-				if (button == null)
-				{
-					button = form.transform.Find(buttonName);
-				}
-				if (button != null && button.GetComponent<UIButton>() == null)
-				{
-					button.gameObject.AddComponent<UIButton>();
+					found.Add(buttonName);
 				}
 			}
 		}
+		names = found.ToArray();
+		_buttonNames[componentType] = names;
+		return names;
 	}
 
 	private static Transform FindDeep(Transform parent, string childName)
@@ -728,6 +844,66 @@ public class GameFlow : MonoBehaviour
 		{
 			SetMainFormsActive(true);
 		}
+	}
+
+	#endregion
+
+	#region Intro
+
+	/// <summary>
+	/// The intro that the map's main form put under the canvas (a player without a horse) is the
+	/// narrated Intro: the prefab's stand-in gets its Intro component and its buttons.
+	/// </summary>
+	private static void StartIntro(Transform canvas)
+	{
+		if (canvas == null)
+		{
+			return;
+		}
+		for (int i = 0; i < canvas.childCount; i++)
+		{
+			Transform child = canvas.GetChild(i);
+			if (child.name != INTRO_PREFAB_NAME && child.name != INTRO_PREFAB_NAME + "(Clone)")
+			{
+				continue;
+			}
+			Intro intro = child.GetComponent<Intro>();
+			if (intro == null)
+			{
+				intro = child.gameObject.AddComponent<Intro>();
+			}
+			WireComponent(intro);
+		}
+	}
+
+	/// <summary>
+	/// After the intro and the dialogue that the map's main form plays after it, a player without a
+	/// horse chooses one (the horse selection, then its name in the input window).
+	/// </summary>
+	private void OnIntroComplete(EventData e)
+	{
+		StartCoroutine(OpenHorseSelectionAfterIntro(_sceneSerial));
+	}
+
+	private IEnumerator OpenHorseSelectionAfterIntro(int serial)
+	{
+		// The dialogue starts on the same event.
+		yield return null;
+		while (serial == _sceneSerial && IsDialogShowing())
+		{
+			yield return null;
+		}
+		if (serial != _sceneSerial || Singleton<GameManager>.Instance.Settings.User.HorseType >= 0)
+		{
+			yield break;
+		}
+		ShowFormFromID(UIConsts.FORM_ID.HORSE_SELECTION);
+	}
+
+	private static bool IsDialogShowing()
+	{
+		MapScript map = Camera.main != null ? Camera.main.GetComponent<MapScript>() : null;
+		return map != null && map.DialogsViewer != null && map.DialogsViewer.IsShowing();
 	}
 
 	#endregion

@@ -1,7 +1,8 @@
 /*
- * Debug cheats on the match-3 board. Cheats are on in the editor; while a level runs with cheats
- * on, the letters typed are collected and a known code, once the typed text ends with it, acts on
- * the board: "win" finishes the level as won, "match" makes a match, "shuffle" reshuffles the
+ * Debug cheats on the match-3 board. Cheats are on in the editor; elsewhere typing "cheats" during
+ * a level turns them on or off, and a banner (CheatsEnabledController) says which. While a level
+ * runs, the letters typed are collected and a known code, once the typed text ends with it, acts;
+ * with cheats on: "win" finishes the level as won, "match" makes a match, "shuffle" reshuffles the
  * chips, "moves" adds ten moves, "chest" opens a treasure chest, "vein" depletes a resource vein.
  */
 using System;
@@ -24,6 +25,16 @@ public class MatchCheats
 
 	private static List<KeyCode> _letterKeys;
 
+	/// <summary>
+	/// Turns cheats on or off; the only code that works while they are off.
+	/// </summary>
+	private const string TOGGLE_CODE = "cheats";
+
+	/// <summary>
+	/// The banner saying whether cheats are on, shown over the board's UI when they are toggled.
+	/// </summary>
+	private const string BANNER_PREFAB = "Prefabs/UI/CheatsEnabled";
+
 	private static readonly string[] Codes = { "win", "match", "shuffle", "moves", "chest", "vein" };
 
 	/// <summary>
@@ -32,7 +43,7 @@ public class MatchCheats
 	/// </summary>
 	public static void CheckMatchCheats(MatchBoard board)
 	{
-		if (!IsCheatEnabled || board == null)
+		if (board == null)
 		{
 			return;
 		}
@@ -54,6 +65,19 @@ public class MatchCheats
 		if (InputCheatcode.Length > MAX_INPUT_LENGTH)
 		{
 			InputCheatcode = InputCheatcode.Substring(InputCheatcode.Length - MAX_INPUT_LENGTH);
+		}
+
+		if (InputCheatcode.EndsWith(TOGGLE_CODE))
+		{
+			InputCheatcode = string.Empty;
+			IsCheatEnabled = !IsCheatEnabled;
+			Debug.Log("CHEATS: " + (IsCheatEnabled ? "on" : "off"));
+			ShowBanner();
+			return;
+		}
+		if (!IsCheatEnabled)
+		{
+			return;
 		}
 
 		foreach (string code in Codes)
@@ -85,6 +109,25 @@ public class MatchCheats
 			}
 		}
 		return _letterKeys;
+	}
+
+	/// <summary>
+	/// Puts the banner over the UI; it says the state, grows and destroys itself.
+	/// </summary>
+	private static void ShowBanner()
+	{
+		GameObject canvas = GameObject.Find("UICanvas");
+		GameObject banner = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(BANNER_PREFAB));
+		banner.name = "CheatsEnabled";
+		if (canvas != null)
+		{
+			banner.transform.SetParent(canvas.transform, false);
+		}
+		banner.transform.SetAsLastSibling();
+		if (banner.GetComponent<CheatsEnabledController>() == null)
+		{
+			banner.AddComponent<CheatsEnabledController>();
+		}
 	}
 
 	private static void Apply(MatchBoard board, string code)

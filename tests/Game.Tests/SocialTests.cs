@@ -83,7 +83,9 @@ namespace Game.Tests
             "wait 8", "type UICanvas/new_user_window/NewUserWindowFon/InputField Bob", "wait 1",
             "click UICanvas/new_user_window/NewUserButtonOkForce", "wait 3",
             "click UICanvas/main_menu/ButtonPlay", "wait 30",
-            "down", "click Points/point_1", "up", "wait 3",
+            "click UICanvas/horse_selection/ButtonHorse_0", "wait 2",
+            "type UICanvas/input_window/InputWindowFon/InputField Star", "wait 2",
+            "click Points/point_1", "wait 3",
         };
 
         /// <summary>The game in this process, logged in to the network of socialFile.</summary>

@@ -1,0 +1,326 @@
+/*
+ * The map windows (issue 11, jobs 15-22), each opened as the map opens it and used as a player
+ * would: a craft at the blacksmith, the inventory's counters, an artifact set completed, a purchase
+ * with gold, today's daily reward, a slot machine spin, the horse's meters, feeding and revive, and
+ * the lives' timer and feather. The game runs in this process on the map scene that the host
+ * builds. Parts that the editor's prefabs hold and no code asks for (the map menu's docks, the slot
+ * machine's reels) are put on the cached blank prefabs first, as the prefabs would have them. The
+ * tests share the engine, so they run one at a time.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    [CollectionDefinition("MapWindows", DisableParallelization = true)]
+    public class MapWindowsCollection
+    {
+    }
+
+    [Collection("MapWindows")]
+    public class MapWindowsTests
+    {
+        private static void Frames(float seconds)
+        {
+            int frames = Math.Max(1, (int)Math.Round(seconds * 60f));
+            for (int i = 0; i < frames; i++)
+            {
+                Engine.Step(1f / 60f);
+            }
+        }
+
+        /// <summary>A new player with a horse, prepared by prepare, on the map.</summary>
+        private static UserData OnMap(Action<UserData> prepare = null)
+        {
+            PlayerPrefs.FilePath = HostProcess.NewPrefs();
+            Scenes.Register();
+            PrefabParts();
+            GameManager gm = Singleton<GameManager>.Instance;
+            Frames(0.1f);
+            gm.Settings.ResetSettings();
+            gm.Settings.User.Name = "Bob";
+            gm.Settings.AddHorse(0);
+            if (prepare != null)
+            {
+                prepare(gm.Settings.User);
+            }
+            SceneManager.LoadScene(UIConsts.SCENE_NAMES[(int)UIConsts.SCENE_ID.MAP]);
+            Frames(3f);
+            Assert.NotNull(Camera.main.GetComponent<MapScript>());
+            return gm.Settings.User;
+        }
+
+        /// <summary>Asks for a form as the map's bubbles and buttons do.</summary>
+        private static void Open(UIConsts.FORM_ID form, params (string key, object value)[] data)
+        {
+            EventData e = new EventData("OnOpenFormNeededEvent");
+            e.Data["form"] = form;
+            foreach (var pair in data)
+            {
+                e.Data[pair.key] = pair.value;
+            }
+            GameManager.Instance.EventManager.CallOnOpenFormNeededEvent(e);
+            Frames(1.5f);
+        }
+
+        private static T Find<T>(string path) where T : Component
+        {
+            GameObject go = Commands.FindPath(path);
+            Assert.True(go != null, "no active object at " + path);
+            return go.GetComponent<T>();
+        }
+
+        private static string TextAt(string path)
+        {
+            return Find<Text>(path).text;
+        }
+
+        private static GameObject Prefab(string path)
+        {
+            return Resources.Load<GameObject>(path);
+        }
+
+        private static List<Sprite> Sprites(int count)
+        {
+            return Enumerable.Range(0, count).Select(i => Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero)).ToList();
+        }
+
+        private static bool _partsMade;
+
+        /// <summary>
+        /// What the editor's prefabs hold that blank placeholders can't stand for: the pictures
+        /// indexed by item or reward (an icon per craft item in the blacksmith, a picture per reward
+        /// on the reward card, per item in the shop), the map menu's docks, and the slot machine
+        /// with its three reels of five pictures and its token counter.
+        /// </summary>
+        private static void PrefabParts()
+        {
+            if (_partsMade)
+            {
+                return;
+            }
+            _partsMade = true;
+            int craftItems = Enum.GetValues(typeof(GameData.CraftItemType)).Length;
+            Prefab("Prefabs/UI/blacksmith/BlacksmithSlot").GetComponent<BlacksmithSlot>().AveilableIcons = Sprites(craftItems);
+            Prefab("Prefabs/UI/blacksmith").transform.Find("BlacksmithPopup").GetComponent<BlacksmithPopup>().AveilableIcons = Sprites(craftItems);
+
+            // the reward card: a picture for each reward it shows
+            Prefab("Prefabs/Quests/AfterQuestPopup").transform.Find("AfterQuestWindowInnerData").GetComponent<AfterQuestWindowInnerData>().RewardSprites = Sprites(42);
+            // a shop slot: the pictures of each shop item, by name
+            ItemSlotUIController shopSlot = Prefab("Prefabs/UI/shop/ItemSlot").GetComponent<ItemSlotUIController>();
+            shopSlot.IconsNames = Enum.GetNames(typeof(GameData.ShopItemType)).ToList();
+            shopSlot.AmountIcons = Sprites(shopSlot.IconsNames.Count);
+            shopSlot.DescrIcons = Sprites(shopSlot.IconsNames.Count);
+
+            Transform menu = Prefab("Prefabs/UI/map_main_menu").transform;
+            menu.Find("HeartDock").GetComponent<HeartDock>();
+            menu.Find("HorseFoodMeterDock").GetComponent<HorseFoodMeterDock>();
+            menu.Find("HorseAvatarDock").GetComponent<HorseAvatarDock>();
+
+            Transform machine = Prefab("Prefabs/UI/slot_machine").transform.Find("SlotMachineObj/SlotMachine");
+            machine.Find("RemainingTokens/TokenCount");
+            SlotMachineController controller = machine.GetComponent<SlotMachineController>();
+            controller.Slots = new GameObject[3];
+            for (int i = 0; i < 3; i++)
+            {
+                SlotController reel = machine.Find("Slot" + i).GetComponent<SlotController>();
+                reel.maxSpeed = 2000f;
+                reel.minSpeed = 300f;
+                reel.spinTime = 1f;
+                reel.objectsInSlot = new List<GameObject>();
+                for (int j = 0; j < 5; j++)
+                {
+                    Transform picture = reel.transform.Find("Item" + j);
+                    picture.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 100f);
+                    picture.Find("Glow");
+                    reel.objectsInSlot.Add(picture.gameObject);
+                }
+                controller.Slots[i] = reel.gameObject;
+            }
+        }
+
+        [Fact]
+        public void Job15_BlacksmithCraftsAChipUpgradeFromMaterialsAndACommendation()
+        {
+            UserData user = OnMap(u =>
+            {
+                u.LevelsCompleted = 20;
+                u.SetTutorialShowed("killian");
+                u.Resources[ResourceType.Stone] = 40;
+                u.AddItem(GameData.ItemType.iron_ore, 2);
+            });
+            float commendations = user.RoyalCommendation;
+            int shieldUpgrades = user.ChipUpgrades[(int)StructChipUpgrades.OLDSHIELDPIECE];
+
+            Open(UIConsts.FORM_ID.BLACKSMITH);
+            Find<Transform>("UICanvas/blacksmith").GetComponentsInChildren<BlacksmithSlot>()
+                .Single(s => s.ItemType == GameData.CraftItemType.ShieldGamePiece2).OnClickSlot();
+            Commands.Click("UICanvas/blacksmith/BlacksmithPopup/ButtonCraft");
+            Frames(5.5f);
+
+            Assert.Equal(0f, user.Resources[ResourceType.Stone]);
+            Assert.Equal(0, user.GetItemsCount(GameData.ItemType.iron_ore));
+            Assert.Equal(commendations - 1, user.RoyalCommendation);
+            Assert.Equal(shieldUpgrades + 1, user.ChipUpgrades[(int)StructChipUpgrades.OLDSHIELDPIECE]);
+            Assert.Equal(3, user.ShieldGamePieceTrigger);
+            Assert.Equal(commendations - 1 + "", TextAt("UICanvas/blacksmith/BlacksmithCommodation/Text"));
+        }
+
+        [Fact]
+        public void Job16_InventoryShowsHeldItemsAndCounters()
+        {
+            OnMap(u =>
+            {
+                u.AddItem(GameData.ItemType.coal, 3);
+                u.AddItem(GameData.ItemType.rope, 2);
+                u.SlotTokens = 4;
+            });
+
+            Commands.Click("UICanvas/map_main_menu/ButtonInventory");
+            Frames(1.5f);
+
+            Assert.Equal("4", TextAt("UICanvas/inventory/InventoryFon/STokens/Text"));
+            var shown = Find<Transform>("UICanvas/inventory/SlotsContainer").GetComponentsInChildren<InventorySlot>()
+                .Select(s => s.transform.Find("Icon").GetComponent<Image>().sprite)
+                .Where(sprite => sprite != null).Select(sprite => sprite.name).ToList();
+            Assert.Equal(new[] { "coal", "rope" }, shown);
+            Assert.Null(Commands.FindPath("UICanvas/inventory/InventoryButtonRight"));
+        }
+
+        [Fact]
+        public void Job17_FoundArtifactCompletesItsSetAndPaysTheReward()
+        {
+            UserData user = OnMap();
+            int lanterns = user.Lantern;
+            // the last of the bard's set found in a level
+            foreach (GameData.ItemType artifact in new[] { GameData.ItemType.BardLute, GameData.ItemType.BardFlute, GameData.ItemType.BardDrum, GameData.ItemType.BardHarp })
+            {
+                user.AddArtefactItem(artifact, 1);
+            }
+
+            Open(UIConsts.FORM_ID.ARTIFACT_COLLECTED, ("artifact", GameData.ItemType.BardHarp));
+            Assert.Equal("BardHarp", Find<Image>("UICanvas/artifact_collected/ArtifactCollectedInnerData/ArewardImage").sprite.name);
+            Commands.Click("UICanvas/artifact_collected/ArtifactCollectedInnerData/ButtonViewArtifacts");
+            Frames(8f);
+
+            Assert.True(user.ArtefactSetsProgress["set_bard"]);
+            Assert.Equal(lanterns + 1, user.Lantern);
+            Assert.NotNull(Commands.FindPath("UICanvas/artefacts_window"));
+        }
+
+        [Fact]
+        public void Job18_ShopSellsFeathersForGold()
+        {
+            UserData user = OnMap(u => u.Gold = 30);
+            int feathers = user.Feathers;
+
+            Open(UIConsts.FORM_ID.SHOP, ("tab", "gold"));
+            Commands.Click("UICanvas/shop/ShopTabButton_2");
+            Commands.Click("UICanvas/shop/ShopScrollRect/ItemsMaskObject/ItemsSlotsContainer_1/ItemSlot/ButtonBuy");
+            Frames(1f);
+
+            Assert.Equal(30 - 8, user.Gold);
+            Assert.Equal(feathers + 1, user.Feathers);
+        }
+
+        [Fact]
+        public void Job19_TodaysDailyRewardIsCollected()
+        {
+            UserData user = OnMap();
+            Func<int> held = () => user.Gold + user.Feathers + user.SlotTokens + user.GetItemsCount(GameData.ItemType.gold_treasure_chest_key)
+                + user.PowerUpCounter.Values.Sum() + user.ArtefactItems.Values.Sum();
+            int before = held();
+
+            Open(UIConsts.FORM_ID.DAILY_REWARDS, ("initiator", (int)UIConsts.FORM_ID.NONE));
+            DailyRewardsSlot today = Find<DailyRewardsSlot>("UICanvas/daily_rewards/SlotsContainer/DailyRewardsSlot_1");
+            Assert.Equal(0, user.DailyRewardsTable[0].Collected);
+            Assert.Equal(-1, user.DailyRewardsTable[1].Collected);
+            today.ButtonSlotOnClick();
+            Frames(2f);
+
+            Assert.Equal(1, user.DailyRewardsTable[0].Collected);
+            Assert.Equal(before + user.DailyRewardsTable[0].Amount, held());
+        }
+
+        [Fact]
+        public void Job20_SlotMachineSpinSpendsATokenAndPays()
+        {
+            UserData user = OnMap(u => u.SlotTokens = 2);
+            Func<float> held = () => user.Gold + user.Feathers + user.RoyalCommendation + user.Lives + user.Resources.Values.Sum()
+                + user.GetItemsCount(GameData.ItemType.silver_treasure_chest_key) + user.PowerUpCounter.Values.Sum();
+            float before = held();
+
+            Open(UIConsts.FORM_ID.SLOT_MACHINE, ("arrow", false));
+            Assert.Equal("2", TextAt("UICanvas/slot_machine/SlotMachineObj/SlotMachine/RemainingTokens/TokenCount"));
+            Find<SlotMachineController>("UICanvas/slot_machine/SlotMachineObj/SlotMachine").SpinKnobDown();
+            Frames(12f);
+
+            Assert.Equal(1, user.SlotTokens);
+            Assert.True(held() > before);
+            Assert.True(Find<Transform>("UICanvas/slot_machine").GetComponentInChildren<AfterQuestPopup>().IsShowing());
+        }
+
+        [Fact]
+        public void Job21_HorseRunsDownIsFedAndRevivedWithAFeather()
+        {
+            UserData user = OnMap(u =>
+            {
+                // five days away: the main menu counts them on its start
+                u.HorseLastTime = DateTime.UtcNow.AddDays(-5);
+                GameManager.Instance.Settings.UpdateHorse();
+                u.Resources[ResourceType.Food] = 150;
+                u.Feathers = 1;
+            });
+            Assert.Equal(GameData.HorseState.Malnourished, user.HorseCurrentState);
+            Open(UIConsts.FORM_ID.HORSE_STATE);
+            Assert.Contains("is malnourished", TextAt("UICanvas/horse_state/HorseStateWindowFon/Text"));
+
+            float food = user.HorseFoodTimer;
+            Find<HorseFoodMeterDock>("UICanvas/map_main_menu/HorseFoodMeterDock").PlusButtonOnClick();
+            Assert.Equal(0f, user.Resources[ResourceType.Food]);
+            Assert.True(user.HorseFoodTimer > food);
+
+            user.HorseFoodTimer = 0f;
+            GameManager.Instance.Settings.UpdateHorseState();
+            Assert.Equal(GameData.HorseState.Dying, user.HorseCurrentState);
+            Find<HorseFoodMeterDock>("UICanvas/map_main_menu/HorseFoodMeterDock").PlusButtonOnClick();
+            Frames(0.5f);
+            Find<Transform>("UICanvas/map_main_menu/HorseAvatarDock").GetComponentInChildren<HorseFeatherPopup>().FeatherButtonOnClick();
+
+            Assert.Equal(0, user.Feathers);
+            Assert.Equal(GameData.HorseState.Healthy, user.HorseCurrentState);
+            Assert.Equal(MapConsts.HORSE_FOOD_MAX_TIME, user.HorseFoodTimer);
+        }
+
+        [Fact]
+        public void Job22_LifeIsSpentRefilledOnTheTimerAndByAFeather()
+        {
+            UserData user = OnMap(u => u.Feathers = 1);
+
+            Open(UIConsts.FORM_ID.PLAY_WINDOW, ("play", true));
+            Assert.Equal(Consts.MAX_LIVES_COUNT - 1, user.Lives);
+            Assert.True((DateTime.Now - new DateTime(user.LivesStartCounterTime)).TotalMinutes < 1);
+
+            // half an hour later, back on the map
+            user.LivesStartCounterTime -= TimeSpan.FromMinutes(30).Ticks;
+            SceneManager.LoadScene(UIConsts.SCENE_NAMES[(int)UIConsts.SCENE_ID.MAP]);
+            Frames(3f);
+            Assert.Equal(Consts.MAX_LIVES_COUNT, user.Lives);
+
+            user.Lives = 1;
+            GameManager.Instance.EventManager.CallOnLivesCountChangedEvent(new EventData("OnLivesCountChangedEvent"));
+            Find<HeartDock>("UICanvas/map_main_menu/HeartDock").PlusButtonOnClick();
+            Frames(0.5f);
+            Find<Transform>("UICanvas/map_main_menu/HeartDock").GetComponentInChildren<LivesFeatherPopup>().FeatherButtonOnClick();
+
+            Assert.Equal(Consts.MAX_LIVES_COUNT, user.Lives);
+            Assert.Equal(0, user.Feathers);
+            Assert.Equal(Consts.MAX_LIVES_COUNT + "", TextAt("UICanvas/map_main_menu/HeartDock/CountText"));
+        }
+    }
+}
