@@ -106,6 +106,18 @@ public static class Scenes
         if (names.Contains("StartLevelAnim"))
             prefabs[names.IndexOf("StartLevelAnim")].AddComponent<StartLevelAnim>();
 
+        // The match-3 main menu form's prefab holds its docks, alive from the form's start (they
+        // answer the board's events): the score dock adds the points up, its three star bars have
+        // the editor's widths.
+        GameObject menu = Resources.Load<GameObject>("Prefabs/UI/match_3_main_menu");
+        foreach (Type dock in new[] { typeof(PowerUpsDock), typeof(GoldDock), typeof(ObstacleUnlockingItemsDock),
+            typeof(FinishLevelAnim), typeof(ClearedTilesNotification), typeof(ObstacleMoveButton), typeof(CaveMeter),
+            typeof(AmadeusChellenge) })
+            menu.transform.Find(dock.Name).GetComponent(dock);
+        ScoreDock score = menu.transform.Find("ScoreDock").GetComponent<ScoreDock>();
+        score.StarsWidths = new List<float> { 100f, 100f, 100f };
+        score.LinesStarsWidths = new List<float> { 100f, 100f, 100f };
+
         GameObject map = Root("Map", false, typeof(MapLoader));
         GameObject board = Root("Board", false, typeof(MatchBoardShaker));
         GameObject background = Root("BoardBackground", false);

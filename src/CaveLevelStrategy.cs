@@ -73,10 +73,7 @@ public class CaveLevelStrategy : IBoardStrategy
         }
 
         bool still = FallCellAction.FallCount == 0 && !StartEndSequenceStrategy.IsBusy(board) && board.PauseType == BoardPauseType.BPT_None;
-        // The board reports BVT_OutOfMoves only from a refresh that finds no other news, so a
-        // still board without moves is finished here too.
-        if (still && board.BoardState == GameBoardState.GBS_Default
-            && (GoalsDone(board.MatchBoardData) || board.MatchBoardData.MoveCount <= 0))
+        if (still && board.BoardState == GameBoardState.GBS_Default && GoalsDone(board.MatchBoardData))
         {
             Finish(board);
         }

@@ -20,7 +20,7 @@ public class GameData
     /// </summary>
     public enum ItemType
     {
-        None = 0,
+        None = -1,
         bandage,
         coal,
         arcane_cinders,

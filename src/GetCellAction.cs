@@ -1,6 +1,7 @@
 /*
- * Takes matched or blown cells off the board. Start locks the cells and shrinks their chips over
- * the action's duration (REMOVE_TIME unless SetDuration gives another). End then, for each cell:
+ * Takes matched or blown cells off the board. The cells are locked from its creation; Start
+ * shrinks their chips over the action's duration (REMOVE_TIME unless SetDuration gives another).
+ * End then, for each cell:
  * cracks one level of ice or chain (all of it for a bomb), leaving the chip in place; or removes the
  * chip, reporting BVT_ChipGet. It unlocks the cells and asks for a refresh of their areas, where
  * the refill starts. FallCellAction.FallCount is raised from its creation to its end, so the board
@@ -37,6 +38,10 @@ public class GetCellAction : ZAction
             if (c != null && !_cells.Contains(c))
                 _cells.Add(c);
         }
+        // Locked from now: a cell on its way out can't be selected, swapped or hit again before
+        // the action starts.
+        foreach (Cell c in _cells)
+            c.Locked = true;
         BoardArea = _cells.Count > 0 ? _cells[0].AreaIndex : board.MatchBoardData.ActiveArea;
         _shouldStartSubAreaActions = shouldStartSubAreaActions;
         _endTime = REMOVE_TIME;
@@ -71,8 +76,21 @@ public class GetCellAction : ZAction
         _endTime = duration;
     }
 
+    /// <summary>
+    /// True when the cell is one this action takes off (MatchStrategy: such a cell can't be
+    /// selected, whoever else unlocks it meanwhile).
+    /// </summary>
+    internal bool Takes(Cell cell)
+    {
+        return _cells.Contains(cell);
+    }
+
     public override void Update(float dt)
     {
+        // An action that ends meanwhile on one of these cells (a swap, a fall) unlocks it: it
+        // stays locked until this one ends.
+        foreach (Cell cell in _cells)
+            cell.Locked = true;
         _time += dt;
         float p = _endTime > 0f ? Mathf.Clamp01(_time / _endTime) : 1f;
         foreach (var pair in _shrinking)

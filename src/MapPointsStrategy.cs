@@ -205,11 +205,9 @@ public class MapPointsStrategy : IMapStrategy
 
         point.SetStarsCount(won ? data.Stars : 0);
         point.SetState(won ? MapConsts.MPS_WIN : MapConsts.MPS_ACTIVE, blocked);
-        if (won)
-        {
-            point.UpdateBadge();
-        }
-        else if (!blocked && !data.AnimationShowed)
+        // the badge shows on a point whose level was won with one, and on no other
+        point.UpdateBadge();
+        if (!won && !blocked && !data.AnimationShowed)
         {
             point.gameObject.SetActive(false);
             _toAppear.Add(point);

@@ -31,6 +31,7 @@ public class MatchStrategy : IMatchStrategy
     private float _idleTimer;
     private bool _checkNoMoreMove;
     private bool _noMoreMoveSent;
+    private bool _settled;
     private List<Cell> _hintCells;
 
     public MatchStrategy()
@@ -178,11 +179,13 @@ public class MatchStrategy : IMatchStrategy
     {
         int area = board.MatchBoardData.ActiveArea;
 
-        // 1. Glowing chips waiting to blow.
+        // 1. Glowing chips waiting to blow; not while a swap is on its way (a swapped glowing chip
+        // waits here from the swap's start and blows where the swap puts it, on its refresh).
         List<Cell> toBlow = new List<Cell>();
+        bool swapping = board.GetAAction().Exists(a => a is CCellSwapAction);
         foreach (Cell c in board.JustSwapedCells)
         {
-            if (c != null && c.IsGlowingChip() && !c.Locked && !c.ChipAttributes.ContainsAttr(CellAttribute.CA_SpecialChecked))
+            if (!swapping && c != null && c.IsGlowingChip() && !c.Locked && !c.ChipAttributes.ContainsAttr(CellAttribute.CA_SpecialChecked))
                 toBlow.Add(c);
         }
         foreach (Cell c in toBlow)
@@ -248,8 +251,10 @@ public class MatchStrategy : IMatchStrategy
             board.ClearSwappedCells = false;
         }
 
-        // 3. Refill.
-        Fill(board, area, false);
+        // 3. Refill; not while a swap waits to start (its chips are not locked yet, and must not
+        // fall away from it): the running swap keeps the board refreshing.
+        if (!board.GetAAction().Exists(a => a is CCellSwapAction && !a.IsStarted))
+            Fill(board, area, false);
 
         if (aDelCell.Count > 0)
             ResetHintValue();
@@ -496,11 +501,13 @@ public class MatchStrategy : IMatchStrategy
     }
 
     /// <summary>
-    /// Sets off every glowing chip left in the area, before the level finishes; each blows on the
-    /// next refresh.
+    /// Sets off every glowing chip left in the area, before the level finishes. It is called from
+    /// a refresh (whose own refresh requests are dropped), so the free ones blow now; a locked one
+    /// waits in JustSwapedCells for the refresh that ends its lock.
     /// </summary>
     public void BlowAllBombsBeforeFinish(MatchBoard board)
     {
+        List<Cell> free = new List<Cell>();
         int x1, y1, x2, y2;
         ClipRect(board, board.ActiveRect, out x1, out y1, out x2, out y2);
         for (int y = y1; y <= y2; y++)
@@ -508,11 +515,19 @@ public class MatchStrategy : IMatchStrategy
             for (int x = x1; x <= x2; x++)
             {
                 Cell c = board.GetCell(x, y);
-                if (c != null && c.AreaIndex == board.MatchBoardData.ActiveArea && c.IsGlowingChip()
-                    && !c.ChipAttributes.ContainsAttr(CellAttribute.CA_SpecialChecked) && !board.JustSwapedCells.Contains(c))
+                if (c == null || c.AreaIndex != board.MatchBoardData.ActiveArea || !c.IsGlowingChip())
+                    continue;
+                if (c.Locked)
+                {
                     board.BlowSpecialChip(c);
+                    continue;
+                }
+                c.ChipAttributes.RemAttr(CellAttribute.CA_SpecialChecked);
+                board.JustSwapedCells.Remove(c);
+                free.Add(c);
             }
         }
+        BlowSpecialChips(board, free);
     }
 
     private Cell FindInArea(MatchBoard board, System.Predicate<Cell> test)
@@ -729,7 +744,26 @@ public class MatchStrategy : IMatchStrategy
         return IsMovable(cell)
             && cell.FallingAction == null
             && cell.AreaIndex == board.MatchBoardData.ActiveArea
-            && MatchHelperTools.IsPointInRect(cell.BoardPos, board.ActiveRect);
+            && MatchHelperTools.IsPointInRect(cell.BoardPos, board.ActiveRect)
+            && IsSettled(board, cell);
+    }
+
+    /// <summary>
+    /// A swap starts on the board's next action update, after the refresh of that frame (which
+    /// does not refill while a swap waits): a chip on its way out (a GetCellAction waits for it, a
+    /// line blast runs) or that this refresh would take (already in a run) is not settled and
+    /// can't be swapped.
+    /// </summary>
+    private static bool IsSettled(MatchBoard board, Cell cell)
+    {
+        foreach (ZAction a in board.GetAAction())
+        {
+            // A line blast runs along the board for a while and takes whatever it reaches.
+            GetCellAction taking = a as GetCellAction;
+            if (a is GetLineAction || (taking != null && taking.Takes(cell)))
+                return false;
+        }
+        return !IsMatchable(cell) || LineLengthAt(board, cell, null) < 3;
     }
 
     public bool CanSwap(MatchBoard board, Cell cell1, Cell cell2)
@@ -842,7 +876,8 @@ public class MatchStrategy : IMatchStrategy
     }
 
     /// <summary>
-    /// While the board is still (nothing moving, no action, no pause), counts the time: after
+    /// Once the board comes to rest it is refreshed. While it is still (nothing moving, no action,
+    /// no pause), counts the time: after
     /// CheckMatchTime (CheckChallengeMatchTime in challenge levels) it reports BVT_NoMoreMove once
     /// if no move is left, and every HintTime it shakes a possible move. Holes that could be filled
     /// get a refresh.
@@ -855,6 +890,18 @@ public class MatchStrategy : IMatchStrategy
         {
             _idleTimer = 0f;
             _noMoreMoveSent = false;
+            _settled = false;
+            return;
+        }
+
+        // A board that has just come to rest gets one more refresh: the refreshes asked by the
+        // last moves may have come while something still ran (a new chip's count, a squeeze), and
+        // only a refresh of a still board reports the level's state (out of moves, goals done, the
+        // glowing chips left before a win).
+        if (!_settled)
+        {
+            _settled = true;
+            board.SetMustRefresh(area, RefreshType.RT_Normal);
             return;
         }
 

@@ -1,8 +1,7 @@
 /*
  * Board strategy: the start of a level and its end. The board waits in GBS_StartLevelAnimation
  * until the level banner has gone (OnStartLevelAnimationFinishedEvent; at once after a quick
- * restart and in a challenge level, which show no banner; at the latest after
- * START_FALLBACK_TIME) and then plays in GBS_Default. All goal tiles cleared shows the
+ * restart and in a challenge level, which show no banner) and then plays in GBS_Default. All goal tiles cleared shows the
  * goal-achieved popup, whose finish button ends the level early. A win (BVT_AllLevelStuffCleared)
  * opens the statistic window with the bonus for the moves left, a cleared challenge or cave level
  * its own statistic window. With no move left a normal or cave level reshuffles its chips under
@@ -16,18 +15,12 @@ using UnityEngine;
 
 public class StartEndSequenceStrategy : IBoardStrategy
 {
-    private const float START_FALLBACK_TIME = 6f;
     private const float RESHUFFLE_DELAY = 0.5f;
-    private const float OUT_OF_MOVES_WAIT = 1.5f;
-    private const float BLOWING_WAIT = 1f;
 
     private bool _reloaded;
     private MatchBoard _board;
     private bool _started;
-    private float _startTimer;
     private bool _ended;
-    private float _outOfMovesTimer;
-    private float _blowingTimer;
 
     public StartEndSequenceStrategy(bool reloaded)
     {
@@ -39,7 +32,6 @@ public class StartEndSequenceStrategy : IBoardStrategy
         _board = board;
         _started = false;
         _ended = false;
-        _startTimer = 0f;
 
         EventManager.OnStartLevelAnimationFinishedEvent += OnStartLevelAnimationFinished;
         EventManager.OnEventFromResurrectWindowEvent += OnEventFromResurrectWindow;
@@ -63,46 +55,6 @@ public class StartEndSequenceStrategy : IBoardStrategy
 
     public void Update(MatchBoard board, float dt)
     {
-        if (!_started)
-        {
-            _startTimer += dt;
-            if (_startTimer >= START_FALLBACK_TIME)
-            {
-                StartPlay();
-            }
-        }
-
-        // Before a win the board blows the glowing chips left; one already waiting in
-        // JustSwapedCells is not scheduled again, so a still board gets the refresh that blows it.
-        bool blowing = board.BoardState == GameBoardState.GBS_BlowingAllBeforeFinish && FallCellAction.FallCount == 0
-            && !IsBusy(board);
-        _blowingTimer = blowing ? _blowingTimer + dt : 0f;
-        if (_blowingTimer >= BLOWING_WAIT)
-        {
-            _blowingTimer = 0f;
-            board.SetMustRefresh(board.MatchBoardData.ActiveArea, RefreshType.RT_Normal);
-        }
-
-        // The board ends a level out of moves from the refresh after the last move, unless that
-        // refresh reported something else (all goal tiles just cleared); then it is ended here
-        // once the board has stayed still for OUT_OF_MOVES_WAIT.
-        bool waiting = !_ended && board.MatchBoardData.LevelType == LevelType.Normal && board.MatchBoardData.MoveCount <= 0
-            && (board.BoardState == GameBoardState.GBS_Default || board.BoardState == GameBoardState.GBS_LevelTilesCleared)
-            && board.PauseType == BoardPauseType.BPT_None && FallCellAction.FallCount == 0 && !IsBusy(board);
-        _outOfMovesTimer = waiting ? _outOfMovesTimer + dt : 0f;
-        if (_outOfMovesTimer >= OUT_OF_MOVES_WAIT)
-        {
-            _outOfMovesTimer = 0f;
-            if (board.BoardState == GameBoardState.GBS_LevelTilesCleared)
-            {
-                board.FinishLevel(BoardValueType.BVT_AllLevelStuffCleared);
-            }
-            else
-            {
-                board.BoardState = GameBoardState.GBS_Failed;
-                board.SetBoardValue(BoardValueType.BVT_OutOfMoves);
-            }
-        }
     }
 
     /// <summary>

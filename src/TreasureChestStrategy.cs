@@ -181,10 +181,12 @@ public class TreasureChestStrategy : IBoardStrategy
             return;
         }
         GameData.ItemType key = (GameData.ItemType)(int)e.Data["itemType"];
-        if (!Singleton<GameManager>.Instance.Player.RemoveItem(key, 1))
+        // RemoveItem tells whether some are left, so the count is looked at first.
+        if (Singleton<GameManager>.Instance.Player.GetItemsCount(key) < 1)
         {
             return;
         }
+        Singleton<GameManager>.Instance.Player.RemoveItem(key, 1);
         Open(_board, chests[chestId]);
     }
 

@@ -14,7 +14,9 @@ namespace UnityEngine
     internal static class Placeholders
     {
         /// <summary>How many elements a placeholder-filled array or list gets.</summary>
+        // Objects of the scene come eight to a list; assets (sprites, sounds) enough for the indices the game reads.
         const int ListSize = 8;
+        const int AssetListSize = 48;
 
         /// <summary>Scripts filled inside the filling of another (a placeholder field holding a script) go this deep at most.</summary>
         const int MaxDepth = 4;
@@ -90,8 +92,9 @@ namespace UnityEngine
                 if (a == null || a.Length == 0)
                 {
                     Type et = ft.GetElementType();
-                    Array filled = Array.CreateInstance(et, ListSize);
-                    for (int i = 0; i < ListSize; i++)
+                    int size = SizeFor(et);
+                    Array filled = Array.CreateInstance(et, size);
+                    for (int i = 0; i < size; i++)
                         filled.SetValue(Make(owner, et, f.Name + "_" + i, f.Name), i);
                     f.SetValue(owner, filled);
                 }
@@ -107,10 +110,22 @@ namespace UnityEngine
                         list = (IList)Activator.CreateInstance(ft);
                         f.SetValue(owner, list);
                     }
-                    for (int i = 0; i < ListSize; i++)
+                    for (int i = 0, size = SizeFor(et); i < size; i++)
                         list.Add(Make(owner, et, f.Name + "_" + i, f.Name));
                 }
             }
+            // Unity's serializer leaves no string, list or array of plain values null.
+            else if (value == null && ft == typeof(string))
+                f.SetValue(owner, string.Empty);
+            else if (value == null && ft.IsArray)
+                f.SetValue(owner, Array.CreateInstance(ft.GetElementType(), 0));
+            else if (value == null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                f.SetValue(owner, Activator.CreateInstance(ft));
+        }
+
+        static int SizeFor(Type element)
+        {
+            return element == typeof(GameObject) || typeof(Component).IsAssignableFrom(element) ? ListSize : AssetListSize;
         }
 
         /// <summary>

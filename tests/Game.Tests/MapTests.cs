@@ -1,14 +1,15 @@
 /*
- * The world map jobs: the map with its points, stars, gates, upgrades, bubbles and caution marker
- * (5), a point opening the play window and the board (6), quests (12), dialogues (13), tutorials
- * (14), and the debug levels list and map editor scenes (26). Each runs the host as a process on a
- * save made for it: a new player's save, written by the host once, with the player's progress
- * edited in (the game stores its settings as compressed JSON in the prefs file).
+ * The world map jobs: the map with its points, stars, gates, clouds and bubbles, scrolled with the
+ * mouse (5), a point opening the play window and the board (6), quests (12), dialogues (13) and
+ * tutorials (14), then the rules they rest on: when a gate can be unlocked, the points' states
+ * from the saved data, completing a quest with items. Each runs the host as a process on a save
+ * made for it: a new player's save, written by the host once, with the player's progress edited in
+ * (the game keeps its settings as compressed JSON in the prefs file), and reads what `screen`
+ * prints and what the game saved.
  */
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -16,6 +17,9 @@ namespace Game.Tests
 {
     public class MapTests
     {
+        static readonly int Wheat = (int)GameData.ItemType.wheat;
+        static readonly int Food = (int)ResourceType.Food;
+
         static readonly Lazy<string> NewPlayerSave = new Lazy<string>(() =>
         {
             string prefs = HostProcess.NewPrefs();
@@ -24,7 +28,7 @@ namespace Game.Tests
             return File.ReadAllText(prefs);
         });
 
-        /// <summary>A prefs file with Alice's save, edited: a horse chosen, no tutorials, then edit.</summary>
+        /// <summary>A prefs file with Alice's save, a horse chosen and tutorials off, then edited.</summary>
         static string Save(Action<JsonObject> edit)
         {
             JsonNode prefs = JsonNode.Parse(NewPlayerSave.Value);
@@ -39,11 +43,18 @@ namespace Game.Tests
             return path;
         }
 
-        static JsonObject LoadUser(string path)
+        /// <summary>The player as the game saved it.</summary>
+        static JsonObject Saved(string prefs)
         {
-            JsonNode prefs = JsonNode.Parse(File.ReadAllText(path));
-            JsonNode settings = JsonNode.Parse(GZipHelper.Decompress((string)prefs["strings"]["SilverTale"]));
-            return settings["Users"]["values"][0].AsObject();
+            JsonNode node = JsonNode.Parse(File.ReadAllText(prefs));
+            return JsonNode.Parse(GZipHelper.Decompress((string)node["strings"]["SilverTale"]))["Users"]["values"][0].AsObject();
+        }
+
+        static JsonNode Get(JsonObject user, string dict, string key)
+        {
+            JsonArray keys = user[dict]["keys"].AsArray();
+            int i = keys.Select(k => k.ToJsonString().Trim('"')).ToList().IndexOf(key);
+            return i >= 0 ? user[dict]["values"][i] : null;
         }
 
         static void Put(JsonObject user, string dict, JsonNode key, JsonNode value)
@@ -59,41 +70,310 @@ namespace Game.Tests
             }
         }
 
+        static JsonObject Point(int id, int stars, int state, bool badge = false, bool shown = true)
+        {
+            return new JsonObject
+            {
+                ["Id"] = id.ToString(), ["Stars"] = stars, ["State"] = state, ["Badge"] = badge, ["AnimationShowed"] = shown,
+                ["MaxPoints"] = 0, ["DepletedResourceVeins"] = new JsonArray(), ["OpenedTreasureChests"] = new JsonArray(),
+                ["DestroyedRocks"] = new JsonArray(),
+            };
+        }
+
         /// <summary>Levels 1..won won with the given stars (a badge on the listed ones), the next one opened.</summary>
         static void Progress(JsonObject user, int won, int stars, params int[] badges)
         {
             for (int i = 1; i <= won + 1; i++)
-                Put(user, "MapPointsData", i.ToString(), new JsonObject
-                {
-                    ["Id"] = i.ToString(), ["Stars"] = i <= won ? stars : 0, ["State"] = i <= won ? 2 : 1,
-                    ["Badge"] = badges.Contains(i), ["AnimationShowed"] = true, ["MaxPoints"] = 0,
-                    ["DepletedResourceVeins"] = new JsonArray(), ["OpenedTreasureChests"] = new JsonArray(), ["DestroyedRocks"] = new JsonArray(),
-                });
+                Put(user, "MapPointsData", i.ToString(), Point(i, i <= won ? stars : 0, i <= won ? 2 : 1, badges.Contains(i)));
             user["Stars"] = won * stars;
             user["Badges"] = badges.Length;
             user["CurrentLevelNumber"] = won + 1;
         }
 
         static readonly string[] ToMap = { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 6" };
+        const string Home = "click UICanvas/map_main_menu/MapButtonHome";
 
+        /// <summary>Runs the host on the save, from the main menu to the map, then the commands.</summary>
         static string Run(string prefs, params string[] commands)
         {
             return HostProcess.Run(prefs, ToMap.Concat(commands).ToArray());
         }
 
-        /// <summary>The part of the output after the n-th (from 0) "> screen" line, up to the next command.</summary>
-        static string Screen(string output, int n)
+        /// <summary>What each `screen` command printed, in order.</summary>
+        static string[] Screens(string output)
         {
-            string[] parts = output.Split("> screen\n");
-            return Regex.Split(parts[n + 1], "\n> ")[0];
+            return output.Split("> screen\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
+        }
+
+        /// <summary>The lines of a screen under the object at the given indented line, up to its next sibling.</summary>
+        static string Part(string screen, string line)
+        {
+            string[] lines = screen.Split('\n');
+            int start = Array.FindIndex(lines, l => l == line || l.StartsWith(line + " "));
+            if (start < 0)
+                return null;
+            int depth = line.Length - line.TrimStart().Length;
+            var part = lines.Skip(start).TakeWhile((l, i) => i == 0 || l.Length - l.TrimStart().Length > depth);
+            return string.Join("\n", part);
         }
 
         [Fact]
-        public void Explore()
+        public void Job05_MapShowsWonPointsWithStarsBadgesBubblesAndAClosedGate_AndScrolls()
         {
             string prefs = Save(u => { Progress(u, 10, 3, 2); Put(u, "MapGatesProgress", 1, 1); });
-            string output = Run(prefs, "screen", "click Points/gate_1", "wait 1", "screen", "click UICanvas/gates_pop-up/GatesPopUpFon/ButtonOpenGate", "wait 3", "screen");
-            File.WriteAllText("/tmp/map2-explore.txt", output);
+            string output = Run(prefs, "screen", "mouse 900 400", "down", "mouse 700 400", "mouse 300 400", "up", "wait 1", Home, "wait 2");
+            string map = Screens(output)[0];
+
+            for (int i = 1; i <= 10; i++)
+                Assert.Contains("StarsNormal_2", Part(map, "  point_" + i));
+            Assert.Contains("Badge", Part(map, "  point_2"));
+            Assert.DoesNotContain("Badge", Part(map, "  point_3"));
+            Assert.Null(Part(map, "  point_11"));            // behind the closed gate
+            Assert.NotNull(Part(map, "  gate_1"));
+            Assert.Null(Part(map, "  zone_1"));              // the clouds over the reached zone are gone
+            Assert.NotNull(Part(map, "  zone_2"));
+            Assert.NotNull(Part(map, "ArtifactsBubble(Clone)"));
+            Assert.NotNull(Part(map, "SlotMachineBubble(Clone)"));
+            // dragging the map to the left moves the view right, and the place is kept
+            Assert.True((float)Saved(prefs)["MapLastPosX"] > 18.7f + 5f, "map scrolled: " + Saved(prefs)["MapLastPosX"]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void Job06_APointOpensThePlayWindowAndPlayLoadsTheBoard()
+        {
+            string prefs = Save(u => Progress(u, 2, 3));
+            string output = Run(prefs, "click Points/point_3", "wait 2", "screen",
+                "click UICanvas/play_window/PlayWindowPlayButton", "wait 8", "screen");
+            string[] screens = Screens(output);
+
+            Assert.Contains("LevelText text=\"level 3\"", Part(screens[0], "  play_window"));
+            Assert.Contains("PlayWindowPlayButton [button]", screens[0]);
+            Assert.Contains("match_3_main_menu", screens[1]);
+            Assert.Contains("LevelNameFlag", screens[1]);
+            Assert.Contains("text=\"level 3\"", Part(screens[1], "    LevelNameFlag"));
+            Assert.Null(Part(screens[1], "Points"));
+            Assert.Equal(3, (int)Saved(prefs)["CurrentLevelNumber"]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void Job12_AQuestDoneWithItsItemsPaysItsGoldAfterTheAfterQuestWindow()
+        {
+            string prefs = Save(u =>
+            {
+                Progress(u, 5, 3);
+                u["CurrentQuests"] = new JsonArray("MillersBread");   // 3 wheat and 20 food, for 50 gold
+                Put(u, "InventoryItems", Wheat, 5);
+                Put(u, "Resources", Food, 25);
+            });
+            string output = Run(prefs, "screen", "click QuestBubble(Clone)", "wait 1", "screen",
+                "click UICanvas/quest_window/QuestWindowButton", "wait 7", "screen",
+                "click UICanvas/afterquest_window/ButtonOk", "wait 3", "screen", Home, "wait 2");
+            string[] screens = Screens(output);
+            JsonObject saved = Saved(prefs);
+
+            Assert.Contains("particle", Part(screens[0], "QuestBubble(Clone)"));   // it can be done
+            Assert.Contains("QuestWindowButton [button]", Part(screens[1], "  quest_window"));
+            Assert.Contains("BonusNameText text=\"50 ", Part(screens[2], "  afterquest_window"));
+            Assert.Null(Part(screens[3], "  afterquest_window"));
+            Assert.Equal(150, (int)saved["Gold"]);
+            Assert.Empty(saved["CurrentQuests"].AsArray());
+            Assert.Equal(2, (int)Get(saved, "InventoryItems", Wheat.ToString()));
+            Assert.Equal(5f, (float)Get(saved, "Resources", Food.ToString()));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void Job13_AQuestGiversDialogueShowsItsSpeakersThenGivesTheQuest()
+        {
+            string prefs = Save(u => { Progress(u, 4, 3); u["NewQuests"] = new JsonArray("MillersBread"); });
+            string output = Run(prefs, "screen", "click NewQuestBubble(Clone)", "wait 1", "screen", "wait 8", "screen", Home, "wait 2");
+            string[] screens = Screens(output);
+
+            Assert.NotNull(Part(screens[0], "NewQuestBubble(Clone)"));
+            Assert.Null(Part(screens[0], "QuestBubble(Clone)"));
+            string dialog = Part(screens[1], "DialogsViewer");
+            Assert.Contains("  miller", dialog);                  // the giver speaks first, in a bubble
+            Assert.Contains("BubblePlace", dialog);
+            Assert.NotNull(Part(screens[2], "QuestBubble(Clone)"));
+            Assert.Null(Part(screens[2], "NewQuestBubble(Clone)"));
+            Assert.Equal(new[] { "MillersBread" }, Saved(prefs)["CurrentQuests"].AsArray().Select(q => (string)q));
+            Assert.Empty(Saved(prefs)["NewQuests"].AsArray());
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void Job14_AMapTutorialShowsOnceAndANewPlayerGetsAnArrowAtTheFirstPoint()
+        {
+            string prefs = Save(u => { Progress(u, 7, 3); u["Tutorials"] = true; u["TutorialsShowed"] = new JsonArray("17", "18"); });
+            string first = Run(prefs, "screen", "click UICanvas/tutor/ButtonOk", "wait 2", "screen", Home, "wait 2");
+            string second = Run(prefs, "screen");
+            string fresh = Run(Save(u => u["Tutorials"] = true), "screen");
+
+            Assert.Contains("text=\"tutor_19\"", Part(Screens(first)[0], "  tutor"));
+            Assert.Null(Part(Screens(first)[1], "  tutor"));
+            Assert.Contains("19", Saved(prefs)["TutorialsShowed"].AsArray().Select(t => (string)t));
+            Assert.Null(Part(Screens(second)[0], "  tutor"));
+            Assert.Contains("    arrow", Part(Screens(fresh)[0], "  point_1"));
+            Assert.DoesNotContain("Exception", first + second + fresh);
+        }
+
+        /// <summary>The gate popup's button says whether the gate can be unlocked.</summary>
+        static string GateButton(Action<JsonObject> edit, int gate)
+        {
+            string output = Run(Save(edit), "click Points/gate_" + gate, "wait 1", "screen");
+            string popup = Part(Screens(output)[0], "  gates_pop-up");
+            Assert.NotNull(popup);
+            return popup.Contains("UnlockGate") ? "unlock" : popup.Contains("LockedGate") ? "locked" : popup;
+        }
+
+        [Fact]
+        public void GateOpensOnlyWhenReachedWithItsStarsAndBadges()
+        {
+            // gate 1 (before level 11): 20 stars; gate 2 (before level 26): 50 stars and 2 badges
+            Assert.Equal("unlock", GateButton(u => { Progress(u, 10, 2); Put(u, "MapGatesProgress", 1, 1); }, 1));
+            Assert.Equal("locked", GateButton(u => { Progress(u, 10, 1); Put(u, "MapGatesProgress", 1, 1); u["Stars"] = 19; }, 1));
+            Assert.Equal("locked", GateButton(u => { Progress(u, 9, 3); }, 1));   // not reached yet
+            Assert.Equal("locked", GateButton(u => { Progress(u, 25, 3, 1); Put(u, "MapGatesProgress", 1, 2); Put(u, "MapGatesProgress", 2, 1); }, 2));
+            Assert.Equal("unlock", GateButton(u => { Progress(u, 25, 3, 1, 2); Put(u, "MapGatesProgress", 1, 2); Put(u, "MapGatesProgress", 2, 1); }, 2));
+        }
+
+        [Fact]
+        public void PointsTakeTheirStateFromTheSave()
+        {
+            string prefs = Save(u =>
+            {
+                Put(u, "MapPointsData", "1", Point(1, 1, 2));
+                Put(u, "MapPointsData", "2", Point(2, 2, 2, badge: true));
+                Put(u, "MapPointsData", "3", Point(3, 0, 1, shown: false));   // opened, not shown yet
+                u["Stars"] = 3;
+                u["Badges"] = 1;
+            });
+            string output = Run(prefs, "screen", Home, "wait 2");
+            string map = Screens(output)[0];
+
+            Assert.Contains("StarsNormal_0", Part(map, "  point_1"));
+            Assert.DoesNotContain("StarsNormal_1", Part(map, "  point_1"));
+            Assert.Contains("StarsGrayed_1", Part(map, "  point_1"));
+            Assert.DoesNotContain("Badge", Part(map, "  point_1"));
+            Assert.Contains("StarsNormal_1", Part(map, "  point_2"));
+            Assert.Contains("StarsGrayed_2", Part(map, "  point_2"));
+            Assert.Contains("Badge", Part(map, "  point_2"));
+            Assert.DoesNotContain("Stars", Part(map, "  point_3"));
+            Assert.DoesNotContain("Badge", Part(map, "  point_3"));
+            Assert.Null(Part(map, "  point_4"));
+            Assert.True((bool)Get(Saved(prefs), "MapPointsData", "3")["AnimationShowed"]);   // it appeared, once
+
+            // a point behind a gate shows once the gate is open
+            string gated = Run(Save(u => { Progress(u, 10, 3); Put(u, "MapGatesProgress", 1, 2); }), "screen");
+            Assert.NotNull(Part(Screens(gated)[0], "  point_11"));
+            Assert.Null(Part(Screens(gated)[0], "  gate_1"));
+        }
+
+        [Fact]
+        public void AQuestCanBeDoneOnlyWithAllItsItems()
+        {
+            Func<int, int, string> quest = (wheat, food) =>
+            {
+                string output = Run(Save(u =>
+                {
+                    Progress(u, 5, 3);
+                    u["CurrentQuests"] = new JsonArray("MillersBread");
+                    Put(u, "InventoryItems", Wheat, wheat);
+                    Put(u, "Resources", Food, food);
+                }), "screen", "click QuestBubble(Clone)", "wait 1", "screen");
+                string[] screens = Screens(output);
+                bool particle = Part(screens[0], "QuestBubble(Clone)").Contains("particle");
+                string button = Part(screens[1], "    QuestWindowButton");
+                return (particle ? "glow " : "") + (button.Contains("[button disabled]") ? "disabled" : "enabled");
+            };
+
+            Assert.Equal("glow enabled", quest(3, 20));
+            Assert.Equal("disabled", quest(2, 20));
+            Assert.Equal("disabled", quest(3, 19));
+            Assert.Equal("disabled", quest(0, 0));
+        }
+    }
+}
+
+namespace Game.Tests
+{
+    [CollectionDefinition("MapTools", DisableParallelization = true)]
+    public class MapToolsCollection
+    {
+    }
+
+    /// <summary>
+    /// Job 26: the debug levels list and the map editor, scenes that only the editor opens (no
+    /// button reaches them outside it), so the game runs in this process and loads them as the
+    /// editor would. The tests share the engine, so they run one at a time.
+    /// </summary>
+    [Collection("MapTools")]
+    public class MapToolsTests
+    {
+        static void Frames(float seconds)
+        {
+            for (int i = 0; i < Math.Max(1, (int)Math.Round(seconds * 60f)); i++)
+                UnityEngine.Engine.Step(1f / 60f);
+        }
+
+        static GameManager NewPlayer()
+        {
+            UnityEngine.PlayerPrefs.FilePath = HostProcess.NewPrefs();
+            Scenes.Register();
+            GameManager gm = Singleton<GameManager>.Instance;
+            Frames(0.1f);
+            gm.Settings.ResetSettings();
+            gm.Settings.User.Name = "Bob";
+            gm.Settings.AddHorse(0);
+            return gm;
+        }
+
+        [Fact]
+        public void Job26_TheLevelsListJumpsToTheChosenLevelAndTheMapRestoresTheLevelAfter()
+        {
+            GameManager gm = NewPlayer();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("LevelsListScene");
+            Frames(0.5f);
+            UnityEngine.Transform list = UnityEngine.GameObject.Find("LevelsList").transform;
+
+            Assert.Equal(200, list.childCount);
+            list.Find("LevelBtn_7").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Frames(6f);
+
+            Assert.Equal(UIConsts.SCENE_ID.MATCH3, gm.GameFlow.GetCurrentScene());
+            Assert.Equal(7, gm.Player.CurrentLevelNumber);
+            Assert.Equal(1, gm.Player.RestoreLevelNumberAfterLevelList);
+            UnityEngine.SceneManagement.SceneManager.LoadScene("MapScene");
+            Frames(1f);
+            Assert.Equal(1, gm.Player.CurrentLevelNumber);
+            Assert.Equal(0, gm.Player.RestoreLevelNumberAfterLevelList);
+        }
+
+        [Fact]
+        public void Job26_TheMapEditorShowsEveryPointAndDragsOne()
+        {
+            GameManager gm = NewPlayer();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("MapeditorScene");
+            Frames(1f);
+            MapEditorScript editor = UnityEngine.Camera.main.GetComponent<MapEditorScript>();
+
+            Assert.Equal(gm.GameData.XMLmapData.Items.Count, editor.Points.Count);
+            Assert.All(editor.Points.Values, p => Assert.True(p.gameObject.activeSelf && p.GetPointState() == MapConsts.MPS_WIN));
+            MapPoint point = editor.Points["5"];
+            UnityEngine.Vector3 start = point.transform.position;
+            UnityEngine.Vector3 at = UnityEngine.Camera.main.WorldToScreenPoint(start);
+            Commands.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", at.x, at.y));
+            // the point hears the press before the map's frame, as Unity sends mouse events first
+            UnityEngine.Input.SetMouseButton(0, true);
+            point.gameObject.SendMessage("OnMouseDown");
+            Frames(0.1f);
+            Commands.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", at.x + 100f, at.y));
+            Commands.Run("up");
+
+            Assert.True(point.transform.position.x > start.x + 1f, "dragged from " + start + " to " + point.transform.position);
+            Assert.Equal(start.y, point.transform.position.y, 3);
         }
     }
 }

@@ -85,9 +85,14 @@ namespace Game.Tests
             return Resources.Load<GameObject>(path);
         }
 
-        private static List<Sprite> Sprites(int count)
+        private static List<Sprite> Sprites(IEnumerable<string> names)
         {
-            return Enumerable.Range(0, count).Select(i => Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero)).ToList();
+            return names.Select(name =>
+            {
+                Sprite sprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
+                sprite.name = name;
+                return sprite;
+            }).ToList();
         }
 
         private static bool _partsMade;
@@ -105,22 +110,43 @@ namespace Game.Tests
                 return;
             }
             _partsMade = true;
-            int craftItems = Enum.GetValues(typeof(GameData.CraftItemType)).Length;
+            string[] craftItems = Enum.GetNames(typeof(GameData.CraftItemType));
             Prefab("Prefabs/UI/blacksmith/BlacksmithSlot").GetComponent<BlacksmithSlot>().AveilableIcons = Sprites(craftItems);
             Prefab("Prefabs/UI/blacksmith").transform.Find("BlacksmithPopup").GetComponent<BlacksmithPopup>().AveilableIcons = Sprites(craftItems);
+            // the craft button's two hints: materials missing, no royal commendation
+            GameObject craftButton = Prefab("Prefabs/UI/blacksmith").transform.Find("BlacksmithPopup/ButtonCraft").gameObject;
+            if (craftButton.GetComponents<PopupTrigger>().Length == 0)
+            {
+                craftButton.AddComponent<PopupTrigger>().TextId = "MissingMaterials";
+                craftButton.AddComponent<PopupTrigger>().TextId = "NoCommendation";
+            }
 
             // the reward card: a picture for each reward it shows
-            Prefab("Prefabs/Quests/AfterQuestPopup").transform.Find("AfterQuestWindowInnerData").GetComponent<AfterQuestWindowInnerData>().RewardSprites = Sprites(42);
+            Prefab("Prefabs/Quests/AfterQuestPopup").transform.Find("AfterQuestWindowInnerData").GetComponent<AfterQuestWindowInnerData>().RewardSprites = Sprites(Enumerable.Range(0, 42).Select(i => "Reward_" + i));
             // a shop slot: the pictures of each shop item, by name
             ItemSlotUIController shopSlot = Prefab("Prefabs/UI/shop/ItemSlot").GetComponent<ItemSlotUIController>();
             shopSlot.IconsNames = Enum.GetNames(typeof(GameData.ShopItemType)).ToList();
-            shopSlot.AmountIcons = Sprites(shopSlot.IconsNames.Count);
-            shopSlot.DescrIcons = Sprites(shopSlot.IconsNames.Count);
+            shopSlot.AmountIcons = Sprites(shopSlot.IconsNames.Select(name => name + "_amount"));
+            shopSlot.DescrIcons = Sprites(shopSlot.IconsNames);
 
             Transform menu = Prefab("Prefabs/UI/map_main_menu").transform;
             menu.Find("HeartDock").GetComponent<HeartDock>();
+            menu.Find("GoldDock").GetComponent<GoldDock>();
             menu.Find("HorseFoodMeterDock").GetComponent<HorseFoodMeterDock>();
-            menu.Find("HorseAvatarDock").GetComponent<HorseAvatarDock>();
+            menu.Find("HorseStaminaMeterDock").GetComponent<HorseStaminaMeterDock>();
+            HorseAvatarDock avatar = menu.Find("HorseAvatarDock").GetComponent<HorseAvatarDock>();
+            avatar.Buttons = Enumerable.Range(0, 4).Select(i => menu.Find("HorseAvatarDock/Button_" + i).gameObject).ToList();
+            // the docks' buttons call the dock's method named after them (a placeholder adds the asked component)
+            foreach (string button in new[] { "HeartDock/PlusButton", "GoldDock/PlusButton", "HorseFoodMeterDock/Base/PlusButton", "HorseStaminaMeterDock/Base/PlusButton",
+                "HorseAvatarDock/Button_0", "HorseAvatarDock/Button_1", "HorseAvatarDock/Button_2", "HorseAvatarDock/Button_3" })
+            {
+                menu.Find(button).GetComponent<UIButton>();
+            }
+
+            // the horse state window's pictures of the horses, by name
+            SpritesKeeper horses = Prefab("Prefabs/UI/horse_state").transform.Find("HorseStateWindowFon").GetComponent<SpritesKeeper>();
+            horses.Names = Enumerable.Range(0, 3).Select(i => "horse_" + i).ToList();
+            horses.Sprites = Sprites(horses.Names);
 
             Transform machine = Prefab("Prefabs/UI/slot_machine").transform.Find("SlotMachineObj/SlotMachine");
             machine.Find("RemainingTokens/TokenCount");
@@ -219,7 +245,8 @@ namespace Game.Tests
             UserData user = OnMap(u => u.Gold = 30);
             int feathers = user.Feathers;
 
-            Open(UIConsts.FORM_ID.SHOP, ("tab", "gold"));
+            Commands.Click("UICanvas/map_main_menu/GoldDock/PlusButton");
+            Frames(1.5f);
             Commands.Click("UICanvas/shop/ShopTabButton_2");
             Commands.Click("UICanvas/shop/ShopScrollRect/ItemsMaskObject/ItemsSlotsContainer_1/ItemSlot/ButtonBuy");
             Frames(1f);
@@ -277,20 +304,22 @@ namespace Game.Tests
                 u.Feathers = 1;
             });
             Assert.Equal(GameData.HorseState.Malnourished, user.HorseCurrentState);
-            Open(UIConsts.FORM_ID.HORSE_STATE);
+            Commands.Click("UICanvas/map_main_menu/HorseAvatarDock/Button_2");
+            Frames(1.5f);
             Assert.Contains("is malnourished", TextAt("UICanvas/horse_state/HorseStateWindowFon/Text"));
 
             float food = user.HorseFoodTimer;
-            Find<HorseFoodMeterDock>("UICanvas/map_main_menu/HorseFoodMeterDock").PlusButtonOnClick();
+            Commands.Click("UICanvas/map_main_menu/HorseFoodMeterDock/Base/PlusButton");
             Assert.Equal(0f, user.Resources[ResourceType.Food]);
             Assert.True(user.HorseFoodTimer > food);
 
             user.HorseFoodTimer = 0f;
             GameManager.Instance.Settings.UpdateHorseState();
             Assert.Equal(GameData.HorseState.Dying, user.HorseCurrentState);
-            Find<HorseFoodMeterDock>("UICanvas/map_main_menu/HorseFoodMeterDock").PlusButtonOnClick();
+            Frames(1f);
+            Commands.Click("UICanvas/map_main_menu/HorseFoodMeterDock/Base/PlusButton");
             Frames(0.5f);
-            Find<Transform>("UICanvas/map_main_menu/HorseAvatarDock").GetComponentInChildren<HorseFeatherPopup>().FeatherButtonOnClick();
+            Commands.Click("UICanvas/map_main_menu/HorseAvatarDock/HorseFeatherPopupPrefab(Clone)/FeatherButton");
 
             Assert.Equal(0, user.Feathers);
             Assert.Equal(GameData.HorseState.Healthy, user.HorseCurrentState);
@@ -302,6 +331,11 @@ namespace Game.Tests
         {
             UserData user = OnMap(u => u.Feathers = 1);
 
+            // level 1's play window, and the play request that starts the level
+            Commands.Run("down");
+            Commands.Click("Points/point_1");
+            Commands.Run("up");
+            Frames(2f);
             Open(UIConsts.FORM_ID.PLAY_WINDOW, ("play", true));
             Assert.Equal(Consts.MAX_LIVES_COUNT - 1, user.Lives);
             Assert.True((DateTime.Now - new DateTime(user.LivesStartCounterTime)).TotalMinutes < 1);
@@ -314,9 +348,9 @@ namespace Game.Tests
 
             user.Lives = 1;
             GameManager.Instance.EventManager.CallOnLivesCountChangedEvent(new EventData("OnLivesCountChangedEvent"));
-            Find<HeartDock>("UICanvas/map_main_menu/HeartDock").PlusButtonOnClick();
+            Commands.Click("UICanvas/map_main_menu/HeartDock/PlusButton");
             Frames(0.5f);
-            Find<Transform>("UICanvas/map_main_menu/HeartDock").GetComponentInChildren<LivesFeatherPopup>().FeatherButtonOnClick();
+            Commands.Click("UICanvas/map_main_menu/HeartDock/LivesFeatherPopup(Clone)/FeatherButton");
 
             Assert.Equal(Consts.MAX_LIVES_COUNT, user.Lives);
             Assert.Equal(0, user.Feathers);
