@@ -86,7 +86,8 @@ public static class Commands
             Console.WriteLine("no active object at " + path);
             return;
         }
-        if (hovered != go)
+        // Only world objects take OnMouse* messages; a click on the UI leaves the hovered one be.
+        if (hovered != go && !UnderCanvas(go.transform))
         {
             if (hovered != null)
                 hovered.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
@@ -106,6 +107,20 @@ public static class Commands
         go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
         go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
         Engine.Step(Program.FrameTime);
+    }
+
+    /// <summary>Whether the object has a T, without GetComponent (which fills placeholders).</summary>
+    static bool Has<T>(Transform t)
+    {
+        return t.GetComponents<Component>().OfType<T>().Any();
+    }
+
+    static bool UnderCanvas(Transform t)
+    {
+        for (; t != null; t = t.parent)
+            if (Has<Canvas>(t))
+                return true;
+        return false;
     }
 
     static void Send<T>(GameObject go, Action<T> call) where T : class
@@ -160,7 +175,7 @@ public static class Commands
             else if (c is CanvasGroup group && group.alpha < 1f) sb.Append(" alpha=").Append(group.alpha.ToString("0.##"));
         }
         // A form or popup under the canvas shows where its slide tween has put it.
-        if (depth == 1 && t.parent.GetComponent<Canvas>() != null && t.localPosition != Vector3.zero)
+        if (depth == 1 && Has<Canvas>(t.parent) && t.localPosition != Vector3.zero)
             sb.Append(" at=(").Append(t.localPosition.x.ToString("0.#")).Append(", ").Append(t.localPosition.y.ToString("0.#")).Append(')');
         sb.AppendLine();
         for (int i = 0; i < t.childCount; i++)

@@ -5,7 +5,8 @@
  * from the saved data, completing a quest with items. Each runs the host as a process on a save
  * made for it: a new player's save, written by the host once, with the player's progress edited in
  * (the game keeps its settings as compressed JSON in the prefs file), and reads what `screen`
- * prints and what the game saved.
+ * prints and what the game saved. MapTestsInProcess runs the game in this process for what the
+ * host's commands can't reach: the levels list and the map editor (26), and a gate's popup button.
  */
 using System;
 using System.IO;
@@ -121,6 +122,7 @@ namespace Game.Tests
         public void Job05_MapShowsWonPointsWithStarsBadgesBubblesAndAClosedGate_AndScrolls()
         {
             string prefs = Save(u => { Progress(u, 10, 3, 2); Put(u, "MapGatesProgress", 1, 1); });
+            float x = (float)Saved(prefs)["MapLastPosX"];
             string output = Run(prefs, "screen", "mouse 900 400", "down", "mouse 700 400", "mouse 300 400", "up", "wait 1", Home, "wait 2");
             string map = Screens(output)[0];
 
@@ -135,8 +137,30 @@ namespace Game.Tests
             Assert.NotNull(Part(map, "ArtifactsBubble(Clone)"));
             Assert.NotNull(Part(map, "SlotMachineBubble(Clone)"));
             // dragging the map to the left moves the view right, and the place is kept
-            Assert.True((float)Saved(prefs)["MapLastPosX"] > 18.7f + 5f, "map scrolled: " + Saved(prefs)["MapLastPosX"]);
+            Assert.True((float)Saved(prefs)["MapLastPosX"] > x + 5f, "map scrolled from " + x + " to " + Saved(prefs)["MapLastPosX"]);
             Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void Job05_UpgradesBoatAndCautionFollowTheSave()
+        {
+            string weak = Run(Save(u =>
+            {
+                Progress(u, 9, 3);
+                Put(u, "UpgradesProgress", "Casino", 0);
+                u["HorseFoodTimer"] = 1f;            // a starving horse: the caution marker at the newest point
+            }), "wait 1", "screen");
+            string fine = Run(Save(u => { Progress(u, 9, 3); Put(u, "UpgradesProgress", "Boat", 0); }), "wait 1", "screen");
+            string map = Screens(weak)[0], map2 = Screens(fine)[0];
+
+            Assert.Contains("  Casino", Part(map, "Upgrades"));
+            Assert.DoesNotContain("  Mine", Part(map, "Upgrades"));
+            Assert.Null(Part(map, "Boat"));
+            Assert.NotNull(Part(map, "Caution"));
+            Assert.DoesNotContain("  Casino", Part(map2, "Upgrades"));
+            Assert.NotNull(Part(map2, "Boat"));
+            Assert.Null(Part(map2, "Caution"));
+            Assert.DoesNotContain("Exception", weak + fine);
         }
 
         [Fact]
@@ -185,6 +209,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job12_AQuestsUpgradeRewardOpensTheCasinoWithItsTutorialAndArrow()
+        {
+            string prefs = Save(u =>
+            {
+                Progress(u, 9, 3);
+                u["Tutorials"] = true;
+                u["TutorialsShowed"] = new JsonArray("17", "18", "19", "29");
+                u["CurrentQuests"] = new JsonArray("RoyalCommission");   // 30 stone and 2 iron ore, for the casino
+                Put(u, "InventoryItems", (int)GameData.ItemType.iron_ore, 2);
+                Put(u, "Resources", (int)ResourceType.Stone, 30);
+            });
+            string output = Run(prefs, "screen", "click QuestBubble(Clone)", "wait 1", "click UICanvas/quest_window/QuestWindowButton", "wait 7",
+                "click UICanvas/afterquest_window/ButtonOk", "wait 6", "screen", "click UICanvas/tutor/ButtonOk", "wait 3", "screen", Home, "wait 2");
+            string[] screens = Screens(output);
+            JsonObject saved = Saved(prefs);
+
+            Assert.DoesNotContain("  Casino", Part(screens[0], "Upgrades"));
+            Assert.Contains("  Casino", Part(screens[1], "Upgrades"));
+            Assert.Contains("image=tutor_23", Part(screens[1], "  tutor"));
+            Assert.Contains("  arrow", Part(screens[2], "SlotMachineBubble(Clone)"));
+            Assert.Equal(0, (int)Get(saved, "UpgradesProgress", "Casino"));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void Job13_AQuestGiversDialogueShowsItsSpeakersThenGivesTheQuest()
         {
             string prefs = Save(u => { Progress(u, 4, 3); u["NewQuests"] = new JsonArray("MillersBread"); });
@@ -211,7 +260,7 @@ namespace Game.Tests
             string second = Run(prefs, "screen");
             string fresh = Run(Save(u => u["Tutorials"] = true), "screen");
 
-            Assert.Contains("text=\"tutor_19\"", Part(Screens(first)[0], "  tutor"));
+            Assert.Contains("image=tutor_19", Part(Screens(first)[0], "  tutor"));
             Assert.Null(Part(Screens(first)[1], "  tutor"));
             Assert.Contains("19", Saved(prefs)["TutorialsShowed"].AsArray().Select(t => (string)t));
             Assert.Null(Part(Screens(second)[0], "  tutor"));
@@ -225,7 +274,7 @@ namespace Game.Tests
             string output = Run(Save(edit), "click Points/gate_" + gate, "wait 1", "screen");
             string popup = Part(Screens(output)[0], "  gates_pop-up");
             Assert.NotNull(popup);
-            return popup.Contains("UnlockGate") ? "unlock" : popup.Contains("LockedGate") ? "locked" : popup;
+            return popup.Contains("ButtonOpenGate [button]") ? "unlock" : popup.Contains("ButtonOpenGate [button disabled]") ? "locked" : popup;
         }
 
         [Fact]
@@ -299,18 +348,19 @@ namespace Game.Tests
 
 namespace Game.Tests
 {
-    [CollectionDefinition("MapTools", DisableParallelization = true)]
-    public class MapToolsCollection
+    [CollectionDefinition("MapTestsInProcess", DisableParallelization = true)]
+    public class MapTestsInProcessCollection
     {
     }
 
     /// <summary>
-    /// Job 26: the debug levels list and the map editor, scenes that only the editor opens (no
-    /// button reaches them outside it), so the game runs in this process and loads them as the
-    /// editor would. The tests share the engine, so they run one at a time.
+    /// Map tests with the game in this process: the debug levels list and the map editor (job 26),
+    /// scenes that only the editor opens (no button reaches them outside it), loaded as the editor
+    /// would; and a gate opened by its popup's button while the pointer stays on the gate. The tests
+    /// share the engine, so they run one at a time.
     /// </summary>
-    [Collection("MapTools")]
-    public class MapToolsTests
+    [Collection("MapTestsInProcess")]
+    public class MapTestsInProcess
     {
         static void Frames(float seconds)
         {
@@ -349,6 +399,35 @@ namespace Game.Tests
             Frames(1f);
             Assert.Equal(1, gm.Player.CurrentLevelNumber);
             Assert.Equal(0, gm.Player.RestoreLevelNumberAfterLevelList);
+        }
+
+        /// <summary>
+        /// The gate popup's button, pressed while the pointer stays over the gate (the popup sits on
+        /// it; the host's click would make the pointer leave the gate, which hides the popup).
+        /// </summary>
+        [Fact]
+        public void Job05_WinningUpToAGateReachesItAndItsStarsOpenIt()
+        {
+            GameManager gm = NewPlayer();
+            UserData user = gm.Settings.User;
+            user.Tutorials = false;
+            for (int i = 1; i <= 10; i++)
+                user.OnWinLevel(i.ToString(), 2, false, 100);
+            Assert.Equal(1, user.MapGatesProgress[1]);
+            UnityEngine.SceneManagement.SceneManager.LoadScene("MapScene");
+            Frames(3f);
+            MapScript map = UnityEngine.Camera.main.GetComponent<MapScript>();
+            Assert.False(map.Points["11"].gameObject.activeSelf);
+
+            UnityEngine.GameObject.Find("Points/gate_1").SendMessage("OnMouseEnter");
+            Frames(0.5f);
+            UnityEngine.GameObject.Find("UICanvas/gates_pop-up/GatesPopUpFon/ButtonOpenGate").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Frames(3f);
+
+            Assert.Equal(2, user.MapGatesProgress[1]);
+            Assert.True(map.Points["11"].gameObject.activeSelf);
+            Assert.False(map.Points["11"].IsBlocked());
+            Assert.Equal(MapConsts.MPS_ACTIVE, map.Points["11"].GetPointState());
         }
 
         [Fact]

@@ -1,0 +1,140 @@
+/*
+ * The extra jobs, each run from the start as a player would, with the host as a process: the
+ * credits scene from the options and the narrated ending on the map once level 200 is won (25),
+ * the board cheats typed during a level (26), the Glow SDK found at the splash (29), and a
+ * challenge level played through its play window's no-ad path with the analytics calls printed
+ * (30). A save is a new player's, written by the host once, with the player's progress edited in
+ * (the game keeps its settings as compressed JSON in the prefs file).
+ */
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ExtrasTests
+    {
+        const string NameField = "UICanvas/new_user_window/NewUserWindowFon/InputField";
+        const string NameOk = "UICanvas/new_user_window/NewUserButtonOkForce";
+
+        static readonly Lazy<string> NewPlayerSave = new Lazy<string>(() =>
+        {
+            string prefs = HostProcess.NewPrefs();
+            HostProcess.Run(prefs, "wait 5", "type " + NameField + " Alice", "click " + NameOk, "wait 1");
+            return File.ReadAllText(prefs);
+        });
+
+        /// <summary>A prefs file with Alice's save, a horse chosen, and the given map points.</summary>
+        static string Save(params (int id, int state)[] points)
+        {
+            JsonNode prefs = JsonNode.Parse(NewPlayerSave.Value);
+            JsonNode settings = JsonNode.Parse(GZipHelper.Decompress((string)prefs["strings"]["SilverTale"]));
+            JsonObject user = settings["Users"]["values"][0].AsObject();
+            user["HorseType"] = 0;
+            foreach (var (id, state) in points)
+            {
+                user["MapPointsData"]["keys"].AsArray().Add(id.ToString());
+                user["MapPointsData"]["values"].AsArray().Add(new JsonObject
+                {
+                    ["Id"] = id.ToString(), ["Stars"] = state == 2 ? 3 : 0, ["State"] = state, ["Badge"] = false,
+                    ["AnimationShowed"] = true, ["MaxPoints"] = 0, ["DepletedResourceVeins"] = new JsonArray(),
+                    ["OpenedTreasureChests"] = new JsonArray(), ["DestroyedRocks"] = new JsonArray(),
+                });
+            }
+            prefs["strings"]["SilverTale"] = GZipHelper.Compress(settings.ToJsonString());
+            string path = HostProcess.NewPrefs();
+            File.WriteAllText(path, prefs.ToJsonString());
+            return path;
+        }
+
+        /// <summary>What each `screen` command printed, in order.</summary>
+        static string[] Screens(string output)
+        {
+            return output.Split("> screen").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
+        }
+
+        static string[] Keys(string word)
+        {
+            return word.Select(c => "key " + c).ToArray();
+        }
+
+        [Fact]
+        public void Job25_CreditsScrollBackToTheMenu_AndTheEndingPlaysOnceLevel200IsWon()
+        {
+            string credits = HostProcess.Run(HostProcess.NewPrefs(), "wait 5", "type " + NameField + " Alice", "click " + NameOk,
+                "wait 1", "click UICanvas/main_menu/ButtonOptions", "wait 1", "click UICanvas/options_window/ButtonCredits",
+                "wait 1", "screen", "wait 3", "screen");
+            string[] screens = Screens(credits);
+            Assert.Contains("  credits", screens[0]);
+            Assert.Contains("ImageA image=AvailableSprites_0", screens[0]);
+            Assert.DoesNotContain("main_menu", screens[0]);
+            Assert.Contains("main_menu", screens[1]);
+
+            string prefs = Save((200, 2));
+            string ending = HostProcess.Run(prefs, "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 5", "screen",
+                "click UICanvas/outro/Outro/ButtonOk", "wait 2", "screen",
+                "click UICanvas/outro/Outro/ButtonOk", "wait 2", "click UICanvas/outro/Outro/ButtonOk", "wait 2", "screen");
+            screens = Screens(ending);
+            Assert.Contains("AText text=\"outro_0\"", screens[0]);
+            Assert.Contains("outro_shadow", screens[0]);
+            Assert.Contains("AText text=\"outro_1\"", screens[1]);
+            Assert.DoesNotContain("  outro\n", screens[2].Replace("\r", ""));
+            Assert.Contains("confirm_window", screens[2]);
+            Assert.DoesNotContain("Exception", credits + ending);
+        }
+
+        [Fact]
+        public void Job26_CheatsTypedOnTheBoardTurnOnThenAddMovesAndWin()
+        {
+            string prefs = Save();
+            string output = HostProcess.Run(prefs, new[] { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 5",
+                "click Points/point_1", "wait 2", "click UICanvas/play_window/PlayWindowPlayButton", "wait 6", "screen" }
+                .Concat(Keys("cheats")).Concat(new[] { "wait 0.5", "screen" })
+                .Concat(Keys("moves")).Concat(new[] { "wait 2", "screen" })
+                .Concat(Keys("win")).Concat(new[] { "wait 8", "screen" }).ToArray());
+            string[] screens = Screens(output);
+
+            Assert.Contains("CounterText text=\"35\"", screens[0]);
+            Assert.DoesNotContain("ButtonSelectLevel", screens[0]);
+            Assert.Contains("CHEATS: on", output);
+            Assert.Contains("Text text=\"Cheats enabled!\"", screens[1]);
+            Assert.Contains("ButtonSelectLevel [button]", screens[1]);
+            Assert.Contains("CHEAT: moves", output);
+            Assert.Contains("CounterText text=\"45\"", screens[2]);
+            Assert.Contains("CHEAT: win", output);
+            Assert.Contains("statistic_window", screens[3]);
+            Assert.Contains("StatisticWindowSendServerButton [button]", screens[3]);
+        }
+
+        [Fact]
+        public void Job29_TheSplashFindsTheGlowSdkVersion3()
+        {
+            string output = HostProcess.Run(HostProcess.NewPrefs(), "wait 1", "screen", "wait 4");
+
+            Assert.Contains("Found Glow Unity SDK API version: 3", output);
+            Assert.DoesNotContain("Could not find SDK library", output);
+            Assert.DoesNotContain("version mismatch", output);
+            Assert.Contains("splash_window", Screens(output)[0]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void Job30_AChallengePlaysWithoutAnAdAndTheAnalyticsArePrinted()
+        {
+            string prefs = Save((10, 1));
+            string output = HostProcess.Run(prefs, "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 5",
+                "click Points/point_10", "wait 2", "screen", "click UICanvas/challenge_play_window/PlayWindowPlayButton",
+                "wait 6", "screen");
+            string[] screens = Screens(output);
+
+            Assert.Contains("challenge_play_window", screens[0]);
+            Assert.Contains("Analytics: LevelStarted level=challenge_1", output);
+            Assert.Contains("LevelNameFlag", screens[1]);
+            Assert.Contains("text=\"level 10\"", screens[1]);
+            Assert.DoesNotContain("Ads stand-in", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+    }
+}
