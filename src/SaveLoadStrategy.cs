@@ -357,7 +357,7 @@ public class SaveLoadStrategy : IBoardStrategy
         eData.Data["Load"] = true;
         Singleton<GameManager>.Instance.EventManager.CallOnObstacleItemSaveLoadEvent(eData);
 
-        Singleton<GameManager>.Instance.EventManager.CallOnPointsCountChangedEvent(new EventData("OnPointsCountChangedEvent"));
+        // The score dock shows the restored points itself once the board is ready (its Init).
         board.SetMustRefresh(data.ActiveArea, RefreshType.RT_Normal);
     }
 
