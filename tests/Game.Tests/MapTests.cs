@@ -6,7 +6,7 @@
  * made for it: a new player's save, written by the host once, with the player's progress edited in
  * (the game keeps its settings as compressed JSON in the prefs file), and reads what `screen`
  * prints and what the game saved. MapTestsInProcess runs the game in this process for what the
- * host's commands can't reach: the levels list and the map editor (26), and a gate's popup button.
+ * host's commands can't reach: the levels list and the map editor (26), and winning up to a gate.
  */
 using System;
 using System.IO;
@@ -278,6 +278,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job05_AGateOpensFromItsPopupAndShowsThePointBehindIt()
+        {
+            string prefs = Save(u => { Progress(u, 10, 2); Put(u, "MapGatesProgress", 1, 1); });
+            string output = Run(prefs, "click Points/gate_1", "wait 1", "screen", "click UICanvas/gates_pop-up/GatesPopUpFon/ButtonOpenGate", "wait 5", "screen");
+            string[] screens = Screens(output);
+
+            Assert.Contains("ButtonOpenGate [button]", Part(screens[0], "  gates_pop-up"));
+            Assert.NotNull(Part(screens[1], "  point_11"));
+        }
+
+        [Fact]
         public void GateOpensOnlyWhenReachedWithItsStarsAndBadges()
         {
             // gate 1 (before level 11): 20 stars; gate 2 (before level 26): 50 stars and 2 badges
@@ -401,10 +412,6 @@ namespace Game.Tests
             Assert.Equal(0, gm.Player.RestoreLevelNumberAfterLevelList);
         }
 
-        /// <summary>
-        /// The gate popup's button, pressed while the pointer stays over the gate (the popup sits on
-        /// it; the host's click would make the pointer leave the gate, which hides the popup).
-        /// </summary>
         [Fact]
         public void Job05_WinningUpToAGateReachesItAndItsStarsOpenIt()
         {
