@@ -1,5 +1,5 @@
 /*
- * The host's typed commands: wait, click, mouse, down, up, key, type, screen, quit.
+ * The host's typed commands: wait, click, mouse, down, up, key, type, screen, scene, quit.
  */
 using System;
 using System.Collections.Generic;
@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public static class Commands
@@ -33,6 +34,7 @@ public static class Commands
             case "key": Input.PressKey(arg); Engine.Step(Program.FrameTime); break;
             case "type": Type(arg); break;
             case "screen": Console.Write(Screen()); break;
+            case "scene": SceneManager.LoadScene(arg); Engine.Step(Program.FrameTime); break;
             case "quit": return false;
             default: Console.WriteLine("unknown command: " + parts[0]); break;
         }
