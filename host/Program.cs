@@ -35,6 +35,7 @@ public static class Program
     {
         PlayerPrefs.FilePath = Path.GetFullPath(prefsFile);
         Scenes.Register();
+        Prefabs.Make();
         SceneManager.LoadScene(UIConsts.SCENE_NAMES[0]);
         Engine.Step(FrameTime);
     }

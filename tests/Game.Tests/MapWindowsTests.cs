@@ -5,11 +5,14 @@
  * the lives' timer and feather. The game runs in this process on the map scene that the host
  * builds. Parts that the editor's prefabs hold and no code asks for (the map menu's docks, the slot
  * machine's reels) are put on the cached blank prefabs first, as the prefabs would have them. The
- * tests share the engine, so they run one at a time.
+ * tests share the engine, so they run one at a time. The Host tests run the host as a process
+ * instead, a new player clicking through the windows with the host's own prefab parts.
  */
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -355,6 +358,80 @@ namespace Game.Tests
             Assert.Equal(Consts.MAX_LIVES_COUNT, user.Lives);
             Assert.Equal(0, user.Feathers);
             Assert.Equal(Consts.MAX_LIVES_COUNT + "", TextAt("UICanvas/map_main_menu/HeartDock/CountText"));
+        }
+
+        /// <summary>A new player, Alice, to the map with her horse Bolt, past the map's first dialogue.</summary>
+        private static readonly string[] NewPlayerToMap = new[] { "wait 5", "type UICanvas/new_user_window/NewUserWindowFon/InputField Alice",
+            "click UICanvas/new_user_window/NewUserButtonOkForce", "wait 2", "click UICanvas/main_menu/ButtonPlay", "wait 6",
+            "click UICanvas/intro(Clone)/ButtonSkip", "wait 20", "click UICanvas/horse_selection/ButtonHorse_1", "wait 2",
+            "type UICanvas/input_window/InputWindowFon/InputField Bolt", "wait 2" }
+            .Concat(Enumerable.Repeat(new[] { "down", "up", "wait 1.5" }, 6).SelectMany(c => c)).ToArray();
+
+        private static readonly string[] OpenSlotMachine = { "down", "click SlotMachineBubble(Clone)", "up", "wait 2" };
+
+        /// <summary>What each `screen` command printed, in order.</summary>
+        private static string[] Screens(string output)
+        {
+            return output.Split("> screen").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
+        }
+
+        [Fact]
+        public void Host_Job15_APickedSlotIsCraftedFromHeldMaterials()
+        {
+            // the new player's save, with the bomb's materials gathered (the game keeps it as compressed JSON)
+            string prefs = HostProcess.NewPrefs();
+            HostProcess.Run(prefs, NewPlayerToMap);
+            JsonNode file = JsonNode.Parse(File.ReadAllText(prefs));
+            JsonNode settings = JsonNode.Parse(GZipHelper.Decompress((string)file["strings"]["SilverTale"]));
+            JsonNode user = settings["Users"]["values"][0];
+            user["InventoryItems"]["values"][(int)GameData.ItemType.coal] = 1;
+            user["InventoryItems"]["values"][(int)GameData.ItemType.arcane_cinders] = 1;
+            user["Resources"]["values"][(int)ResourceType.Stone] = 5;
+            file["strings"]["SilverTale"] = GZipHelper.Compress(settings.ToJsonString());
+            File.WriteAllText(prefs, file.ToJsonString());
+
+            string output = HostProcess.Run(prefs, new[] { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 6",
+                "down", "click BlacksmithBubble(Clone)", "up", "wait 2" }
+                .Concat(Enumerable.Repeat(new[] { "down", "up", "wait 1.5" }, 4).SelectMany(c => c))
+                .Concat(new[] { "click UICanvas/blacksmith/SlotsContainer/BlacksmithSlot/_trigger", "wait 0.5", "screen",
+                    "click UICanvas/blacksmith/BlacksmithPopup/ButtonCraft", "wait 6", "screen" }).ToArray());
+            string[] screens = Screens(output);
+
+            Assert.Contains("Text_Name text=\"Bomb\"", screens[0]);
+            Assert.Contains("ButtonCraft [button]", screens[0]);
+            Assert.Contains("BlacksmithCommodation\n      Text text=\"4\"", screens[1].Replace("\r", ""));
+            Assert.Contains("SoldOutText\n", screens[1].Replace("\r", ""));
+            Assert.Contains("BonusNameText text=\"Bomb\"", screens[1]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void Host_Job19_TodaysRewardIsCollectedFromTheSlotMachinesCalendar()
+        {
+            string output = HostProcess.Run(HostProcess.NewPrefs(), NewPlayerToMap.Concat(OpenSlotMachine)
+                .Concat(new[] { "click UICanvas/slot_machine/SlotMachineObj/SlotMachine/btnDailyRewards", "wait 3", "screen",
+                    "click UICanvas/daily_rewards/SlotsContainer/DailyRewardsSlot_1/ButtonSlot", "wait 3", "screen" }).ToArray());
+            string[] screens = Screens(output);
+
+            Assert.Contains("DailyRewardsSlot_1\n        SunburstPrefab(Clone)\n        ButtonSlot [button]", screens[0].Replace("\r", ""));
+            Assert.DoesNotContain("ButtonSlot", screens[1]);
+            Assert.DoesNotContain("SunburstPrefab", screens[1]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void Host_Job20_TheSpinKnobSpendsATokenAndPays()
+        {
+            string output = HostProcess.Run(HostProcess.NewPrefs(), NewPlayerToMap.Concat(OpenSlotMachine)
+                .Concat(new[] { "screen", "click UICanvas/slot_machine/SlotMachineObj/SlotMachine/knobeUp", "wait 12", "screen" }).ToArray());
+            string[] screens = Screens(output);
+
+            Assert.Contains("TokenCount text=\"1\"", screens[0]);
+            Assert.Contains("Analytics: SpendResource currency=Token amount=1 itemType=SlotMachine", output);
+            Assert.Contains("TokenCount text=\"Buy more\"", screens[1]);
+            Assert.Contains("AfterQuestPopup(Clone) [button]", screens[1]);
+            Assert.Matches("BonusNameText text=\"[^\"]+\"", screens[1]);
+            Assert.DoesNotContain("Exception", output);
         }
     }
 }
