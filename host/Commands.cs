@@ -61,12 +61,16 @@ public static class Commands
         return null;
     }
 
+    /// <summary>The active child of that name; "name[N]" picks the Nth of several (from 0).</summary>
     static Transform Child(Transform parent, string name)
     {
+        int nth = 0, open = name.LastIndexOf('[');
+        if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out nth))
+            name = name.Substring(0, open);
         for (int i = 0; i < parent.childCount; i++)
         {
             Transform child = parent.GetChild(i);
-            if (child.name == name && child.gameObject.activeSelf)
+            if (child.name == name && child.gameObject.activeSelf && nth-- == 0)
                 return child;
         }
         return null;

@@ -107,7 +107,7 @@ public class MapMainMenuWindowUIController : BaseUIController {
 	public void ButtonMenuOnClick() {
 		EventData eData = new EventData("OnOpenFormNeededEvent");
 		eData.Data["form"] = UIConsts.FORM_ID.OPTIONS_WINDOW;
-		eData.Data["scene"] = "match3";
+		eData.Data["scene"] = "map";
 		Singleton<GameManager>.Instance.EventManager.CallOnOpenFormNeededEvent(eData);
 	}
 
