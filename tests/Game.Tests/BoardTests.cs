@@ -10,11 +10,10 @@
  */
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.Saves;
 
 namespace Game.Tests
 {
@@ -23,62 +22,6 @@ namespace Game.Tests
         // The board's cells on the 1280x720 screen are 73.67 by 73.5 pixels; a normal level's columns
         // start 20 pixels in, a cave's or challenge's half a cell further; rows 16.5 pixels up.
         const float CellW = 73.67f, CellH = 73.5f, NormalX = 20f, SpecialX = 57f, RowY = 16.5f;
-
-        static readonly Lazy<string> NewPlayerSave = new Lazy<string>(() =>
-        {
-            string prefs = HostProcess.NewPrefs();
-            HostProcess.Run(prefs, "wait 5", "type UICanvas/new_user_window/NewUserWindowFon/InputField Alice",
-                "click UICanvas/new_user_window/NewUserButtonOkForce", "wait 1");
-            return File.ReadAllText(prefs);
-        });
-
-        /// <summary>A prefs file with Alice's save, a horse chosen and tutorials off, then edited.</summary>
-        static string Save(Action<JsonObject> edit = null)
-        {
-            JsonNode prefs = JsonNode.Parse(NewPlayerSave.Value);
-            JsonNode settings = JsonNode.Parse(GZipHelper.Decompress((string)prefs["strings"]["SilverTale"]));
-            JsonObject user = settings["Users"]["values"][0].AsObject();
-            user["HorseType"] = 0;
-            user["Tutorials"] = false;
-            edit?.Invoke(user);
-            prefs["strings"]["SilverTale"] = GZipHelper.Compress(settings.ToJsonString());
-            string path = HostProcess.NewPrefs();
-            File.WriteAllText(path, prefs.ToJsonString());
-            return path;
-        }
-
-        static JsonObject Saved(string prefs)
-        {
-            JsonNode node = JsonNode.Parse(File.ReadAllText(prefs));
-            return JsonNode.Parse(GZipHelper.Decompress((string)node["strings"]["SilverTale"]))["Users"]["values"][0].AsObject();
-        }
-
-        static void Put(JsonObject user, string dict, JsonNode key, JsonNode value)
-        {
-            JsonArray keys = user[dict]["keys"].AsArray(), values = user[dict]["values"].AsArray();
-            int i = keys.Select(k => k.ToJsonString()).ToList().IndexOf(key.ToJsonString());
-            if (i >= 0)
-                values[i] = value;
-            else
-            {
-                keys.Add(key);
-                values.Add(value);
-            }
-        }
-
-        /// <summary>Levels 1..won won with three stars, the next one open.</summary>
-        static void Progress(JsonObject user, int won)
-        {
-            for (int i = 1; i <= won + 1; i++)
-                Put(user, "MapPointsData", i.ToString(), new JsonObject
-                {
-                    ["Id"] = i.ToString(), ["Stars"] = i <= won ? 3 : 0, ["State"] = i <= won ? 2 : 1, ["Badge"] = false,
-                    ["AnimationShowed"] = true, ["MaxPoints"] = 0, ["DepletedResourceVeins"] = new JsonArray(),
-                    ["OpenedTreasureChests"] = new JsonArray(), ["DestroyedRocks"] = new JsonArray(),
-                });
-            user["Stars"] = won * 3;
-            user["CurrentLevelNumber"] = won + 1;
-        }
 
         /// <summary>From the main menu to the map, the point's play window, Play, then the commands.</summary>
         static string Play(string prefs, int point, string window, params string[] commands)
@@ -104,22 +47,6 @@ namespace Game.Tests
                 for (int col = 0; col < 16; col++)
                     commands.AddRange(Drag(x0, col, row));
             return commands.ToArray();
-        }
-
-        static string[] Screens(string output)
-        {
-            return output.Split("> screen\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
-        }
-
-        /// <summary>The lines of a screen under the object at the given indented line, up to its next sibling.</summary>
-        static string Part(string screen, string line)
-        {
-            string[] lines = screen.Split('\n');
-            int start = Array.FindIndex(lines, l => l == line || l.StartsWith(line + " "));
-            if (start < 0)
-                return null;
-            int depth = line.Length - line.TrimStart().Length;
-            return string.Join("\n", lines.Skip(start).TakeWhile((l, i) => i == 0 || l.Length - l.TrimStart().Length > depth));
         }
 
         /// <summary>The number a Text shows on a screen, e.g. Number(screen, "CounterText").</summary>

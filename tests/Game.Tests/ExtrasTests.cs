@@ -7,52 +7,22 @@
  * (the game keeps its settings as compressed JSON in the prefs file).
  */
 using System;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using Xunit;
+using static Game.Tests.Saves;
 
 namespace Game.Tests
 {
     public class ExtrasTests
     {
-        const string NameField = "UICanvas/new_user_window/NewUserWindowFon/InputField";
-        const string NameOk = "UICanvas/new_user_window/NewUserButtonOkForce";
-
-        static readonly Lazy<string> NewPlayerSave = new Lazy<string>(() =>
-        {
-            string prefs = HostProcess.NewPrefs();
-            HostProcess.Run(prefs, "wait 5", "type " + NameField + " Alice", "click " + NameOk, "wait 1");
-            return File.ReadAllText(prefs);
-        });
-
         /// <summary>A prefs file with Alice's save, a horse chosen, and the given map points.</summary>
         static string Save(params (int id, int state)[] points)
         {
-            JsonNode prefs = JsonNode.Parse(NewPlayerSave.Value);
-            JsonNode settings = JsonNode.Parse(GZipHelper.Decompress((string)prefs["strings"]["SilverTale"]));
-            JsonObject user = settings["Users"]["values"][0].AsObject();
-            user["HorseType"] = 0;
-            foreach (var (id, state) in points)
+            return Saves.Save(user =>
             {
-                user["MapPointsData"]["keys"].AsArray().Add(id.ToString());
-                user["MapPointsData"]["values"].AsArray().Add(new JsonObject
-                {
-                    ["Id"] = id.ToString(), ["Stars"] = state == 2 ? 3 : 0, ["State"] = state, ["Badge"] = false,
-                    ["AnimationShowed"] = true, ["MaxPoints"] = 0, ["DepletedResourceVeins"] = new JsonArray(),
-                    ["OpenedTreasureChests"] = new JsonArray(), ["DestroyedRocks"] = new JsonArray(),
-                });
-            }
-            prefs["strings"]["SilverTale"] = GZipHelper.Compress(settings.ToJsonString());
-            string path = HostProcess.NewPrefs();
-            File.WriteAllText(path, prefs.ToJsonString());
-            return path;
-        }
-
-        /// <summary>What each `screen` command printed, in order.</summary>
-        static string[] Screens(string output)
-        {
-            return output.Split("> screen").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
+                foreach (var (id, state) in points)
+                    Put(user, "MapPointsData", id.ToString(), Point(id, state == 2 ? 3 : 0, state));
+            }, tutorialsOff: false);
         }
 
         static string[] Keys(string word)

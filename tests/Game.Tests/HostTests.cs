@@ -1,13 +1,11 @@
 using System.IO;
 using Xunit;
+using static Game.Tests.Saves;
 
 namespace Game.Tests
 {
     public class HostTests
     {
-        const string NameField = "UICanvas/new_user_window/NewUserWindowFon/InputField";
-        const string NameOk = "UICanvas/new_user_window/NewUserButtonOkForce";
-
         [Fact]
         public void FirstStartSavesNewSettingsAndShowsTheMainMenu()
         {

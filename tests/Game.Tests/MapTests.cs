@@ -9,10 +9,10 @@
  * host's commands can't reach: the levels list and the map editor (26), and winning up to a gate.
  */
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
+using static Game.Tests.Saves;
 
 namespace Game.Tests
 {
@@ -21,76 +21,6 @@ namespace Game.Tests
         static readonly int Wheat = (int)GameData.ItemType.wheat;
         static readonly int Food = (int)ResourceType.Food;
 
-        static readonly Lazy<string> NewPlayerSave = new Lazy<string>(() =>
-        {
-            string prefs = HostProcess.NewPrefs();
-            HostProcess.Run(prefs, "wait 5", "type UICanvas/new_user_window/NewUserWindowFon/InputField Alice",
-                "click UICanvas/new_user_window/NewUserButtonOkForce", "wait 1");
-            return File.ReadAllText(prefs);
-        });
-
-        /// <summary>A prefs file with Alice's save, a horse chosen and tutorials off, then edited.</summary>
-        static string Save(Action<JsonObject> edit)
-        {
-            JsonNode prefs = JsonNode.Parse(NewPlayerSave.Value);
-            JsonNode settings = JsonNode.Parse(GZipHelper.Decompress((string)prefs["strings"]["SilverTale"]));
-            JsonObject user = settings["Users"]["values"][0].AsObject();
-            user["HorseType"] = 0;
-            user["Tutorials"] = false;
-            edit(user);
-            prefs["strings"]["SilverTale"] = GZipHelper.Compress(settings.ToJsonString());
-            string path = HostProcess.NewPrefs();
-            File.WriteAllText(path, prefs.ToJsonString());
-            return path;
-        }
-
-        /// <summary>The player as the game saved it.</summary>
-        static JsonObject Saved(string prefs)
-        {
-            JsonNode node = JsonNode.Parse(File.ReadAllText(prefs));
-            return JsonNode.Parse(GZipHelper.Decompress((string)node["strings"]["SilverTale"]))["Users"]["values"][0].AsObject();
-        }
-
-        static JsonNode Get(JsonObject user, string dict, string key)
-        {
-            JsonArray keys = user[dict]["keys"].AsArray();
-            int i = keys.Select(k => k.ToJsonString().Trim('"')).ToList().IndexOf(key);
-            return i >= 0 ? user[dict]["values"][i] : null;
-        }
-
-        static void Put(JsonObject user, string dict, JsonNode key, JsonNode value)
-        {
-            JsonArray keys = user[dict]["keys"].AsArray(), values = user[dict]["values"].AsArray();
-            int i = keys.Select(k => k.ToJsonString()).ToList().IndexOf(key.ToJsonString());
-            if (i >= 0)
-                values[i] = value;
-            else
-            {
-                keys.Add(key);
-                values.Add(value);
-            }
-        }
-
-        static JsonObject Point(int id, int stars, int state, bool badge = false, bool shown = true)
-        {
-            return new JsonObject
-            {
-                ["Id"] = id.ToString(), ["Stars"] = stars, ["State"] = state, ["Badge"] = badge, ["AnimationShowed"] = shown,
-                ["MaxPoints"] = 0, ["DepletedResourceVeins"] = new JsonArray(), ["OpenedTreasureChests"] = new JsonArray(),
-                ["DestroyedRocks"] = new JsonArray(),
-            };
-        }
-
-        /// <summary>Levels 1..won won with the given stars (a badge on the listed ones), the next one opened.</summary>
-        static void Progress(JsonObject user, int won, int stars, params int[] badges)
-        {
-            for (int i = 1; i <= won + 1; i++)
-                Put(user, "MapPointsData", i.ToString(), Point(i, i <= won ? stars : 0, i <= won ? 2 : 1, badges.Contains(i)));
-            user["Stars"] = won * stars;
-            user["Badges"] = badges.Length;
-            user["CurrentLevelNumber"] = won + 1;
-        }
-
         static readonly string[] ToMap = { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 6" };
         const string Home = "click UICanvas/map_main_menu/MapButtonHome";
 
@@ -98,24 +28,6 @@ namespace Game.Tests
         static string Run(string prefs, params string[] commands)
         {
             return HostProcess.Run(prefs, ToMap.Concat(commands).ToArray());
-        }
-
-        /// <summary>What each `screen` command printed, in order.</summary>
-        static string[] Screens(string output)
-        {
-            return output.Split("> screen\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
-        }
-
-        /// <summary>The lines of a screen under the object at the given indented line, up to its next sibling.</summary>
-        static string Part(string screen, string line)
-        {
-            string[] lines = screen.Split('\n');
-            int start = Array.FindIndex(lines, l => l == line || l.StartsWith(line + " "));
-            if (start < 0)
-                return null;
-            int depth = line.Length - line.TrimStart().Length;
-            var part = lines.Skip(start).TakeWhile((l, i) => i == 0 || l.Length - l.TrimStart().Length > depth);
-            return string.Join("\n", part);
         }
 
         [Fact]
@@ -373,12 +285,6 @@ namespace Game.Tests
     [Collection("MapTestsInProcess")]
     public class MapTestsInProcess
     {
-        static void Frames(float seconds)
-        {
-            for (int i = 0; i < Math.Max(1, (int)Math.Round(seconds * 60f)); i++)
-                UnityEngine.Engine.Step(1f / 60f);
-        }
-
         static GameManager NewPlayer()
         {
             UnityEngine.PlayerPrefs.FilePath = HostProcess.NewPrefs();

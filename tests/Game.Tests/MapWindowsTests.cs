@@ -10,13 +10,12 @@
  */
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Saves;
 
 namespace Game.Tests
 {
@@ -28,15 +27,6 @@ namespace Game.Tests
     [Collection("MapWindows")]
     public class MapWindowsTests
     {
-        private static void Frames(float seconds)
-        {
-            int frames = Math.Max(1, (int)Math.Round(seconds * 60f));
-            for (int i = 0; i < frames; i++)
-            {
-                Engine.Step(1f / 60f);
-            }
-        }
-
         /// <summary>A new player with a horse, prepared by prepare, on the map.</summary>
         private static UserData OnMap(Action<UserData> prepare = null)
         {
@@ -361,19 +351,12 @@ namespace Game.Tests
         }
 
         /// <summary>A new player, Alice, to the map with her horse Bolt, past the map's first dialogue.</summary>
-        private static readonly string[] NewPlayerToMap = new[] { "wait 5", "type UICanvas/new_user_window/NewUserWindowFon/InputField Alice",
-            "click UICanvas/new_user_window/NewUserButtonOkForce", "wait 2", "click UICanvas/main_menu/ButtonPlay", "wait 6",
-            "click UICanvas/intro(Clone)/ButtonSkip", "wait 20", "click UICanvas/horse_selection/ButtonHorse_1", "wait 2",
-            "type UICanvas/input_window/InputWindowFon/InputField Bolt", "wait 2" }
+        private static readonly string[] NewPlayerToMap = new[] { "wait 5", "type " + NameField + " Alice", "click " + NameOk, "wait 2",
+            "click UICanvas/main_menu/ButtonPlay", "wait 6", "click UICanvas/intro(Clone)/ButtonSkip", "wait 20",
+            "click UICanvas/horse_selection/ButtonHorse_1", "wait 2", "type UICanvas/input_window/InputWindowFon/InputField Bolt", "wait 2" }
             .Concat(Enumerable.Repeat(new[] { "down", "up", "wait 1.5" }, 6).SelectMany(c => c)).ToArray();
 
         private static readonly string[] OpenSlotMachine = { "down", "click SlotMachineBubble(Clone)", "up", "wait 2" };
-
-        /// <summary>What each `screen` command printed, in order.</summary>
-        private static string[] Screens(string output)
-        {
-            return output.Split("> screen").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
-        }
 
         [Fact]
         public void Host_Job15_APickedSlotIsCraftedFromHeldMaterials()
@@ -381,14 +364,12 @@ namespace Game.Tests
             // the new player's save, with the bomb's materials gathered (the game keeps it as compressed JSON)
             string prefs = HostProcess.NewPrefs();
             HostProcess.Run(prefs, NewPlayerToMap);
-            JsonNode file = JsonNode.Parse(File.ReadAllText(prefs));
-            JsonNode settings = JsonNode.Parse(GZipHelper.Decompress((string)file["strings"]["SilverTale"]));
-            JsonNode user = settings["Users"]["values"][0];
-            user["InventoryItems"]["values"][(int)GameData.ItemType.coal] = 1;
-            user["InventoryItems"]["values"][(int)GameData.ItemType.arcane_cinders] = 1;
-            user["Resources"]["values"][(int)ResourceType.Stone] = 5;
-            file["strings"]["SilverTale"] = GZipHelper.Compress(settings.ToJsonString());
-            File.WriteAllText(prefs, file.ToJsonString());
+            Edit(prefs, user =>
+            {
+                user["InventoryItems"]["values"][(int)GameData.ItemType.coal] = 1;
+                user["InventoryItems"]["values"][(int)GameData.ItemType.arcane_cinders] = 1;
+                user["Resources"]["values"][(int)ResourceType.Stone] = 5;
+            });
 
             string output = HostProcess.Run(prefs, new[] { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 6",
                 "down", "click BlacksmithBubble(Clone)", "up", "wait 2" }

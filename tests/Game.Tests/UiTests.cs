@@ -3,16 +3,14 @@
  * (intro, horse, user selection), the main menu, options, and the exit, confirm, help and loading
  * windows. Each test runs the host as a process and reads what its `screen` commands print.
  */
-using System;
 using System.IO;
 using Xunit;
+using static Game.Tests.Saves;
 
 namespace Game.Tests
 {
     public class UiTests
     {
-        const string NameField = "UICanvas/new_user_window/NewUserWindowFon/InputField";
-        const string NameOk = "UICanvas/new_user_window/NewUserButtonOkForce";
         const string Play = "click UICanvas/main_menu/ButtonPlay";
 
         /// <summary>A new player named Alice, on the main menu.</summary>
@@ -24,19 +22,6 @@ namespace Game.Tests
             first.CopyTo(all, 0);
             then.CopyTo(all, first.Length);
             return all;
-        }
-
-        /// <summary>What each `screen` command printed, in order (up to the next command).</summary>
-        static string[] Screens(string output)
-        {
-            string[] parts = output.Split("> screen");
-            string[] screens = new string[parts.Length - 1];
-            for (int i = 1; i < parts.Length; i++)
-            {
-                int next = parts[i].IndexOf("\n> ", StringComparison.Ordinal);
-                screens[i - 1] = next >= 0 ? parts[i].Substring(0, next) : parts[i];
-            }
-            return screens;
         }
 
         [Fact]
