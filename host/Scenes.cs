@@ -154,6 +154,20 @@ public static class Scenes
         GameObject uiCamera = Root("UICamera", false, typeof(Camera));
         GameObject.Find("UICanvas").GetComponent<Canvas>().worldCamera = uiCamera.GetComponent<Camera>();
 
+        // The map menu form's prefab holds its docks (lives and their timer, gold, the horse's meters
+        // and avatar, whose buttons show one horse state each); a dock's button calls the dock's
+        // method named after it. The horse state window shows a picture per horse.
+        Transform menu = Resources.Load<GameObject>("Prefabs/UI/map_main_menu").transform;
+        foreach (Type dock in new[] { typeof(HeartDock), typeof(GoldDock), typeof(HorseFoodMeterDock), typeof(HorseStaminaMeterDock) })
+            menu.Find(dock.Name).GetComponent(dock);
+        menu.Find("HorseAvatarDock").GetComponent<HorseAvatarDock>().Buttons = new List<int> { 0, 1, 2, 3 }.ConvertAll(i => menu.Find("HorseAvatarDock/Button_" + i).gameObject);
+        foreach (string button in new[] { "HeartDock/PlusButton", "GoldDock/PlusButton", "HorseFoodMeterDock/Base/PlusButton", "HorseStaminaMeterDock/Base/PlusButton",
+            "HorseAvatarDock/Button_0", "HorseAvatarDock/Button_1", "HorseAvatarDock/Button_2", "HorseAvatarDock/Button_3" })
+            menu.Find(button).GetComponent<UIButton>();
+        SpritesKeeper horses = Resources.Load<GameObject>("Prefabs/UI/horse_state").transform.Find("HorseStateWindowFon").GetComponent<SpritesKeeper>();
+        horses.Names = new List<string> { "horse_0", "horse_1", "horse_2" };
+        horses.Sprites = horses.Names.ConvertAll(name => Resources.Load<Sprite>("Sprites/Horses/" + name));
+
         GameObject camera = GameObject.Find("Main Camera");
         camera.transform.position = new Vector3(0f, 0f, -10f);
         camera.SetActive(false);

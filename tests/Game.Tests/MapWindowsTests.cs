@@ -358,6 +358,65 @@ namespace Game.Tests
 
         private static readonly string[] OpenSlotMachine = { "down", "click SlotMachineBubble(Clone)", "up", "wait 2" };
 
+        /// <summary>From the main menu to the map, then the commands.</summary>
+        private static string ToMap(string prefs, params string[] commands)
+        {
+            return HostProcess.Run(prefs, new[] { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 6" }.Concat(commands).ToArray());
+        }
+
+        /// <summary>The coloured (filled) sticks of the food meter on a screen.</summary>
+        private static int FoodSticks(string screen)
+        {
+            return System.Text.RegularExpressions.Regex.Matches(Part(screen, "    HorseFoodMeterDock"), "image=(Red|Orange|Yellow|Green)Stick").Count;
+        }
+
+        [Fact]
+        public void Host_Job21_TheHorseAvatarOpensItsStateAndTheFoodMeterFeedsIt()
+        {
+            // a horse half fed (so in normal state, its avatar's button 1 shown), food in store
+            string prefs = Save(u =>
+            {
+                u["HorseFoodTimer"] = MapConsts.HORSE_FOOD_MAX_TIME / 2;
+                u["Resources"]["values"][(int)ResourceType.Food] = 150;
+            });
+            string output = ToMap(prefs, "screen", "click UICanvas/map_main_menu/HorseAvatarDock/Button_1", "wait 1.5", "screen",
+                "click UICanvas/map_main_menu/HorseFoodMeterDock/Base/PlusButton", "wait 2", "screen");
+            string[] screens = Screens(output);
+
+            Assert.Contains("StateText text=\"Normal\"", screens[0]);
+            Assert.Contains("Button_1 [button]", Part(screens[0], "    HorseAvatarDock"));
+            Assert.Null(Part(screens[0], "  horse_state"));
+            string window = Part(screens[1], "  horse_state");
+            Assert.Contains("Text text=\"Zagrava is fine.", window);
+            Assert.Contains("Icon image=horse_0", window);
+            Assert.InRange(FoodSticks(screens[0]), 1, FoodSticks(screens[2]) - 1);
+            Assert.Contains("FoodTrail_particle(Clone)", Part(screens[2], "    HorseFoodMeterDock"));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
+        public void Host_Job22_TheHeartsPlusOpensTheFeatherPopupThatRefillsTheLives()
+        {
+            // one life left, its refill counting, a feather
+            string prefs = Save(u =>
+            {
+                u["Lives"] = 1;
+                u["LivesStartCounterTime"] = DateTime.Now.Ticks;
+                u["Feathers"] = 1;
+            });
+            string output = ToMap(prefs, "screen", "click UICanvas/map_main_menu/HeartDock/PlusButton", "wait 1", "screen",
+                "click UICanvas/map_main_menu/HeartDock/LivesFeatherPopup(Clone)/FeatherButton", "wait 1", "screen");
+            string[] screens = Screens(output).Select(screen => Part(screen.Replace("\r", ""), "    HeartDock")).ToArray();
+
+            Assert.Contains("PlusButton [button]\n      CountText text=\"1\"", screens[0]);
+            Assert.Matches("DescriptionText text=\"[0-9]{2}:[0-9]{2}\"", screens[0]);
+            Assert.Contains("LivesFeatherPopup(Clone) alpha=0", screens[0]);
+            Assert.Contains("LivesFeatherPopup(Clone)\n        FeatherButton [button]\n          CountText text=\"1\"", screens[1]);
+            Assert.Contains("CountText text=\"" + Consts.MAX_LIVES_COUNT + "\"\n      DescriptionText text=\"Full\"", screens[2]);
+            Assert.DoesNotContain("PlusButton", screens[2]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
         [Fact]
         public void Host_Job15_APickedSlotIsCraftedFromHeldMaterials()
         {
