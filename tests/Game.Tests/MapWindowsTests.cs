@@ -473,5 +473,33 @@ namespace Game.Tests
             Assert.Matches("BonusNameText text=\"[^\"]+\"", screens[1]);
             Assert.DoesNotContain("Exception", output);
         }
+
+        [Fact]
+        public void Host_Job17_BackOnTheMapAHeldSetIsCompletedAndTheBubbleShowsItClaimed()
+        {
+            // level 2 won (so the map has its artifacts bubble) and the miner's three tools held, as
+            // after the level that found the last of them
+            string prefs = Save(u =>
+            {
+                Progress(u, 2);
+                foreach (GameData.ItemType artifact in new[] { GameData.ItemType.MinerLamp, GameData.ItemType.MinerPick, GameData.ItemType.MinerCart })
+                    Put(u, "ArtefactItems", (int)artifact, 1);
+            });
+            string output = ToMap(prefs, "screen", "wait 5", "click UICanvas/artefacts_window/ButtonClose", "wait 2", "screen",
+                "down", "click ArtifactsBubble(Clone)", "up", "wait 2", "screen");
+            string[] screens = Screens(output).Select(screen => screen.Replace("\r", "")).ToArray();
+            Func<string, string> minerReward = screen => Part(Part(screen, "    set_miner"), "      ArtefactRewardSlotPrefab(Clone)");
+
+            // the map's check opens the window on the set's page and pays the eight tokens
+            Assert.Contains("SetText text=\"Artifact sets 1 / 8\"", Part(screens[0], "  artefacts_window"));
+            Assert.Contains("ItemImage image=MinerCart", Part(screens[0], "    set_miner"));
+            Assert.Contains("Analytics: AddResource currency=Token amount=8 itemType=ArtefactSet", output);
+            Assert.Null(Part(screens[1], "  artefacts_window"));
+            // the bubble opens it again with the set claimed: the checkmark in place of the reward
+            Assert.Contains("SetText text=\"Artifact sets 1 / 8\"", Part(screens[2], "  artefacts_window"));
+            Assert.Contains("Text text=\"8\"", minerReward(screens[0]));
+            Assert.Contains("Text text=\"\"", minerReward(screens[2]));
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }
