@@ -73,93 +73,15 @@ namespace Game.Tests
             return Find<Text>(path).text;
         }
 
-        private static GameObject Prefab(string path)
-        {
-            return Resources.Load<GameObject>(path);
-        }
-
-        private static List<Sprite> Sprites(IEnumerable<string> names)
-        {
-            return names.Select(name =>
-            {
-                Sprite sprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
-                sprite.name = name;
-                return sprite;
-            }).ToList();
-        }
-
         private static bool _partsMade;
 
-        /// <summary>
-        /// What the editor's prefabs hold that blank placeholders can't stand for: the pictures
-        /// indexed by item or reward (an icon per craft item in the blacksmith, a picture per reward
-        /// on the reward card, per item in the shop), the map menu's docks, and the slot machine
-        /// with its three reels of five pictures and its token counter.
-        /// </summary>
+        /// <summary>The editor's parts of the prefabs, as the host puts them on (once a process).</summary>
         private static void PrefabParts()
         {
-            if (_partsMade)
+            if (!_partsMade)
             {
-                return;
-            }
-            _partsMade = true;
-            string[] craftItems = Enum.GetNames(typeof(GameData.CraftItemType));
-            Prefab("Prefabs/UI/blacksmith/BlacksmithSlot").GetComponent<BlacksmithSlot>().AveilableIcons = Sprites(craftItems);
-            Prefab("Prefabs/UI/blacksmith").transform.Find("BlacksmithPopup").GetComponent<BlacksmithPopup>().AveilableIcons = Sprites(craftItems);
-            // the craft button's two hints: materials missing, no royal commendation
-            GameObject craftButton = Prefab("Prefabs/UI/blacksmith").transform.Find("BlacksmithPopup/ButtonCraft").gameObject;
-            if (craftButton.GetComponents<PopupTrigger>().Length == 0)
-            {
-                craftButton.AddComponent<PopupTrigger>().TextId = "MissingMaterials";
-                craftButton.AddComponent<PopupTrigger>().TextId = "NoCommendation";
-            }
-
-            // the reward card: a picture for each reward it shows
-            Prefab("Prefabs/Quests/AfterQuestPopup").transform.Find("AfterQuestWindowInnerData").GetComponent<AfterQuestWindowInnerData>().RewardSprites = Sprites(Enumerable.Range(0, 42).Select(i => "Reward_" + i));
-            // a shop slot: the pictures of each shop item, by name
-            ItemSlotUIController shopSlot = Prefab("Prefabs/UI/shop/ItemSlot").GetComponent<ItemSlotUIController>();
-            shopSlot.IconsNames = Enum.GetNames(typeof(GameData.ShopItemType)).ToList();
-            shopSlot.AmountIcons = Sprites(shopSlot.IconsNames.Select(name => name + "_amount"));
-            shopSlot.DescrIcons = Sprites(shopSlot.IconsNames);
-
-            Transform menu = Prefab("Prefabs/UI/map_main_menu").transform;
-            menu.Find("HeartDock").GetComponent<HeartDock>();
-            menu.Find("GoldDock").GetComponent<GoldDock>();
-            menu.Find("HorseFoodMeterDock").GetComponent<HorseFoodMeterDock>();
-            menu.Find("HorseStaminaMeterDock").GetComponent<HorseStaminaMeterDock>();
-            HorseAvatarDock avatar = menu.Find("HorseAvatarDock").GetComponent<HorseAvatarDock>();
-            avatar.Buttons = Enumerable.Range(0, 4).Select(i => menu.Find("HorseAvatarDock/Button_" + i).gameObject).ToList();
-            // the docks' buttons call the dock's method named after them (a placeholder adds the asked component)
-            foreach (string button in new[] { "HeartDock/PlusButton", "GoldDock/PlusButton", "HorseFoodMeterDock/Base/PlusButton", "HorseStaminaMeterDock/Base/PlusButton",
-                "HorseAvatarDock/Button_0", "HorseAvatarDock/Button_1", "HorseAvatarDock/Button_2", "HorseAvatarDock/Button_3" })
-            {
-                menu.Find(button).GetComponent<UIButton>();
-            }
-
-            // the horse state window's pictures of the horses, by name
-            SpritesKeeper horses = Prefab("Prefabs/UI/horse_state").transform.Find("HorseStateWindowFon").GetComponent<SpritesKeeper>();
-            horses.Names = Enumerable.Range(0, 3).Select(i => "horse_" + i).ToList();
-            horses.Sprites = Sprites(horses.Names);
-
-            Transform machine = Prefab("Prefabs/UI/slot_machine").transform.Find("SlotMachineObj/SlotMachine");
-            machine.Find("RemainingTokens/TokenCount");
-            SlotMachineController controller = machine.GetComponent<SlotMachineController>();
-            controller.Slots = new GameObject[3];
-            for (int i = 0; i < 3; i++)
-            {
-                SlotController reel = machine.Find("Slot" + i).GetComponent<SlotController>();
-                reel.maxSpeed = 2000f;
-                reel.minSpeed = 300f;
-                reel.spinTime = 1f;
-                reel.objectsInSlot = new List<GameObject>();
-                for (int j = 0; j < 5; j++)
-                {
-                    Transform picture = reel.transform.Find("Item" + j);
-                    picture.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 100f);
-                    picture.Find("Glow");
-                    reel.objectsInSlot.Add(picture.gameObject);
-                }
-                controller.Slots[i] = reel.gameObject;
+                _partsMade = true;
+                Prefabs.Make();
             }
         }
 
