@@ -1,5 +1,5 @@
 /*
- * The host's typed commands: wait, click, mouse, down, up, key, type, screen, scene, quit.
+ * The host's typed commands: wait, click, mouse, down, up, key, type, drag, screen, scene, quit.
  */
 using System;
 using System.Collections.Generic;
@@ -33,6 +33,7 @@ public static class Commands
             case "up": Input.SetMouseButton(0, false); Engine.Step(Program.FrameTime); break;
             case "key": Input.PressKey(arg); Engine.Step(Program.FrameTime); break;
             case "type": Type(arg); break;
+            case "drag": Drag(arg); break;
             case "screen": Console.Write(Screen()); break;
             case "scene": SceneManager.LoadScene(arg); Engine.Step(Program.FrameTime); break;
             case "quit": return false;
@@ -159,6 +160,21 @@ public static class Commands
         Engine.Step(Program.FrameTime);
     }
 
+    /// <summary>Drags a Scrollbar's handle to a value from 0 to 1, which raises its value-changed event.</summary>
+    static void Drag(string arg)
+    {
+        string[] parts = arg.Split(' ', 2);
+        GameObject go = FindPath(parts[0]);
+        Scrollbar bar = go != null ? go.GetComponent<Scrollbar>() : null;
+        if (bar == null || parts.Length < 2)
+        {
+            Console.WriteLine("no scrollbar at " + parts[0]);
+            return;
+        }
+        bar.value = Program.ParseFloat(parts[1]);
+        Engine.Step(Program.FrameTime);
+    }
+
     /// <summary>The active objects of the open scene and forms, with what they show.</summary>
     public static string Screen()
     {
@@ -177,6 +193,7 @@ public static class Commands
             if (c is Text text) sb.Append(" text=\"").Append(text.text).Append('"');
             else if (c is Image image) sb.Append(" image=").Append(image.sprite != null ? image.sprite.name : "none");
             else if (c is Toggle toggle) sb.Append(toggle.isOn ? " [on]" : " [off]");
+            else if (c is Scrollbar bar) sb.Append(" value=").Append(bar.value.ToString("0.##"));
             else if (c is Button button) sb.Append(button.interactable ? " [button]" : " [button disabled]");
             else if (c is CanvasGroup group && group.alpha < 1f) sb.Append(" alpha=").Append(group.alpha.ToString("0.##"));
         }

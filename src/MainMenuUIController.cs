@@ -68,7 +68,7 @@ public class MainMenuUIController : BaseUIController {
 	private void Start() {
 		ReInit();
 		if (Singleton<GameManager>.Instance.Settings.User.Name == "default") {
-			Invoke("OpenNewUserWindow", 1.0f);
+			Invoke("OpenLoginTypeWindow", 1.0f);
 		}
 		UpdateUserButton();
 		Singleton<GameManager>.Instance.Settings.UpdateHorse();

@@ -33,7 +33,7 @@ namespace Game.Tests
         [Fact]
         public void Job25_CreditsScrollBackToTheMenu_AndTheEndingPlaysOnceLevel200IsWon()
         {
-            string credits = HostProcess.Run(HostProcess.NewPrefs(), "wait 5", "type " + NameField + " Alice", "click " + NameOk,
+            string credits = HostProcess.Run(HostProcess.NewPrefs(), "wait 5", Guest, "wait 1", "type " + NameField + " Alice", "click " + NameOk,
                 "wait 1", "click UICanvas/main_menu/ButtonOptions", "wait 1", "click UICanvas/options_window/ButtonCredits",
                 "wait 1", "screen", "wait 3", "screen");
             string[] screens = Screens(credits);

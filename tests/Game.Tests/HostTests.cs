@@ -10,11 +10,14 @@ namespace Game.Tests
         public void FirstStartSavesNewSettingsAndShowsTheMainMenu()
         {
             string prefs = HostProcess.NewPrefs();
-            string output = HostProcess.Run(prefs, "wait 5", "screen");
+            string output = HostProcess.Run(prefs, "wait 5", "screen", Guest, "wait 1", "screen");
+            string[] screens = Screens(output);
 
             Assert.Contains("No saved settings found", output);
-            Assert.Contains("main_menu", output);
-            Assert.Contains("new_user_window", output);
+            Assert.Contains("main_menu", screens[0]);
+            Assert.Contains("connect_facebook_window", screens[0]);
+            Assert.DoesNotContain("connect_facebook_window", screens[1]);
+            Assert.Contains("new_user_window", screens[1]);
             Assert.DoesNotContain("Exception", output);
             Assert.True(File.Exists(prefs));
         }
@@ -23,7 +26,7 @@ namespace Game.Tests
         public void NewUserWithATypedNameIsSavedAndLoadedBack()
         {
             string prefs = HostProcess.NewPrefs();
-            string first = HostProcess.Run(prefs, "wait 5", "type " + NameField + " Alice", "click " + NameOk, "wait 1", "screen");
+            string first = HostProcess.Run(prefs, "wait 5", Guest, "wait 1", "type " + NameField + " Alice", "click " + NameOk, "wait 1", "screen");
             string second = HostProcess.Run(prefs, "wait 5", "screen");
 
             Assert.Contains("Welcome, Alice!", first);

@@ -273,7 +273,7 @@ namespace Game.Tests
         }
 
         /// <summary>A new player, Alice, to the map with her horse Bolt, past the map's first dialogue.</summary>
-        private static readonly string[] NewPlayerToMap = new[] { "wait 5", "type " + NameField + " Alice", "click " + NameOk, "wait 2",
+        private static readonly string[] NewPlayerToMap = new[] { "wait 5", Guest, "wait 1", "type " + NameField + " Alice", "click " + NameOk, "wait 2",
             "click UICanvas/main_menu/ButtonPlay", "wait 6", "click UICanvas/intro(Clone)/ButtonSkip", "wait 20",
             "click UICanvas/horse_selection/ButtonHorse_1", "wait 2", "type UICanvas/input_window/InputWindowFon/InputField Bolt", "wait 2" }
             .Concat(Enumerable.Repeat(new[] { "down", "up", "wait 1.5" }, 6).SelectMany(c => c)).ToArray();

@@ -15,12 +15,14 @@ namespace Game.Tests
     {
         public const string NameField = "UICanvas/new_user_window/NewUserWindowFon/InputField";
         public const string NameOk = "UICanvas/new_user_window/NewUserButtonOkForce";
+        /// <summary>A new player plays as a guest in the connect window, and the new-user window opens.</summary>
+        public const string Guest = "click UICanvas/connect_facebook_window/PlayGuest";
 
         /// <summary>The prefs file's text once a new player, Alice, is made.</summary>
         static readonly Lazy<string> NewPlayerSave = new Lazy<string>(() =>
         {
             string prefs = HostProcess.NewPrefs();
-            HostProcess.Run(prefs, "wait 5", "type " + NameField + " Alice", "click " + NameOk, "wait 1");
+            HostProcess.Run(prefs, "wait 5", Guest, "wait 1", "type " + NameField + " Alice", "click " + NameOk, "wait 1");
             return File.ReadAllText(prefs);
         });
 

@@ -63,13 +63,13 @@ namespace Game.Tests
             return Guid.NewGuid().ToString("N").Substring(0, 12);
         }
 
-        private static string RunHost(string socialFile, params string[] commands)
+        private static string RunHost(string socialFile, string prefs, params string[] commands)
         {
             string old = Environment.GetEnvironmentVariable("SOCIAL_FILE");
             Environment.SetEnvironmentVariable("SOCIAL_FILE", socialFile);
             try
             {
-                return HostProcess.Run(HostProcess.NewPrefs(), commands);
+                return HostProcess.Run(prefs, commands);
             }
             finally
             {
@@ -80,7 +80,7 @@ namespace Game.Tests
         /// <summary>A new player named Bob, on the map, with the play window of level 1 open.</summary>
         private static readonly string[] ToPlayWindow =
         {
-            "wait 8", "type UICanvas/new_user_window/NewUserWindowFon/InputField Bob", "wait 1",
+            "wait 8", Saves.Guest, "wait 1", "type UICanvas/new_user_window/NewUserWindowFon/InputField Bob", "wait 1",
             "click UICanvas/new_user_window/NewUserButtonOkForce", "wait 3",
             "click UICanvas/main_menu/ButtonPlay", "wait 30",
             "click UICanvas/horse_selection/ButtonHorse_0", "wait 2",
@@ -132,12 +132,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job24_SessionShowsFriendsInPlayAndSelectFriendsWindows()
+        public void Job24_LoginInTheConnectWindowShowsFriendsInPlayAndSelectFriendsWindows()
         {
-            string output = RunHost(SocialFile(NewId(), NewId(), true),
+            // A new player logs in from the connect window; the session lasts into the next start.
+            string social = SocialFile(NewId(), NewId(), false), prefs = HostProcess.NewPrefs();
+            string login = RunHost(social, prefs, "wait 5", "click UICanvas/connect_facebook_window/PlayFacebook", "wait 2", "screen");
+            string output = RunHost(social, prefs,
                 ToPlayWindow.Concat(new[] { "screen", "click UICanvas/play_window/ButtonSendAll", "wait 2", "screen" }).ToArray());
 
-            Assert.Contains("Social network login: Succesfull", output);
+            Assert.Contains("Social network login: Succesfull", login);
+            Assert.Contains("FacebookLogo", Saves.Screens(login)[0]);
             string play = output.Substring(output.IndexOf("  play_window"));
             Assert.Contains("NameText text=\"Clara\"", play);
             Assert.Contains("PointsText text=\"Invite\"", play);
@@ -170,8 +174,8 @@ namespace Game.Tests
         [Fact]
         public void Job18_RemoveAdsPurchaseIsRefusedAsUnpaid()
         {
-            string output = RunHost(SocialFile(NewId(), NewId(), false),
-                "wait 8", "type UICanvas/new_user_window/NewUserWindowFon/InputField Bob", "wait 1",
+            string output = RunHost(SocialFile(NewId(), NewId(), false), HostProcess.NewPrefs(),
+                "wait 8", Saves.Guest, "wait 1", "type UICanvas/new_user_window/NewUserWindowFon/InputField Bob", "wait 1",
                 "click UICanvas/new_user_window/NewUserButtonOkForce", "wait 3",
                 "click UICanvas/main_menu/ButtonPlay", "wait 30",
                 "key A", "wait 2", "click UICanvas/remove_ads_window/RemoveAdsBuy", "wait 2");

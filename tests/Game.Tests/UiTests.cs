@@ -14,7 +14,7 @@ namespace Game.Tests
         const string Play = "click UICanvas/main_menu/ButtonPlay";
 
         /// <summary>A new player named Alice, on the main menu.</summary>
-        static readonly string[] NewUser = { "wait 5", "type " + NameField + " Alice", "click " + NameOk, "wait 2" };
+        static readonly string[] NewUser = { "wait 5", Guest, "wait 1", "type " + NameField + " Alice", "click " + NameOk, "wait 2" };
 
         static string[] With(string[] first, params string[] then)
         {
@@ -132,19 +132,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OptionsSwitchesAreSavedAndShownAgain()
+        public void OptionsSwitchesAndVolumesAreSavedAndShownAgain()
         {
             string prefs = HostProcess.NewPrefs();
             string first = HostProcess.Run(prefs, With(NewUser,
                 "click UICanvas/main_menu/ButtonOptions", "wait 2",
                 "click UICanvas/options_window/CheckBox_Tutorials", "click UICanvas/options_window/CheckBox_AutoDialogs",
-                "click UICanvas/options_window/ButtonClose", "wait 2", "screen",
+                "drag UICanvas/options_window/ScrollBar_Music 0.3", "click UICanvas/options_window/ButtonClose", "wait 2", "screen",
                 "key escape", "wait 2", "click UICanvas/exit_game_window/ButtonYes", "wait 2"));
             string second = HostProcess.Run(prefs, "wait 5", "click UICanvas/main_menu/ButtonOptions", "wait 2", "screen");
 
             Assert.DoesNotContain("options_window", Screens(first)[0]);
             Assert.Contains("CheckBox_Tutorials [off]", second);
             Assert.Contains("CheckBox_AutoDialogs [off]", second);
+            Assert.Contains("ScrollBar_Music value=0.3", second);
             Assert.Contains("text=\"Music\"", second);
             Assert.DoesNotContain("Exception", first + second);
         }
