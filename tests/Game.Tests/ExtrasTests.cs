@@ -1,13 +1,13 @@
 /*
  * The extra jobs, each run from the start as a player would, with the host as a process: the
  * credits scene from the options and the narrated ending on the map once level 200 is won (25),
- * the board cheats typed during a level (26), the Glow SDK found at the splash (29), and a
- * challenge level played through its play window's no-ad path with the analytics calls printed
- * (30). A save is a new player's, written by the host once, with the player's progress edited in
+ * the board cheats typed during a level (26), the Glow SDK found at the splash (29), and the
+ * slot machine's free spin after an ad, with the analytics calls printed (30). A save is a new player's, written by the host once, with the player's progress edited in
  * (the game keeps its settings as compressed JSON in the prefs file).
  */
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 using static Game.Tests.Saves;
 
@@ -91,19 +91,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job30_AChallengePlaysWithoutAnAdAndTheAnalyticsArePrinted()
+        public void Job30_WithNoTokenLeftAnAdGivesAFreeSpinAndTheAnalyticsArePrinted()
         {
-            string prefs = Save((10, 1));
-            string output = HostProcess.Run(prefs, "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 5",
-                "click Points/point_10", "wait 2", "screen", "click UICanvas/challenge_play_window/PlayWindowPlayButton",
-                "wait 6", "screen");
+            string knob = "UICanvas/slot_machine/SlotMachineObj/SlotMachine/";
+            string[] spin = { "click " + knob + "knobeUp", "wait 12", "click " + knob + "AfterQuestPopup(Clone)/ButtonOk", "wait 3" };
+            string output = HostProcess.Run(Saves.Save(u => u["SlotTokens"] = 2), new[] { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 6",
+                "down", "click SlotMachineBubble(Clone)", "up", "wait 2" }.Concat(spin).Concat(spin)
+                .Concat(new[] { "screen", "click UICanvas/confirm_window/ButtonYes", "wait 12", "screen" }).ToArray());
             string[] screens = Screens(output);
 
-            Assert.Contains("challenge_play_window", screens[0]);
-            Assert.Contains("Analytics: LevelStarted level=challenge_1", output);
-            Assert.Contains("LevelNameFlag", screens[1]);
-            Assert.Contains("text=\"level 10\"", screens[1]);
-            Assert.DoesNotContain("Ads stand-in", output);
+            Assert.Contains("Watch a short video for a free spin?", screens[0]);
+            Assert.Contains("Ads stand-in: a blank interstitial ad was shown and closed.", output);
+            Assert.Equal(2, Regex.Matches(output, "Analytics: SpendResource currency=Token").Count);
+            Assert.Matches("BonusNameText text=\"[^\"]+\"", screens[1]);
+            Assert.Contains("TokenCount text=\"Buy more\"", screens[1]);
             Assert.DoesNotContain("Exception", output);
         }
     }

@@ -1,7 +1,7 @@
 /*
- * Stand-in for the MelvedexAdsManager ads wrapper (an advertising network). No ad is ever loaded
- * here: IsReady is false, and ShowInterstitial shows nothing and at once hands control back to the
- * caller's callback, as the wrapper does when an interstitial fails to show. It is a MonoBehaviour
+ * Stand-in for the MelvedexAdsManager ads wrapper (an advertising network). An ad is always ready
+ * here, and ShowInterstitial "shows" a blank one: it prints that and at once hands control back to
+ * the caller's callback, as the wrapper does when the player closes an interstitial. It is a MonoBehaviour
  * with a public parameterless constructor, so Singleton<MelvedexAdsManager>.Instance can make it;
  * the static Instance finds that same component or makes it the same way.
  */
@@ -32,12 +32,12 @@ public class MelvedexAdsManager : MonoBehaviour
 
 	public bool IsReady()
 	{
-		return false;
+		return true;
 	}
 
 	public void ShowInterstitial(Action callback)
 	{
-		Debug.Log("Ads stand-in: no interstitial ad to show; none was shown.");
+		Debug.Log("Ads stand-in: a blank interstitial ad was shown and closed.");
 		if (callback != null)
 		{
 			callback();
