@@ -745,7 +745,9 @@ public class GameFlow : MonoBehaviour
 		WireButtons(form);
 		go.SetActive(true);
 		go.transform.SetAsLastSibling();
-		form.Show();
+		// As a message, so that a form's own Show runs even when it hides the base one rather than
+		// overriding it (the reshuffle text's, which hides the text after its animation).
+		form.SendMessage("Show");
 		MarkShown(form.FormID);
 	}
 

@@ -31,21 +31,21 @@ namespace Game.Tests
             return HostProcess.Run(prefs, start.Concat(commands).ToArray());
         }
 
-        /// <summary>A drag from one cell of the screen grid to the next one right, and the time the swap takes.</summary>
-        static string[] Drag(float x0, int col, int row, float wait = 0.7f)
+        /// <summary>A drag from one cell of the screen grid to the next one right (or up), and the time the swap takes.</summary>
+        static string[] Drag(float x0, int col, int row, float wait = 0.7f, bool vertical = false)
         {
-            string y = ((int)(RowY + row * CellH)).ToString();
-            return new[] { "mouse " + (int)(x0 + col * CellW) + " " + y, "down", "mouse " + (int)(x0 + (col + 1) * CellW) + " " + y, "up",
+            string y = ((int)(RowY + row * CellH)).ToString(), y2 = ((int)(RowY + (vertical ? row + 1 : row) * CellH)).ToString();
+            return new[] { "mouse " + (int)(x0 + col * CellW) + " " + y, "down", "mouse " + (int)(x0 + (vertical ? col : col + 1) * CellW) + " " + y2, "up",
                 "wait " + wait.ToString(System.Globalization.CultureInfo.InvariantCulture) };
         }
 
-        /// <summary>Drags over every horizontal pair of cells on the screen, in the rows from fromRow to toRow (bottom up).</summary>
-        static string[] Swaps(float x0, int fromRow = 0, int toRow = 9)
+        /// <summary>Drags over every horizontal (or vertical) pair of cells on the screen, in the rows from fromRow to toRow (bottom up).</summary>
+        static string[] Swaps(float x0, int fromRow = 0, int toRow = 9, bool vertical = false)
         {
             var commands = new List<string>();
             for (int row = fromRow; row <= toRow; row++)
                 for (int col = 0; col < 16; col++)
-                    commands.AddRange(Drag(x0, col, row));
+                    commands.AddRange(Drag(x0, col, row, vertical: vertical));
             return commands.ToArray();
         }
 
@@ -221,7 +221,7 @@ namespace Game.Tests
         {
             // level 3 can't be won without the chest's key: its moves run out
             string prefs = Save(u => Progress(u, 2));
-            string[] play = Enumerable.Range(0, 6).SelectMany(i => Swaps(NormalX)).ToArray();
+            string[] play = Enumerable.Range(0, 6).SelectMany(i => Swaps(NormalX, vertical: i % 2 == 1)).ToArray();
             string output = Play(prefs, 3, "play_window", play.Concat(new[] { "wait 4", "screen" }).ToArray());
             string screen = Screens(output)[0];
 
@@ -240,7 +240,7 @@ namespace Game.Tests
                 Put(u, "PowerUpsState", (int)GameData.PowerUpType.Boots, 1);
                 Put(u, "PowerUpCounter", (int)GameData.PowerUpType.Boots, 1);
             });
-            string[] play = Enumerable.Range(0, 6).SelectMany(i => Swaps(NormalX)).ToArray();
+            string[] play = Enumerable.Range(0, 6).SelectMany(i => Swaps(NormalX, vertical: i % 2 == 1)).ToArray();
             string output = Play(prefs, 3, "play_window", play.Concat(new[] { "wait 4", "screen" }).ToArray());
             string screen = Screens(output)[0];
 
@@ -255,7 +255,7 @@ namespace Game.Tests
         {
             // point 15 is cave_1, behind the first gate
             string prefs = Save(u => { Progress(u, 14); Put(u, "MapGatesProgress", 1, 2); });
-            string[] play = Swaps(SpecialX).Concat(Swaps(SpecialX)).Concat(Swaps(SpecialX)).ToArray();
+            string[] play = Enumerable.Range(0, 4).SelectMany(i => Swaps(SpecialX, vertical: i % 2 == 1)).ToArray();
             string output = Play(prefs, 15, "special_play_window", new[] { "screen" }.Concat(play).Concat(new[] { "wait 5", "screen" }).ToArray());
             string[] screens = Screens(output);
 

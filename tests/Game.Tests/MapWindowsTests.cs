@@ -76,7 +76,7 @@ namespace Game.Tests
         private static bool _partsMade;
 
         /// <summary>The editor's parts of the prefabs, as the host puts them on (once a process).</summary>
-        private static void PrefabParts()
+        internal static void PrefabParts()
         {
             if (!_partsMade)
             {
