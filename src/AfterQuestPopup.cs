@@ -53,11 +53,6 @@ public class AfterQuestPopup : MonoBehaviour
 		}
 	}
 
-	public bool IsShowing()
-	{
-		return _showing;
-	}
-
 	public void SetBlacksmithType()
 	{
 		FindParts();

@@ -19,11 +19,6 @@ public class ArrowScript : MonoBehaviour
 	private bool _baseSet = false;
 	private bool _showing = false;
 
-	public bool IsShowing()
-	{
-		return _showing;
-	}
-
 	public void SetFromLeftToRight()
 	{
 		SetDirection(Vector3.right, -90f);

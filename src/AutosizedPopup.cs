@@ -33,11 +33,6 @@ public class AutosizedPopup : MonoBehaviour
 		HidePopupForce();
 	}
 
-	public bool IsShowing()
-	{
-		return _showing;
-	}
-
 	private CanvasGroup Group()
 	{
 		CanvasGroup group = GetComponent<CanvasGroup>();

@@ -20,12 +20,6 @@ public class FacebookFriend
 	/// </summary>
 	public double currentScore;
 
-	public FacebookFriend()
-	{
-		id = string.Empty;
-		name = string.Empty;
-	}
-
 	public FacebookFriend(string id, string name, bool isInvited)
 	{
 		this.id = id;

@@ -4,9 +4,5 @@
  */
 public enum StructChipUpgrades
 {
-	FOOD = 0,
-	WOOD = 1,
-	STONE = 2,
-	POWERUP = 3,
 	OLDSHIELDPIECE = 4
 }

@@ -78,11 +78,6 @@ public class ZAction
         get { return _started; }
     }
 
-    internal bool IsEnded
-    {
-        get { return _ended; }
-    }
-
     /// <summary>
     /// Runs one worker tick: start if needed, update, and end once complete. Returns true when the
     /// action is over and may leave the worker.

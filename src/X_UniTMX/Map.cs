@@ -34,7 +34,6 @@ namespace X_UniTMX
         public int Height;
         public int TileWidth;
         public int TileHeight;
-        public Orientation Orientation = Orientation.Orthogonal;
         public RenderOrder MapRenderOrder = RenderOrder.Right_Down;
         public PropertyCollection Properties = new PropertyCollection();
         public List<TileSet> TileSets = new List<TileSet>();
@@ -102,29 +101,6 @@ namespace X_UniTMX
         public int GetPropertyAsInt(string name)
         {
             return Properties.GetPropertyAsInt(name);
-        }
-
-        public float GetPropertyAsFloat(string name)
-        {
-            return Properties.GetPropertyAsFloat(name);
-        }
-
-        public bool GetPropertyAsBool(string name)
-        {
-            return Properties.GetPropertyAsBool(name);
-        }
-
-        /// <summary>
-        /// The first tile layer with this name (as written, or without its index), or null.
-        /// </summary>
-        public TileLayer GetTileLayer(string name)
-        {
-            foreach (Layer layer in Layers)
-            {
-                if (layer is TileLayer && (layer.Name == name || layer.NameWithoutIndex == name))
-                    return (TileLayer)layer;
-            }
-            return null;
         }
 
         public TileSet GetTileSetForGid(int gid)

@@ -1,7 +1,7 @@
 /*
  * The custom properties of a Tiled map, layer or tile, read from a <properties> element, in file
- * order. Names are looked up without regard to case. Values convert to int, float and bool the
- * way Tiled writes them, with 0, 0 and false for a missing or unreadable value.
+ * order. Names are looked up without regard to case. Values convert to int and bool the
+ * way Tiled writes them, with 0 and false for a missing or unreadable value.
  */
 using System;
 using System.Collections;
@@ -38,11 +38,6 @@ namespace X_UniTMX
                     value = node.InnerText;
                 Add(new Property(name, Attr(node, "type"), value));
             }
-        }
-
-        public int Count
-        {
-            get { return _list.Count; }
         }
 
         public Property this[string name]
@@ -86,15 +81,6 @@ namespace X_UniTMX
             if (float.TryParse(p.RawValue.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out f))
                 return (int)f;
             return 0;
-        }
-
-        public float GetPropertyAsFloat(string name)
-        {
-            Property p = this[name];
-            float f;
-            if (p != null && float.TryParse(p.RawValue.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out f))
-                return f;
-            return 0f;
         }
 
         public bool GetPropertyAsBool(string name)

@@ -58,29 +58,9 @@ namespace UnityEngine
             return gameObjectRef.GetComponents<T>();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return gameObjectRef.GetComponents(type);
-        }
-
         public T GetComponentInChildren<T>()
         {
             return gameObjectRef.GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return gameObjectRef.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return gameObjectRef.GetComponentInChildren(type, false);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return gameObjectRef.GetComponentsInChildren<T>(false);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -91,21 +71,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return gameObjectRef.GetComponentInParent<T>(false);
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return gameObjectRef.GetComponentInParent(type, false);
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return gameObjectRef.GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return gameObjectRef.GetComponentsInParent<T>(includeInactive);
         }
 
         public void SendMessage(string methodName)
@@ -131,16 +96,6 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName)
         {
             gameObjectRef.BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            gameObjectRef.BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            gameObjectRef.BroadcastMessage(methodName, parameter, options);
         }
 
         public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)

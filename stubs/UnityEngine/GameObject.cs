@@ -18,7 +18,6 @@ namespace UnityEngine
         /// <summary>A Resources asset: outside the scene, its components never run.</summary>
         internal bool isAsset;
         internal bool dontDestroyOnLoad;
-        internal bool destroyQueued;
 
         string tagValue = "Untagged";
 
@@ -152,19 +151,9 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentInChildren<T>(false);
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
         }
 
         /// <summary>On this object or below (depth first); a placeholder with none adds one to itself.</summary>
@@ -192,22 +181,12 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
             foreach (Component c in GetComponentsInChildren(typeof(T), includeInactive))
                 list.Add((T)(object)c);
             return list.ToArray();
-        }
-
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
         }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
@@ -228,19 +207,9 @@ namespace UnityEngine
                 child.gameObjectRef.CollectInChildren(type, includeInactive, list);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            return GetComponentInParent<T>(false);
-        }
-
         public T GetComponentInParent<T>(bool includeInactive)
         {
             return (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return GetComponentInParent(type, false);
         }
 
         /// <summary>On this object or above; a placeholder with none adds one to itself.</summary>
@@ -260,36 +229,11 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            return GetComponentsInParent<T>(false);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = transformComponent; t != null; t = t.parentTransform)
-            {
-                GameObject go = t.gameObjectRef;
-                if (!includeInactive && !go.activeInHierarchy)
-                    continue;
-                foreach (Component c in go.components)
-                    if (!c.destroyed && c is T)
-                        list.Add((T)(object)c);
-            }
-            return list.ToArray();
-        }
-
         // ---- Messages ----
 
         public void SendMessage(string methodName)
         {
             SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         }
 
         public void SendMessage(string methodName, SendMessageOptions options)
@@ -301,21 +245,6 @@ namespace UnityEngine
         {
             if (!Engine.SendMessageTo(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Engine.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            BroadcastMessage(methodName, null, options);
         }
 
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)

@@ -99,7 +99,7 @@ namespace Game.Tests
             int shieldUpgrades = user.ChipUpgrades[(int)StructChipUpgrades.OLDSHIELDPIECE];
 
             Open(UIConsts.FORM_ID.BLACKSMITH);
-            Find<Transform>("UICanvas/blacksmith").GetComponentsInChildren<BlacksmithSlot>()
+            Find<Transform>("UICanvas/blacksmith").GetComponentsInChildren<BlacksmithSlot>(false)
                 .Single(s => s.ItemType == GameData.CraftItemType.ShieldGamePiece2).OnClickSlot();
             Commands.Click("UICanvas/blacksmith/BlacksmithPopup/ButtonCraft");
             Frames(5.5f);
@@ -126,7 +126,7 @@ namespace Game.Tests
             Frames(1.5f);
 
             Assert.Equal("4", TextAt("UICanvas/inventory/InventoryFon/STokens/Text"));
-            var shown = Find<Transform>("UICanvas/inventory/SlotsContainer").GetComponentsInChildren<InventorySlot>()
+            var shown = Find<Transform>("UICanvas/inventory/SlotsContainer").GetComponentsInChildren<InventorySlot>(false)
                 .Select(s => s.transform.Find("Icon").GetComponent<Image>().sprite)
                 .Where(sprite => sprite != null).Select(sprite => sprite.name).ToList();
             Assert.Equal(new[] { "coal", "rope" }, shown);
@@ -204,7 +204,7 @@ namespace Game.Tests
 
             Assert.Equal(1, user.SlotTokens);
             Assert.True(held() > before);
-            Assert.True(Find<Transform>("UICanvas/slot_machine").GetComponentInChildren<AfterQuestPopup>().IsShowing());
+            Assert.True(Find<SlotMachineController>("UICanvas/slot_machine/SlotMachineObj/SlotMachine").AAfterQuestPopup.gameObject.activeSelf);
         }
 
         [Fact]
