@@ -1,4 +1,4 @@
-/* Stand-in for UnityEngine.Color32 (Unity engine value type): RGBA in bytes, converting to and from Color. */
+/* Stand-in for UnityEngine.Color32 (Unity engine value type): RGBA in bytes, converting from Color. */
 using System;
 
 namespace UnityEngine
@@ -26,11 +26,6 @@ namespace UnityEngine
         public static implicit operator Color32(Color c)
         {
             return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-        }
-
-        public static implicit operator Color(Color32 c)
-        {
-            return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         }
 
         static byte ToByte(float v) { return (byte)Math.Round(Mathf.Clamp01(v) * 255f); }

@@ -17,11 +17,6 @@ namespace UnityEngine
         /// <summary>OnEnable has run and OnDisable not since.</summary>
         internal bool enabledCalled;
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-
         // ---- Coroutines ----
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -67,20 +62,10 @@ namespace UnityEngine
             Engine.StopCoroutines(this, c => c.methodName == methodName);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopCoroutines(this, c => c.routine == routine);
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null && routine.owner == this)
                 routine.Stop();
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this, c => true);
         }
 
         // ---- Invoke ----
@@ -88,11 +73,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time)
         {
             Engine.AddInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.AddInvoke(this, methodName, time, repeatRate);
         }
 
         public void CancelInvoke()
@@ -103,11 +83,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             Engine.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.IsInvoking(this, null);
         }
 
         public bool IsInvoking(string methodName)

@@ -36,24 +36,6 @@ namespace UnityEngine
             lock (s_Lock) return Entries.ContainsKey(key);
         }
 
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            lock (s_Lock)
-            {
-                Entry e;
-                return Entries.TryGetValue(key, out e) && e.Kind == Kind.Int ? (int)e.Int : defaultValue;
-            }
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            lock (s_Lock)
-            {
-                Entry e;
-                return Entries.TryGetValue(key, out e) && e.Kind == Kind.Float ? (float)e.Float : defaultValue;
-            }
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             lock (s_Lock)
@@ -64,7 +46,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, new Entry { Kind = Kind.Int, Int = value }); }
-        public static void SetFloat(string key, float value) { Set(key, new Entry { Kind = Kind.Float, Float = value }); }
         public static void SetString(string key, string value) { Set(key, new Entry { Kind = Kind.String, String = value ?? string.Empty }); }
 
         public static void DeleteKey(string key)

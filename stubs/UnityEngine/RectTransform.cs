@@ -10,8 +10,7 @@ namespace UnityEngine
     {
         public enum Axis
         {
-            Horizontal = 0,
-            Vertical = 1
+            Horizontal = 0
         }
 
         Vector2 anchorMinValue = new Vector2(0.5f, 0.5f);
@@ -118,10 +117,7 @@ namespace UnityEngine
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             Vector2 ps = ParentSize();
-            if (axis == Axis.Horizontal)
-                sizeDeltaValue = new Vector2(size - ps.x * (anchorMaxValue.x - anchorMinValue.x), sizeDeltaValue.y);
-            else
-                sizeDeltaValue = new Vector2(sizeDeltaValue.x, size - ps.y * (anchorMaxValue.y - anchorMinValue.y));
+            sizeDeltaValue = new Vector2(size - ps.x * (anchorMaxValue.x - anchorMinValue.x), sizeDeltaValue.y);
         }
 
         internal void CopyRectFrom(RectTransform o)

@@ -7,7 +7,6 @@ namespace UnityEngine
         Texture2D m_Texture;
         Rect m_Rect;
         Vector2 m_Pivot;
-        float m_PixelsPerUnit = 100f;
 
         internal Sprite()
         {

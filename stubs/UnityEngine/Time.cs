@@ -7,7 +7,6 @@ namespace UnityEngine
     public static class Time
     {
         static readonly Stopwatch s_Clock = Stopwatch.StartNew();
-        static float s_TimeScale = 1f;
 
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
@@ -19,19 +18,13 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
 
-        public static float timeScale
-        {
-            get { return s_TimeScale; }
-            set { s_TimeScale = value < 0f ? 0f : value; }
-        }
-
-        // One frame of dt real seconds: scaled by timeScale for deltaTime and time.
+        // One frame of dt real seconds.
         internal static void Advance(float dt)
         {
             if (dt < 0f) dt = 0f;
             unscaledDeltaTime = dt;
             unscaledTime += dt;
-            deltaTime = dt * s_TimeScale;
+            deltaTime = dt;
             time += deltaTime;
             frameCount++;
         }

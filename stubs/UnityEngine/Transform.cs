@@ -111,13 +111,6 @@ namespace UnityEngine
                 child.SetParent(null, true);
         }
 
-        public int GetSiblingIndex()
-        {
-            if (parentTransform != null)
-                return parentTransform.childList.IndexOf(this);
-            return Engine.RootIndex(gameObjectRef);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (parentTransform == null)
@@ -138,14 +131,6 @@ namespace UnityEngine
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentTransform)
-                if (t == p)
-                    return true;
-            return false;
         }
 
         /// <summary>A descendant by name or by a path of names with '/'; "/A/B" starts from the roots.</summary>

@@ -25,14 +25,6 @@ namespace UnityEngine.Events
             m_Listeners.Add(call);
         }
 
-        /// <summary>Removes every registration equal to the call (same method, same target).</summary>
-        protected void RemoveDelegate(Delegate call)
-        {
-            if (call == null || m_Listeners == null)
-                return;
-            m_Listeners.RemoveAll(d => d.Equals(call));
-        }
-
         protected Delegate[] Snapshot()
         {
             return m_Listeners == null ? new Delegate[0] : m_Listeners.ToArray();

@@ -1,5 +1,5 @@
 /*
- * Stand-in for Unity's UnityEngine.Events.UnityEvent<T0>: a one-argument event (Toggle, Slider,
+ * Stand-in for Unity's UnityEngine.Events.UnityEvent<T0>: a one-argument event (Toggle,
  * Scrollbar and InputField value events, EventTrigger callbacks, purchase events).
  */
 using System;
@@ -12,11 +12,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveDelegate(call);
         }
 
         public void Invoke(T0 arg0)

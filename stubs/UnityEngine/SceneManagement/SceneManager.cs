@@ -36,11 +36,6 @@ namespace UnityEngine.SceneManagement
             Queue(NameOf(sceneName), null);
         }
 
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            Queue(NameOf(sceneBuildIndex), null);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             return Queue(NameOf(sceneName), new AsyncOperation());
@@ -52,14 +47,6 @@ namespace UnityEngine.SceneManagement
                 if (string.Equals(n, sceneName, StringComparison.OrdinalIgnoreCase))
                     return n;
             Engine.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
-            return null;
-        }
-
-        static string NameOf(int index)
-        {
-            if (index >= 0 && index < names.Count)
-                return names[index];
-            Engine.LogError("Cannot load scene: Invalid scene index " + index + ".");
             return null;
         }
 
