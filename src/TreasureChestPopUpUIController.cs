@@ -225,7 +225,7 @@ public class TreasureChestPopUpUIController : BasePopUpController
 		_chestId = (int)e.Data["chestId"];
 
 		TreasureChestType type = GameManager.Instance.Player.MatchBoardData.TreasureChestsData[_chestId].Type;
-		// Every chest type other than TCT_ItemSilver uses the gold key.
+		// Every chest type other than TT_Silver uses the gold key.
 		_itemType = GameData.ItemType.gold_treasure_chest_key;
 		if (type == TreasureChestType.TCT_ItemSilver) {
 			_itemType = GameData.ItemType.silver_treasure_chest_key;
