@@ -1,8 +1,8 @@
 /*
  * The board jobs: a level read from its TMX file into the board (7), swaps that match, clear and
  * score (7), leaving a level and resuming it (7), level 3's chest, obstacle, vein, rock and crate
- * (7), a power-up used on the board (8), the end of a level won and lost (9), the cave (10) and
- * challenge (11) levels; then the match rules, read off the chips a screen shows: a new and a
+ * (7), a power-up used on the board (8), a level lost (9; a won one ends ExtrasTests' Job26), the
+ * cave (10) and challenge (11) levels; then the match rules, read off the chips a screen shows: a new and a
  * reshuffled board have no run of three but a move; a swap that makes no run goes back. Each runs
  * the host as a process on a save made for it (a new player's save, written by the host once,
  * with progress edited in) and drags the mouse over the board as a player would: every horizontal
@@ -199,20 +199,6 @@ namespace Game.Tests
             Assert.Equal(1, Number(Part(screens[1], "      PowerUpBombCounter"), "LabelCount"));
             Assert.True(Number(screens[1], "PointsText") > 0, "the blown chips score");
             Assert.Equal(Number(screens[0], "CounterText"), Number(screens[1], "CounterText"));   // not a move
-            NoErrors(output);
-        }
-
-        [Fact]
-        public void Job09_AWonLevelShowsTheStatisticWindow()
-        {
-            // the debug cheats: typing "cheats" turns them on, "win" ends the level as won
-            string[] keys = "cheatswin".Select(c => "key " + char.ToUpperInvariant(c)).ToArray();
-            string prefs = Save();
-            string output = Play(prefs, 1, "play_window", Swaps(NormalX, 0, 0).Concat(keys).Concat(new[] { "wait 8", "screen" }).ToArray());
-            string screen = Screens(output)[0];
-
-            Assert.NotNull(Part(screen, "  statistic_window"));
-            Assert.Null(Part(screen, "  nomove_window"));
             NoErrors(output);
         }
 

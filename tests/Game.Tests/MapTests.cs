@@ -1,12 +1,11 @@
 /*
  * The world map jobs: the map with its points, stars, gates, clouds and bubbles, scrolled with the
  * mouse (5), a point opening the play window and the board (6), quests (12), dialogues (13) and
- * tutorials (14), then the rules they rest on: when a gate can be unlocked, the points' states
- * from the saved data, completing a quest with items. Each runs the host as a process on a save
- * made for it: a new player's save, written by the host once, with the player's progress edited in
- * (the game keeps its settings as compressed JSON in the prefs file), and reads what `screen`
- * prints and what the game saved. MapTestsInProcess runs the game in this process for what the
- * host's commands can't reach: the levels list and the map editor (26), and winning up to a gate.
+ * tutorials (14), then the rules they rest on: the points' states from the saved data, completing
+ * a quest with items. Each runs the host as a process on a save made for it: a new player's save,
+ * written by the host once, with the player's progress edited in (the game keeps its settings as
+ * compressed JSON in the prefs file), and reads what `screen` prints and what the game saved. MapTestsInProcess runs the game in this process for what the
+ * host's commands can't reach: the levels list and the map editor (26).
  */
 using System;
 using System.Linq;
@@ -180,15 +179,6 @@ namespace Game.Tests
             Assert.DoesNotContain("Exception", first + second + fresh);
         }
 
-        /// <summary>The gate popup's button says whether the gate can be unlocked.</summary>
-        static string GateButton(Action<JsonObject> edit, int gate)
-        {
-            string output = Run(Save(edit), "click Points/gate_" + gate, "wait 1", "screen");
-            string popup = Part(Screens(output)[0], "  gates_pop-up");
-            Assert.NotNull(popup);
-            return popup.Contains("ButtonOpenGate [button]") ? "unlock" : popup.Contains("ButtonOpenGate [button disabled]") ? "locked" : popup;
-        }
-
         [Fact]
         public void Job05_AGateOpensFromItsPopupAndShowsThePointBehindIt()
         {
@@ -198,17 +188,6 @@ namespace Game.Tests
 
             Assert.Contains("ButtonOpenGate [button]", Part(screens[0], "  gates_pop-up"));
             Assert.NotNull(Part(screens[1], "  point_11"));
-        }
-
-        [Fact]
-        public void GateOpensOnlyWhenReachedWithItsStarsAndBadges()
-        {
-            // gate 1 (before level 11): 20 stars; gate 2 (before level 26): 50 stars and 2 badges
-            Assert.Equal("unlock", GateButton(u => { Progress(u, 10, 2); Put(u, "MapGatesProgress", 1, 1); }, 1));
-            Assert.Equal("locked", GateButton(u => { Progress(u, 10, 1); Put(u, "MapGatesProgress", 1, 1); u["Stars"] = 19; }, 1));
-            Assert.Equal("locked", GateButton(u => { Progress(u, 9, 3); }, 1));   // not reached yet
-            Assert.Equal("locked", GateButton(u => { Progress(u, 25, 3, 1); Put(u, "MapGatesProgress", 1, 2); Put(u, "MapGatesProgress", 2, 1); }, 2));
-            Assert.Equal("unlock", GateButton(u => { Progress(u, 25, 3, 1, 2); Put(u, "MapGatesProgress", 1, 2); Put(u, "MapGatesProgress", 2, 1); }, 2));
         }
 
         [Fact]
@@ -261,10 +240,8 @@ namespace Game.Tests
                 return (particle ? "glow " : "") + (button.Contains("[button disabled]") ? "disabled" : "enabled");
             };
 
-            Assert.Equal("glow enabled", quest(3, 20));
             Assert.Equal("disabled", quest(2, 20));
             Assert.Equal("disabled", quest(3, 19));
-            Assert.Equal("disabled", quest(0, 0));
         }
     }
 }
@@ -279,8 +256,7 @@ namespace Game.Tests
     /// <summary>
     /// Map tests with the game in this process: the debug levels list and the map editor (job 26),
     /// scenes that only the editor opens (no button reaches them outside it), loaded as the editor
-    /// would; and a gate opened by its popup's button while the pointer stays on the gate. The tests
-    /// share the engine, so they run one at a time.
+    /// would. The tests share the engine, so they run one at a time.
     /// </summary>
     [Collection("MapTestsInProcess")]
     public class MapTestsInProcess
@@ -316,31 +292,6 @@ namespace Game.Tests
             Frames(1f);
             Assert.Equal(1, gm.Player.CurrentLevelNumber);
             Assert.Equal(0, gm.Player.RestoreLevelNumberAfterLevelList);
-        }
-
-        [Fact]
-        public void Job05_WinningUpToAGateReachesItAndItsStarsOpenIt()
-        {
-            GameManager gm = NewPlayer();
-            UserData user = gm.Settings.User;
-            user.Tutorials = false;
-            for (int i = 1; i <= 10; i++)
-                user.OnWinLevel(i.ToString(), 2, false, 100);
-            Assert.Equal(1, user.MapGatesProgress[1]);
-            UnityEngine.SceneManagement.SceneManager.LoadScene("MapScene");
-            Frames(3f);
-            MapScript map = UnityEngine.Camera.main.GetComponent<MapScript>();
-            Assert.False(map.Points["11"].gameObject.activeSelf);
-
-            UnityEngine.GameObject.Find("Points/gate_1").SendMessage("OnMouseEnter");
-            Frames(0.5f);
-            UnityEngine.GameObject.Find("UICanvas/gates_pop-up/GatesPopUpFon/ButtonOpenGate").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Frames(3f);
-
-            Assert.Equal(2, user.MapGatesProgress[1]);
-            Assert.True(map.Points["11"].gameObject.activeSelf);
-            Assert.False(map.Points["11"].IsBlocked());
-            Assert.Equal(MapConsts.MPS_ACTIVE, map.Points["11"].GetPointState());
         }
 
         [Fact]

@@ -1,12 +1,10 @@
 /*
- * The map windows (issue 11, jobs 15-22), each opened as the map opens it and used as a player
- * would: a craft at the blacksmith, the inventory's counters, an artifact set completed, a purchase
- * with gold, today's daily reward, a slot machine spin, the horse's meters, feeding and revive, and
- * the lives' timer and feather. The game runs in this process on the map scene that the host
- * builds. Parts that the editor's prefabs hold and no code asks for (the map menu's docks, the slot
- * machine's reels) are put on the cached blank prefabs first, as the prefabs would have them. The
- * tests share the engine, so they run one at a time. The Host tests run the host as a process
- * instead, a new player clicking through the windows with the host's own prefab parts.
+ * The map windows (jobs 15-22), each opened as the map opens it and used as a player would. The
+ * Host tests run the host as a process, a player clicking through the windows: a craft at the
+ * blacksmith, an artifact set completed, today's daily reward, a slot machine spin, the horse's
+ * state and feeding, the lives' feather. The inventory's counters and a purchase with gold run the
+ * game in this process on the map scene that the host builds, with the host's prefab parts put on
+ * the cached blank prefabs first; those tests share the engine, so they run one at a time.
  */
 using System;
 using System.Collections.Generic;
@@ -48,19 +46,6 @@ namespace Game.Tests
             return gm.Settings.User;
         }
 
-        /// <summary>Asks for a form as the map's bubbles and buttons do.</summary>
-        private static void Open(UIConsts.FORM_ID form, params (string key, object value)[] data)
-        {
-            EventData e = new EventData("OnOpenFormNeededEvent");
-            e.Data["form"] = form;
-            foreach (var pair in data)
-            {
-                e.Data[pair.key] = pair.value;
-            }
-            GameManager.Instance.EventManager.CallOnOpenFormNeededEvent(e);
-            Frames(1.5f);
-        }
-
         private static T Find<T>(string path) where T : Component
         {
             GameObject go = Commands.FindPath(path);
@@ -86,33 +71,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job15_BlacksmithCraftsAChipUpgradeFromMaterialsAndACommendation()
-        {
-            UserData user = OnMap(u =>
-            {
-                u.LevelsCompleted = 20;
-                u.SetTutorialShowed("killian");
-                u.Resources[ResourceType.Stone] = 40;
-                u.AddItem(GameData.ItemType.iron_ore, 2);
-            });
-            float commendations = user.RoyalCommendation;
-            int shieldUpgrades = user.ChipUpgrades[(int)StructChipUpgrades.OLDSHIELDPIECE];
-
-            Open(UIConsts.FORM_ID.BLACKSMITH);
-            Find<Transform>("UICanvas/blacksmith").GetComponentsInChildren<BlacksmithSlot>(false)
-                .Single(s => s.ItemType == GameData.CraftItemType.ShieldGamePiece2).OnClickSlot();
-            Commands.Click("UICanvas/blacksmith/BlacksmithPopup/ButtonCraft");
-            Frames(5.5f);
-
-            Assert.Equal(0f, user.Resources[ResourceType.Stone]);
-            Assert.Equal(0, user.GetItemsCount(GameData.ItemType.iron_ore));
-            Assert.Equal(commendations - 1, user.RoyalCommendation);
-            Assert.Equal(shieldUpgrades + 1, user.ChipUpgrades[(int)StructChipUpgrades.OLDSHIELDPIECE]);
-            Assert.Equal(3, user.ShieldGamePieceTrigger);
-            Assert.Equal(commendations - 1 + "", TextAt("UICanvas/blacksmith/BlacksmithCommodation/Text"));
-        }
-
-        [Fact]
         public void Job16_InventoryShowsHeldItemsAndCounters()
         {
             OnMap(u =>
@@ -134,27 +92,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job17_FoundArtifactCompletesItsSetAndPaysTheReward()
-        {
-            UserData user = OnMap();
-            int lanterns = user.Lantern;
-            // the last of the bard's set found in a level
-            foreach (GameData.ItemType artifact in new[] { GameData.ItemType.BardLute, GameData.ItemType.BardFlute, GameData.ItemType.BardDrum, GameData.ItemType.BardHarp })
-            {
-                user.AddArtefactItem(artifact, 1);
-            }
-
-            Open(UIConsts.FORM_ID.ARTIFACT_COLLECTED, ("artifact", GameData.ItemType.BardHarp));
-            Assert.Equal("BardHarp", Find<Image>("UICanvas/artifact_collected/ArtifactCollectedInnerData/ArewardImage").sprite.name);
-            Commands.Click("UICanvas/artifact_collected/ArtifactCollectedInnerData/ButtonViewArtifacts");
-            Frames(8f);
-
-            Assert.True(user.ArtefactSetsProgress["set_bard"]);
-            Assert.Equal(lanterns + 1, user.Lantern);
-            Assert.NotNull(Commands.FindPath("UICanvas/artefacts_window"));
-        }
-
-        [Fact]
         public void Job18_ShopSellsFeathersForGold()
         {
             UserData user = OnMap(u => u.Gold = 30);
@@ -168,108 +105,6 @@ namespace Game.Tests
 
             Assert.Equal(30 - 8, user.Gold);
             Assert.Equal(feathers + 1, user.Feathers);
-        }
-
-        [Fact]
-        public void Job19_TodaysDailyRewardIsCollected()
-        {
-            UserData user = OnMap();
-            Func<int> held = () => user.Gold + user.Feathers + user.SlotTokens + user.GetItemsCount(GameData.ItemType.gold_treasure_chest_key)
-                + user.PowerUpCounter.Values.Sum() + user.ArtefactItems.Values.Sum();
-            int before = held();
-
-            Open(UIConsts.FORM_ID.DAILY_REWARDS, ("initiator", (int)UIConsts.FORM_ID.NONE));
-            DailyRewardsSlot today = Find<DailyRewardsSlot>("UICanvas/daily_rewards/SlotsContainer/DailyRewardsSlot_1");
-            Assert.Equal(0, user.DailyRewardsTable[0].Collected);
-            Assert.Equal(-1, user.DailyRewardsTable[1].Collected);
-            today.ButtonSlotOnClick();
-            Frames(2f);
-
-            Assert.Equal(1, user.DailyRewardsTable[0].Collected);
-            Assert.Equal(before + user.DailyRewardsTable[0].Amount, held());
-        }
-
-        [Fact]
-        public void Job20_SlotMachineSpinSpendsATokenAndPays()
-        {
-            UserData user = OnMap(u => u.SlotTokens = 2);
-            Func<float> held = () => user.Gold + user.Feathers + user.RoyalCommendation + user.Lives + user.Resources.Values.Sum()
-                + user.GetItemsCount(GameData.ItemType.silver_treasure_chest_key) + user.PowerUpCounter.Values.Sum();
-            float before = held();
-
-            Open(UIConsts.FORM_ID.SLOT_MACHINE, ("arrow", false));
-            Assert.Equal("2", TextAt("UICanvas/slot_machine/SlotMachineObj/SlotMachine/RemainingTokens/TokenCount"));
-            Find<SlotMachineController>("UICanvas/slot_machine/SlotMachineObj/SlotMachine").SpinKnobDown();
-            Frames(12f);
-
-            Assert.Equal(1, user.SlotTokens);
-            Assert.True(held() > before);
-            Assert.True(Find<SlotMachineController>("UICanvas/slot_machine/SlotMachineObj/SlotMachine").AAfterQuestPopup.gameObject.activeSelf);
-        }
-
-        [Fact]
-        public void Job21_HorseRunsDownIsFedAndRevivedWithAFeather()
-        {
-            UserData user = OnMap(u =>
-            {
-                // five days away: the main menu counts them on its start
-                u.HorseLastTime = DateTime.UtcNow.AddDays(-5);
-                GameManager.Instance.Settings.UpdateHorse();
-                u.Resources[ResourceType.Food] = 150;
-                u.Feathers = 1;
-            });
-            Assert.Equal(GameData.HorseState.Malnourished, user.HorseCurrentState);
-            Commands.Click("UICanvas/map_main_menu/HorseAvatarDock/Button_2");
-            Frames(1.5f);
-            Assert.Contains("is malnourished", TextAt("UICanvas/horse_state/HorseStateWindowFon/Text"));
-
-            float food = user.HorseFoodTimer;
-            Commands.Click("UICanvas/map_main_menu/HorseFoodMeterDock/Base/PlusButton");
-            Assert.Equal(0f, user.Resources[ResourceType.Food]);
-            Assert.True(user.HorseFoodTimer > food);
-
-            user.HorseFoodTimer = 0f;
-            GameManager.Instance.Settings.UpdateHorseState();
-            Assert.Equal(GameData.HorseState.Dying, user.HorseCurrentState);
-            Frames(1f);
-            Commands.Click("UICanvas/map_main_menu/HorseFoodMeterDock/Base/PlusButton");
-            Frames(0.5f);
-            Commands.Click("UICanvas/map_main_menu/HorseAvatarDock/HorseFeatherPopupPrefab(Clone)/FeatherButton");
-
-            Assert.Equal(0, user.Feathers);
-            Assert.Equal(GameData.HorseState.Healthy, user.HorseCurrentState);
-            Assert.Equal(MapConsts.HORSE_FOOD_MAX_TIME, user.HorseFoodTimer);
-        }
-
-        [Fact]
-        public void Job22_LifeIsSpentRefilledOnTheTimerAndByAFeather()
-        {
-            UserData user = OnMap(u => u.Feathers = 1);
-
-            // level 1's play window, and the play request that starts the level
-            Commands.Run("down");
-            Commands.Click("Points/point_1");
-            Commands.Run("up");
-            Frames(2f);
-            Open(UIConsts.FORM_ID.PLAY_WINDOW, ("play", true));
-            Assert.Equal(Consts.MAX_LIVES_COUNT - 1, user.Lives);
-            Assert.True((DateTime.Now - new DateTime(user.LivesStartCounterTime)).TotalMinutes < 1);
-
-            // half an hour later, back on the map
-            user.LivesStartCounterTime -= TimeSpan.FromMinutes(30).Ticks;
-            SceneManager.LoadScene(UIConsts.SCENE_NAMES[(int)UIConsts.SCENE_ID.MAP]);
-            Frames(3f);
-            Assert.Equal(Consts.MAX_LIVES_COUNT, user.Lives);
-
-            user.Lives = 1;
-            GameManager.Instance.EventManager.CallOnLivesCountChangedEvent(new EventData("OnLivesCountChangedEvent"));
-            Commands.Click("UICanvas/map_main_menu/HeartDock/PlusButton");
-            Frames(0.5f);
-            Commands.Click("UICanvas/map_main_menu/HeartDock/LivesFeatherPopup(Clone)/FeatherButton");
-
-            Assert.Equal(Consts.MAX_LIVES_COUNT, user.Lives);
-            Assert.Equal(0, user.Feathers);
-            Assert.Equal(Consts.MAX_LIVES_COUNT + "", TextAt("UICanvas/map_main_menu/HeartDock/CountText"));
         }
 
         /// <summary>A new player, Alice, to the map with her horse Bolt, past the map's first dialogue.</summary>

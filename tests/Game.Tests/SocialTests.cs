@@ -96,17 +96,9 @@ namespace Game.Tests
             gm.Facebook.ClearUserDataFB();
             SocialNetwork.FilePath = socialFile;
             gm.Facebook.Login();
-            Frames(3);
+            Saves.Frames(0.05f);
             Assert.True(gm.Facebook.IsLoggedIn());
             return gm;
-        }
-
-        private static void Frames(int count)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                Engine.Step(1f / 60f);
-            }
         }
 
         [Fact]
@@ -122,9 +114,9 @@ namespace Game.Tests
             app42.BuildScoreBoardService().SaveUserScore("level_1", anna, 2000, new NoAnswer());
 
             gm.Player.OnWinLevel("1", 2, false, 1500);
-            Frames(3);
+            Saves.Frames(0.05f);
             LeaderboardManager.getLeaderboardPositionByGroup(1);
-            Frames(3);
+            Saves.Frames(0.05f);
 
             Assert.Equal(1500, LeaderboardManager.currentScore);
             Assert.Equal(2000, gm.Facebook.FriendsList.Single(f => f.name == "Anna").currentScore);
@@ -210,7 +202,7 @@ namespace Game.Tests
                 Task<HttpListenerContext> post = server.GetContextAsync();
                 for (int i = 0; i < 600 && !post.IsCompleted; i++)
                 {
-                    Frames(1);
+                    Saves.Frames(0f);
                     await Task.Delay(5);
                 }
                 Assert.True(post.IsCompleted);
