@@ -54,6 +54,7 @@ public class MapMainMenuWindowUIController : BaseUIController {
 	}
 
 	private void CallFinal_200() {
+		Singleton<GameManager>.Instance.Settings.User.SetTutorialShowed("final_200");
 		EventData eData = new EventData("OnOpenFormNeededEvent");
 		eData.Data["form"] = UIConsts.FORM_ID.CONFIRM_WINDOW;
 		eData.Data["type"] = "final_200";

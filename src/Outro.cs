@@ -87,6 +87,7 @@ public class Outro : MonoBehaviour {
 			eventData.Data["type"] = "final_not_200";
 		} else {
 			eventData.Data["type"] = "final_200";
+			Singleton<GameManager>.Instance.Settings.User.SetTutorialShowed("final_200");
 		}
 		eventData.Data["parameter"] = string.Empty;
 		eventData.Data["shadow"] = Shadow;

@@ -45,13 +45,16 @@ namespace Game.Tests
             string prefs = Save((200, 2));
             string ending = HostProcess.Run(prefs, "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 5", "screen",
                 "click UICanvas/outro/Outro/ButtonOk", "wait 2", "screen",
-                "click UICanvas/outro/Outro/ButtonOk", "wait 2", "click UICanvas/outro/Outro/ButtonOk", "wait 2", "screen");
+                "click UICanvas/outro/Outro/ButtonOk", "wait 2", "click UICanvas/outro/Outro/ButtonOk", "wait 2", "screen",
+                "click UICanvas/confirm_window/ButtonOk", "click UICanvas/map_main_menu/MapButtonHome", "wait 5",
+                "click UICanvas/main_menu/ButtonPlay", "wait 5", "screen");
             screens = Screens(ending);
             Assert.Contains("AText text=\"outro_0\"", screens[0]);
             Assert.Contains("outro_shadow", screens[0]);
             Assert.Contains("AText text=\"outro_1\"", screens[1]);
             Assert.DoesNotContain("  outro\n", screens[2].Replace("\r", ""));
             Assert.Contains("confirm_window", screens[2]);
+            Assert.DoesNotContain("confirm_window", screens[3]);   // the final window is shown once
             Assert.DoesNotContain("Exception", credits + ending);
         }
 
