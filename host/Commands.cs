@@ -200,6 +200,8 @@ public static class Commands
         // A form or popup under the canvas shows where its slide tween has put it.
         if (depth == 1 && Has<Canvas>(t.parent) && t.localPosition != Vector3.zero)
             sb.Append(" at=(").Append(t.localPosition.x.ToString("0.#")).Append(", ").Append(t.localPosition.y.ToString("0.#")).Append(')');
+        if (t.lossyScale.x < 0f)
+            sb.Append(" mirrored");
         sb.AppendLine();
         for (int i = 0; i < t.childCount; i++)
         {

@@ -1,7 +1,8 @@
 /*
  * The speech bubble of a dialogue character: InitBubble hides it, ShowText (a coroutine the
  * character runs) pops it in and types the text out a few letters a frame, HideBubble pops it out,
- * HideBubbleForce hides it at once, Flip mirrors the bubble but keeps its text readable.
+ * HideBubbleForce hides it at once. Flip mirrors its text, so that the text of a bubble that a
+ * mirrored character (Character.Flip) mirrors with itself reads the right way.
  */
 using System.Collections;
 using UnityEngine;
@@ -17,7 +18,6 @@ public class DialogBubble : MonoBehaviour
 	public float LettersPerSecond = 60f;
 
 	private bool _showing = false;
-	private bool _flipped = false;
 	private int _textVersion = 0;
 
 	public bool IsShowing()
@@ -43,12 +43,6 @@ public class DialogBubble : MonoBehaviour
 
 	public void Flip()
 	{
-		_flipped = !_flipped;
-		Vector3 scale = transform.localScale;
-		scale.x = -scale.x;
-		transform.localScale = scale;
-
-		// The text is mirrored back so it reads the right way.
 		Text t = BubbleText();
 		if (t != null)
 		{
@@ -71,11 +65,10 @@ public class DialogBubble : MonoBehaviour
 		}
 
 		LeanTween.cancel(gameObject);
-		float sx = _flipped ? -1f : 1f;
 		transform.localScale = new Vector3(0f, 0f, 1f);
 		LeanTween.value(gameObject, 0f, 1f, POP_TIME)
 			.setEase(LeanTweenType.easeOutBack)
-			.setOnUpdate((float val) => transform.localScale = new Vector3(sx * val, val, 1f));
+			.setOnUpdate((float val) => transform.localScale = new Vector3(val, val, 1f));
 		yield return new WaitForSeconds(POP_TIME);
 
 		if (t == null)
@@ -105,10 +98,9 @@ public class DialogBubble : MonoBehaviour
 		_showing = false;
 		_textVersion++;
 		LeanTween.cancel(gameObject);
-		float sx = _flipped ? -1f : 1f;
 		LeanTween.value(gameObject, 1f, 0f, POP_TIME)
 			.setEase(LeanTweenType.easeInBack)
-			.setOnUpdate((float val) => transform.localScale = new Vector3(sx * val, val, 1f))
+			.setOnUpdate((float val) => transform.localScale = new Vector3(val, val, 1f))
 			.setOnComplete(() => gameObject.SetActive(false));
 	}
 
@@ -122,7 +114,7 @@ public class DialogBubble : MonoBehaviour
 		{
 			t.text = string.Empty;
 		}
-		transform.localScale = new Vector3(_flipped ? -1f : 1f, 1f, 1f);
+		transform.localScale = new Vector3(1f, 1f, 1f);
 		gameObject.SetActive(false);
 	}
 }

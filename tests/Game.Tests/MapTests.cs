@@ -157,6 +157,9 @@ namespace Game.Tests
             string dialog = Part(screens[1], "DialogsViewer");
             Assert.Contains("  miller", dialog);                  // the giver speaks first, in a bubble
             Assert.Contains("BubblePlace", dialog);
+            Assert.Contains("  hero mirrored", dialog);           // the hero answers from the right: mirrored, his text not
+            Assert.DoesNotContain("miller mirrored", dialog);
+            Assert.DoesNotContain("\" mirrored", dialog);
             Assert.NotNull(Part(screens[2], "QuestBubble(Clone)"));
             Assert.Null(Part(screens[2], "NewQuestBubble(Clone)"));
             Assert.Equal(new[] { "MillersBread" }, Saved(prefs)["CurrentQuests"].AsArray().Select(q => (string)q));
