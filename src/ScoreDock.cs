@@ -40,6 +40,7 @@ public class ScoreDock : MonoBehaviour
 		EventManager.OnPointsCountChangedEvent += OnPointsCountChanged;
 		EventManager.OnAddScorePoints += OnAddScorePoints;
 		EventManager.OnNeedPlusCommedationAnimEvent += OnNeedPlusCommedationAnim;
+		EventManager.OnQuickRestartLevelPressed += OnQuickRestartLevelPressed;
 
 		_popupPrefab = Resources.Load(@"Prefabs/UI/match_3_main_menu/AddScorePointsAnim", typeof(GameObject)) as GameObject;
 		_popupPrefabParticle = Resources.Load(@"Prefabs/Match3/Board/Effects/ScroreTrail_particle", typeof(GameObject)) as GameObject;
@@ -50,6 +51,13 @@ public class ScoreDock : MonoBehaviour
 		EventManager.OnPointsCountChangedEvent -= OnPointsCountChanged;
 		EventManager.OnAddScorePoints -= OnAddScorePoints;
 		EventManager.OnNeedPlusCommedationAnimEvent -= OnNeedPlusCommedationAnim;
+		EventManager.OnQuickRestartLevelPressed -= OnQuickRestartLevelPressed;
+	}
+
+	// MatchManager makes the new board 0.3 s after a quick restart; TryInit then waits for its data.
+	void OnQuickRestartLevelPressed(EventData e)
+	{
+		Invoke("TryInit", 0.5f);
 	}
 
 	void OnAddScorePoints(EventData e)

@@ -1,7 +1,7 @@
 /*
  * The board jobs: a level read from its TMX file into the board (7), swaps that match, clear and
- * score (7), leaving a level and resuming it (7), level 3's chest, obstacle, vein, rock and crate
- * (7), a power-up used on the board (8), the end of a level won and lost (9), the cave (10) and
+ * score, and a quick restart (7), leaving a level and resuming it (7), level 3's chest, obstacle,
+ * vein, rock and crate (7), a power-up used on the board (8), the end of a level won and lost (9), the cave (10) and
  * challenge (11) levels; then the match rules, read off the chips a screen shows: a new and a
  * reshuffled board have no run of three but a move; a swap that makes no run goes back. Each runs
  * the host as a process on a save made for it (a new player's save, written by the host once,
@@ -129,7 +129,9 @@ namespace Game.Tests
         {
             // level 3 (it can't be won without a chest key, so the swaps never end it)
             string prefs = Save(u => Progress(u, 2));
-            string output = Play(prefs, 3, "play_window", new[] { "screen" }.Concat(Swaps(NormalX)).Concat(new[] { "wait 3", "screen" }).ToArray());
+            string output = Play(prefs, 3, "play_window", new[] { "screen" }.Concat(Swaps(NormalX)).Concat(new[] { "wait 3", "screen",
+                "click UICanvas/match_3_main_menu/ButtonMenu", "wait 1", "click UICanvas/options_window/ButtonRestart", "wait 1",
+                "click UICanvas/confirm_window/ButtonYes", "wait 4", "screen" }).ToArray());
             string[] screens = Screens(output);
             Func<string, int> chips = screen => Regex.Matches(Part(screen, "  level_3"), "\n      Chip_").Count;
 
@@ -138,6 +140,8 @@ namespace Game.Tests
             Assert.True(Number(screens[1], "PointsText") >= 30, "points");   // three chips of a run, ten each
             // refilled (a broken crate or rock, a depleted vein take chips too)
             Assert.InRange(chips(screens[1]), chips(screens[0]), chips(screens[0]) + 3);
+            Assert.Equal(0, Number(screens[2], "PointsText"));      // a quick restart: a new board, its score
+            Assert.Equal(Number(screens[0], "CounterText"), Number(screens[2], "CounterText"));
             NoErrors(output);
         }
 
