@@ -107,16 +107,12 @@ public static class Scenes
             prefabs[names.IndexOf("StartLevelAnim")].AddComponent<StartLevelAnim>();
 
         // The match-3 main menu form's prefab holds its docks, alive from the form's start (they
-        // answer the board's events): the score dock adds the points up, its three star bars have
-        // the editor's widths.
+        // answer the board's events), the score dock among them.
         GameObject menu = Resources.Load<GameObject>("Prefabs/UI/match_3_main_menu");
         foreach (Type dock in new[] { typeof(PowerUpsDock), typeof(GoldDock), typeof(ObstacleUnlockingItemsDock),
-            typeof(FinishLevelAnim), typeof(ClearedTilesNotification), typeof(ObstacleMoveButton), typeof(CaveMeter),
-            typeof(AmadeusChellenge) })
+            typeof(FinishLevelAnim), typeof(ClearedTilesNotification), typeof(ObstacleMoveButton), typeof(CaveMeter) })
             menu.transform.Find(dock.Name).GetComponent(dock);
-        ScoreDock score = menu.transform.Find("ScoreDock").GetComponent<ScoreDock>();
-        score.StarsWidths = new List<float> { 100f, 100f, 100f };
-        score.LinesStarsWidths = new List<float> { 100f, 100f, 100f };
+        WireScoreDock(menu);
 
         GameObject map = Root("Map", false, typeof(MapLoader));
         GameObject board = Root("Board", false, typeof(MatchBoardShaker));
@@ -133,10 +129,24 @@ public static class Scenes
         manager.SetActive(true);
     }
 
-    /// <summary>The challenge board is built as the normal one; its level says it is a challenge.</summary>
+    /// <summary>
+    /// The challenge board is built as the normal one; its level says it is a challenge. GameFlow makes
+    /// the challenge menu bar, whose prefab holds the challenge's docks: the score and Amadeus' bubble.
+    /// </summary>
     private static void GameBoardChallenge()
     {
         GameBoard();
+        GameObject menu = Resources.Load<GameObject>("Prefabs/UI/challenge_main_menu");
+        menu.transform.Find("AmadeusChellenge").GetComponent<AmadeusChellenge>();
+        WireScoreDock(menu);
+    }
+
+    /// <summary>A menu prefab's score dock, which adds the points up; its three star bars have the editor's widths.</summary>
+    static void WireScoreDock(GameObject menu)
+    {
+        ScoreDock score = menu.transform.Find("ScoreDock").GetComponent<ScoreDock>();
+        score.StarsWidths = new List<float> { 100f, 100f, 100f };
+        score.LinesStarsWidths = new List<float> { 100f, 100f, 100f };
     }
 
     /// <summary>

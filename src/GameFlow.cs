@@ -283,9 +283,7 @@ public class GameFlow : MonoBehaviour
 			case UIConsts.SCENE_ID.MATCH3:
 				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.MATCH3_MAIN_MENU, UIConsts.FORM_ID.PURCHASE_FADER };
 			case UIConsts.SCENE_ID.MATCH3_CHALLANGE:
-				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.MATCH3_MAIN_MENU, UIConsts.FORM_ID.PURCHASE_FADER };
-			case UIConsts.SCENE_ID.DEBUG_LEVELLIST:
-				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.CHALLENGE_MAIN_MENU };
+				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.CHALLENGE_MAIN_MENU, UIConsts.FORM_ID.PURCHASE_FADER };
 			case UIConsts.SCENE_ID.CREDITS_SCENE:
 				return new UIConsts.FORM_ID[] { UIConsts.FORM_ID.CREDITS };
 			case UIConsts.SCENE_ID.TEMP_SCENE:
@@ -341,8 +339,9 @@ public class GameFlow : MonoBehaviour
 			case UIConsts.SCENE_ID.MAP:
 				return new UIConsts.POP_UP_ID[] { UIConsts.POP_UP_ID.GATES_POP_UP, UIConsts.POP_UP_ID.CAUTION_POP_UP };
 			case UIConsts.SCENE_ID.MATCH3:
-			case UIConsts.SCENE_ID.MATCH3_CHALLANGE:
 				return new UIConsts.POP_UP_ID[] { UIConsts.POP_UP_ID.OBSTACLE_POP_UP, UIConsts.POP_UP_ID.TREASURE_CHEST_POP_UP };
+			case UIConsts.SCENE_ID.MATCH3_CHALLANGE:
+				return new UIConsts.POP_UP_ID[] { UIConsts.POP_UP_ID.OBSTACLE_POP_UP };
 			default:
 				return new UIConsts.POP_UP_ID[0];
 		}

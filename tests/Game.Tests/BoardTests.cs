@@ -273,12 +273,15 @@ namespace Game.Tests
         [Fact]
         public void Job11_AChallengeLevelIsWonByClearingItsChips()
         {
-            // point 10 is challenge_1: few chips, no new ones; clearing them all wins
+            // point 10 is challenge_1: few chips, no new ones; clearing them all wins, after a restart from its menu bar
             string prefs = Save(u => Progress(u, 9));
-            string output = Play(prefs, 10, "challenge_play_window", new[] { "screen" }.Concat(Swaps(SpecialX)).Concat(new[] { "wait 5", "screen" }).ToArray());
+            string output = Play(prefs, 10, "challenge_play_window", new[] { "click UICanvas/challenge_main_menu/RestartCLButton", "wait 3", "screen" }
+                .Concat(Swaps(SpecialX)).Concat(new[] { "wait 5", "screen" }).ToArray());
             string[] screens = Screens(output);
 
             Assert.Contains("challenge_1", screens[0]);
+            Assert.Equal(2, Regex.Matches(output, "LevelStarted level=challenge_1").Count);
+            Assert.Null(Part(screens[0], "  match_3_main_menu"));
             Assert.Equal(6, Chips(screens[0], "challenge_1").Count);
             Assert.Empty(Chips(screens[1], "challenge_1"));
             Assert.NotNull(Part(screens[1], "  challenge_statistic_window"));

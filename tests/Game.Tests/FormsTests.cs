@@ -93,7 +93,8 @@ namespace Game.Tests
                     R(F.CONFIRM_WINDOW, Ok, "type", "information_dialog", "parameter", "text"),
                     R(F.TUTOR, Ok, "id", "4", "exclusive", false, "toqueue", false) }));
                 Scene(S.CREDITS_SCENE, F.CREDITS);
-                Scene(S.DEBUG_LEVELLIST, F.CHALLENGE_MAIN_MENU);
+                user.CurrentLevelNumber = 10; // a challenge
+                Scene(S.MATCH3_CHALLANGE, F.CHALLENGE_MAIN_MENU);
                 Scene(S.SPLASH_SCENE, F.SPLASH_WINDOW);
             }
             finally { Console.SetOut(console); }
