@@ -2,8 +2,8 @@
  * Plays a dialogue of GameData.XMLdialogsData over the map: each speech shows its speaker (a
  * Character, found among the viewer's children by name or made from "Prefabs/Dialogues/" +
  * speaker) with the speech's portrait and side (one on the right mirrored), and its localised text
- * ("DIALOG_text") in the speaker's bubble, with its voice from "Sounds/Dialogs/DIALOG_text". A click (or, with auto
- * dialogues on, the end of the voice) goes to the next speech. The map hears
+ * ("DIALOG_text") in the speaker's bubble, with its voice from "Sounds/Dialogs/DIALOG_text". A
+ * click (or, with auto dialogues on, the end of the voice) goes to the next speech. The map hears
  * MVT_DialogsStarted with the dialogue's name when it begins (its strategies queue the quests the
  * dialogue offers) and MVT_DialogsEnded (with the last speech's "add" marker) when it ends.
  */
