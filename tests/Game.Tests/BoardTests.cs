@@ -1,11 +1,11 @@
 /*
  * The board jobs: a level read from its TMX file into the board (7), swaps that match, clear and
- * score (7), leaving a level and resuming it (7), level 3's chest, obstacle, vein, rock and crate
- * (7), a power-up used on the board (8), a level lost (9; a won one ends ExtrasTests' Job26), the
- * cave (10) and challenge (11) levels; then the match rules, read off the chips a screen shows: a new and a
- * reshuffled board have no run of three but a move; a swap that makes no run goes back. Each runs
- * the host as a process on a save made for it (a new player's save, written by the host once,
- * with progress edited in) and drags the mouse over the board as a player would: every horizontal
+ * score, and a quick restart (7), leaving a level and resuming it (7), level 3's chest, obstacle,
+ * vein, rock and crate (7), a power-up used on the board (8), a level lost (9; a won one ends
+ * ExtrasTests' Job26), the cave (10) and challenge (11) levels; then the match rules, read off the
+ * chips a screen shows: a new and a reshuffled board have no run of three but a move; a swap that
+ * makes no run goes back. Each runs the host as a process on a save made for it (a new player's
+ * save, written by the host once, with progress edited in) and drags the mouse over the board as a player would: every horizontal
  * pair of cells on the screen, so some swaps match whatever chips the level drew.
  */
 using System;
@@ -129,7 +129,9 @@ namespace Game.Tests
         {
             // level 3 (it can't be won without a chest key, so the swaps never end it)
             string prefs = Save(u => Progress(u, 2));
-            string output = Play(prefs, 3, "play_window", new[] { "screen" }.Concat(Swaps(NormalX)).Concat(new[] { "wait 3", "screen" }).ToArray());
+            string output = Play(prefs, 3, "play_window", new[] { "screen" }.Concat(Swaps(NormalX)).Concat(new[] { "wait 3", "screen",
+                "click UICanvas/match_3_main_menu/ButtonMenu", "wait 1", "click UICanvas/options_window/ButtonRestart", "wait 1",
+                "click UICanvas/confirm_window/ButtonYes", "wait 4", "screen" }).ToArray());
             string[] screens = Screens(output);
             Func<string, int> chips = screen => Regex.Matches(Part(screen, "  level_3"), "\n      Chip_").Count;
 
@@ -138,6 +140,8 @@ namespace Game.Tests
             Assert.True(Number(screens[1], "PointsText") >= 30, "points");   // three chips of a run, ten each
             // refilled (a broken crate or rock, a depleted vein take chips too)
             Assert.InRange(chips(screens[1]), chips(screens[0]), chips(screens[0]) + 3);
+            Assert.Equal(0, Number(screens[2], "PointsText"));      // a quick restart: a new board, its score
+            Assert.Equal(Number(screens[0], "CounterText"), Number(screens[2], "CounterText"));
             NoErrors(output);
         }
 
@@ -255,12 +259,15 @@ namespace Game.Tests
         [Fact]
         public void Job11_AChallengeLevelIsWonByClearingItsChips()
         {
-            // point 10 is challenge_1: few chips, no new ones; clearing them all wins
+            // point 10 is challenge_1: few chips, no new ones; clearing them all wins, after a restart from its menu bar
             string prefs = Save(u => Progress(u, 9));
-            string output = Play(prefs, 10, "challenge_play_window", new[] { "screen" }.Concat(Swaps(SpecialX)).Concat(new[] { "wait 5", "screen" }).ToArray());
+            string output = Play(prefs, 10, "challenge_play_window", new[] { "click UICanvas/challenge_main_menu/RestartCLButton", "wait 3", "screen" }
+                .Concat(Swaps(SpecialX)).Concat(new[] { "wait 5", "screen" }).ToArray());
             string[] screens = Screens(output);
 
             Assert.Contains("challenge_1", screens[0]);
+            Assert.Equal(2, Regex.Matches(output, "LevelStarted level=challenge_1").Count);
+            Assert.Null(Part(screens[0], "  match_3_main_menu"));
             Assert.Equal(6, Chips(screens[0], "challenge_1").Count);
             Assert.Empty(Chips(screens[1], "challenge_1"));
             Assert.NotNull(Part(screens[1], "  challenge_statistic_window"));
