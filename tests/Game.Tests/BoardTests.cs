@@ -5,8 +5,9 @@
  * ExtrasTests' Job26), the cave (10) and challenge (11) levels; then the match rules, read off the
  * chips a screen shows: a new and a reshuffled board have no run of three but a move; a swap that
  * makes no run goes back. Each runs the host as a process on a save made for it (a new player's
- * save, written by the host once, with progress edited in) and drags the mouse over the board as a player would: every horizontal
- * pair of cells on the screen, so some swaps match whatever chips the level drew.
+ * save, written by the host once, with progress edited in) and drags the mouse over the board as
+ * a player would: every horizontal pair of cells on the screen, so some swaps match whatever chips
+ * the level drew.
  */
 using System;
 using System.Collections.Generic;
