@@ -110,7 +110,8 @@ public class FacebookManager
 	}
 
 	/// <summary>
-	/// Asks the network for the player's shown name, for a logged-in player.
+	/// Asks the network for the player's shown name, for a logged-in player; a player still named
+	/// "default" takes it.
 	/// </summary>
 	public void GetFBUserName()
 	{
@@ -122,6 +123,11 @@ public class FacebookManager
 		if (me != null)
 		{
 			_myName = me.Name;
+			ZPlayerSettings settings = Singleton<GameManager>.Instance.Settings;
+			if (settings.User.Name == "default")
+			{
+				settings.RenameUser(_myName);
+			}
 		}
 	}
 

@@ -77,12 +77,10 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>A new player named Bob, on the map, with the play window of level 1 open.</summary>
+        /// <summary>The logged-in player Bob, on the map, with the play window of level 1 open.</summary>
         private static readonly string[] ToPlayWindow =
         {
-            "wait 8", Saves.Guest, "wait 1", "type UICanvas/new_user_window/NewUserWindowFon/InputField Bob", "wait 1",
-            "click UICanvas/new_user_window/NewUserButtonOkForce", "wait 3",
-            "click UICanvas/main_menu/ButtonPlay", "wait 30",
+            "wait 8", "click UICanvas/main_menu/ButtonPlay", "wait 30",
             "click UICanvas/horse_selection/ButtonHorse_0", "wait 2",
             "type UICanvas/input_window/InputWindowFon/InputField Star", "wait 2",
             "click Points/point_1", "wait 3",
@@ -142,6 +140,7 @@ namespace Game.Tests
 
             Assert.Contains("Social network login: Succesfull", login);
             Assert.Contains("FacebookLogo", Saves.Screens(login)[0]);
+            Assert.Contains("Welcome, Bob!", Saves.Screens(login)[0]);
             string play = output.Substring(output.IndexOf("  play_window"));
             Assert.Contains("NameText text=\"Clara\"", play);
             Assert.Contains("PointsText text=\"Invite\"", play);
