@@ -182,15 +182,14 @@ public class ConfirmWindowUIController : BaseUIController
 	}
 
 	/// <summary>
-	/// The play window that asked starts its level.
+	/// The play window that asked gets a "play" request: it spends a life and plays its level.
 	/// </summary>
 	private static void PlayFrom(UIConsts.FORM_ID window)
 	{
-		GameObject form = Singleton<GameManager>.Instance.GameFlow.GetFormFromID(window);
-		if (form != null)
-		{
-			form.SendMessage("TryPlayLevel", SendMessageOptions.DontRequireReceiver);
-		}
+		EventData play = new EventData("OnOpenFormNeededEvent");
+		play.Data["form"] = window;
+		play.Data["play"] = true;
+		Singleton<GameManager>.Instance.EventManager.CallOnOpenFormNeededEvent(play);
 	}
 
 	private void Closed()

@@ -1,6 +1,6 @@
 /*
  * The board jobs: a level read from its TMX file into the board (7), swaps that match, clear and
- * score (7), leaving a level and resuming it (7), level 3's chest, obstacle, vein, rock and crate
+ * score (7), leaving, resuming and abandoning a level (7), level 3's chest, obstacle, vein, rock and crate
  * (7), a power-up used on the board (8), the end of a level won and lost (9), the cave (10) and
  * challenge (11) levels; then the match rules, read off the chips a screen shows: a new and a
  * reshuffled board have no run of three but a move; a swap that makes no run goes back. Each runs
@@ -157,6 +157,10 @@ namespace Game.Tests
             Assert.Equal(Number(left[1], "CounterText"), Number(screen, "CounterText"));
             Assert.Equal(Number(left[1], "PointsText"), Number(screen, "PointsText"));
             NoErrors(output + resumed);
+
+            // Another level's Play asks to abandon the saved one; Yes plays it.
+            string abandoned = Play(prefs, 2, "play_window", "click UICanvas/confirm_window/ButtonYes", "wait 8", "screen");
+            Assert.NotNull(Part(Screens(abandoned)[0], "  level_2"));
         }
 
         [Fact]
