@@ -161,6 +161,12 @@ public class MapScript : MonoBehaviour
         {
             GameManager.Instance.ShowTutorialDelayed("23", 3.0f, false);
         }
+
+        // the first quest's reward: the blacksmith opens, and closing it runs EnableBlacksmith
+        if (upgrade == "Blacksmith" && NeedUnlockBlacksmith)
+        {
+            CallBlacksmithWindow();
+        }
     }
 
     public virtual void CreateMap()

@@ -143,6 +143,20 @@ namespace Game.Tests
             Assert.Contains("  arrow", Part(screens[2], "SlotMachineBubble(Clone)"));
             Assert.Equal(0, (int)Get(saved, "UpgradesProgress", "Casino"));
             Assert.DoesNotContain("Exception", output);
+
+            // the first quest's blacksmith upgrade opens the blacksmith (the map stays paused till it closes)
+            prefs = Save(u =>
+            {
+                Progress(u, 1, 3);
+                u["CurrentQuests"] = new JsonArray("ForgedInTheFire");   // 10 wood, 2 coal, 1 arcane cinders and 5 stone
+                Put(u, "InventoryItems", (int)GameData.ItemType.coal, 2);
+                Put(u, "InventoryItems", (int)GameData.ItemType.arcane_cinders, 1);
+                Put(u, "Resources", (int)ResourceType.Wood, 10);
+                Put(u, "Resources", (int)ResourceType.Stone, 5);
+            });
+            output = Run(prefs, "click QuestBubble(Clone)", "wait 1", "click UICanvas/quest_window/QuestWindowButton", "wait 7",
+                "click UICanvas/afterquest_window/ButtonOk", "wait 6", "screen");
+            Assert.NotNull(Part(Screens(output)[0], "  blacksmith"));
         }
 
         [Fact]
