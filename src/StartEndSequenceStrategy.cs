@@ -108,6 +108,7 @@ public class StartEndSequenceStrategy : IBoardStrategy
         board.PauseType = BoardPauseType.BPT_Input;
         board.BoardState = GameBoardState.GBS_Win;
         Singleton<GameManager>.Instance.Player.LastLevelWinTrigger = true;
+        Singleton<GameManager>.Instance.ServerStatistic.SetSessionData("iswin", "1");
     }
 
     private void OnStartLevelAnimationFinished(EventData e)

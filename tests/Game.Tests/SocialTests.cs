@@ -184,7 +184,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public async Task Job27_LevelStatisticsArePostedToTheStatsServer()
+        public void Job27_AWonLevelsStatisticsArePostedToTheStatsServer()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -195,34 +195,28 @@ namespace Game.Tests
             server.Start();
             try
             {
-                PlayerPrefs.FilePath = HostProcess.NewPrefs();
-                Environment.SetEnvironmentVariable("ZSTAT_URL", "http://localhost:" + port + "/stat/poststat.php?");
-                ZStat stat = new ZStat();
-                Environment.SetEnvironmentVariable("ZSTAT_URL", null);
-                Assert.NotNull(Singleton<GameManager>.Instance);
-
-                stat.StartLevelSession();
-                stat.SetSessionData("levelnumber", "1");
-                stat.SetSessionData("iswin", "1");
-                stat.PostSessionToServer();
-
-                Task<HttpListenerContext> post = server.GetContextAsync();
-                for (int i = 0; i < 600 && !post.IsCompleted; i++)
+                Task<string> post = server.GetContextAsync().ContinueWith(t =>
                 {
-                    Frames(1);
-                    await Task.Delay(5);
-                }
-                Assert.True(post.IsCompleted);
-                HttpListenerContext context = await post;
-                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                context.Response.Close();
+                    string body = new StreamReader(t.Result.Request.InputStream).ReadToEnd();
+                    t.Result.Response.Close();
+                    return body;
+                });
+                // Level 1 won with the cheats (they show the statistic window's send button), then sent.
+                Environment.SetEnvironmentVariable("ZSTAT_URL", "http://localhost:" + port + "/stat/poststat.php?");
+                string output = HostProcess.Run(Saves.Save(), new[] { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 6",
+                    "click Points/point_1", "wait 2", "click UICanvas/play_window/PlayWindowPlayButton", "wait 8" }
+                    .Concat("cheatswin".Select(c => "key " + c)).Concat(new[] { "wait 15",
+                    "click UICanvas/statistic_window/StatisticWindowSendServerButton", "wait 300" }).ToArray());
 
-                Assert.Contains("levelnumber", body);
-                Assert.Contains("iswin", body);
-                Assert.Contains("Craftmatch", body);
+                Assert.True(post.Wait(10000));
+                Assert.Contains("levelnumber=1", post.Result);
+                Assert.Contains("iswin=1", post.Result);
+                Assert.Contains("Craftmatch", post.Result);
+                Assert.Contains("Send statistic to server Ok!", output);
             }
             finally
             {
+                Environment.SetEnvironmentVariable("ZSTAT_URL", null);
                 server.Stop();
             }
         }
