@@ -47,9 +47,9 @@ namespace Game.Tests
                 "click UICanvas/outro/Outro/ButtonOk", "wait 2", "screen",
                 "click UICanvas/outro/Outro/ButtonOk", "wait 2", "click UICanvas/outro/Outro/ButtonOk", "wait 2", "screen");
             screens = Screens(ending);
-            Assert.Contains("AText text=\"outro_0\"", screens[0]);
+            Assert.Contains("AText text=\"And so the kingdom flourished again", screens[0]);
             Assert.Contains("outro_shadow", screens[0]);
-            Assert.Contains("AText text=\"outro_1\"", screens[1]);
+            Assert.Contains("AText text=\"The forge burns", screens[1]);
             Assert.DoesNotContain("  outro\n", screens[2].Replace("\r", ""));
             Assert.Contains("confirm_window", screens[2]);
             Assert.DoesNotContain("Exception", credits + ending);

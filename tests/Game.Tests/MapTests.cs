@@ -83,11 +83,11 @@ namespace Game.Tests
                 "click UICanvas/play_window/PlayWindowPlayButton", "wait 8", "screen");
             string[] screens = Screens(output);
 
-            Assert.Contains("LevelText text=\"level 3\"", Part(screens[0], "  play_window"));
+            Assert.Contains("LevelText text=\"Level 3\"", Part(screens[0], "  play_window"));
             Assert.Contains("PlayWindowPlayButton [button]", screens[0]);
             Assert.Contains("match_3_main_menu", screens[1]);
             Assert.Contains("LevelNameFlag", screens[1]);
-            Assert.Contains("text=\"level 3\"", Part(screens[1], "    LevelNameFlag"));
+            Assert.Contains("text=\"Level 3\"", Part(screens[1], "    LevelNameFlag"));
             Assert.Null(Part(screens[1], "Points"));
             Assert.Equal(3, (int)Saved(prefs)["CurrentLevelNumber"]);
             Assert.DoesNotContain("Exception", output);

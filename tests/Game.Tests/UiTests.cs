@@ -125,7 +125,7 @@ namespace Game.Tests
 
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("play_window", screens[0]);
-            Assert.Contains("text=\"level 1\"", screens[0]);
+            Assert.Contains("text=\"Level 1\"", screens[0]);
             Assert.Contains("InviteButton [button]", screens[0]);
             Assert.Contains("select_friends_window", screens[1]);
             Assert.DoesNotContain("select_friends_window", screens[2]);
