@@ -1,5 +1,5 @@
 /*
- * The host's typed commands: wait, click, mouse, down, up, key, type, drag, screen, scene, quit.
+ * The host's typed commands: wait, click, hover, mouse, down, up, key, type, drag, screen, scene, quit.
  */
 using System;
 using System.Collections.Generic;
@@ -24,6 +24,7 @@ public static class Commands
         {
             case "wait": Program.Wait(Program.ParseFloat(arg)); break;
             case "click": Click(arg); break;
+            case "hover": Hover(arg); break;
             case "mouse":
                 string[] xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 Input.SetMousePosition(Program.ParseFloat(xy[0]), Program.ParseFloat(xy[1]));
@@ -77,13 +78,59 @@ public static class Commands
         return null;
     }
 
-    static GameObject hovered;
+    static GameObject hovered, pointed;
 
     /// <summary>
-    /// A pointer click: the pointer enters the object (OnMouseEnter, and OnMouseExit on the one it
-    /// left), the button goes down for a frame (pointer down, OnMouseDown) and up for the next
-    /// (pointer up and click, OnMouseUp, OnMouseUpAsButton). Pointer events go, as the event
-    /// system sends them, to the nearest object up the hierarchy that handles each.
+    /// The pointer moves onto the object. A world object takes the mouse when it has no Collider2D
+    /// or an enabled one (Unity sends OnMouse* only through an enabled collider): it hears
+    /// OnMouseEnter, and the one left OnMouseExit. On the UI, as the event system does, the
+    /// nearest pointer enter handler up the hierarchy hears OnPointerEnter, and the object left
+    /// OnPointerExit; a click on the UI leaves the hovered world object be. False when a world
+    /// object takes no mouse.
+    /// </summary>
+    static bool Point(GameObject go, PointerEventData data)
+    {
+        bool ui = UnderCanvas(go.transform);
+        var colliders = go.GetComponents<Component>().OfType<Collider2D>().ToList();
+        bool takes = ui || colliders.Count == 0 || colliders.Any(c => c.enabled);
+        if (!ui && hovered != (takes ? go : null))
+        {
+            if (hovered != null)
+                hovered.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+            hovered = takes ? go : null;
+            if (takes)
+                go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+        }
+        GameObject target = ui ? Nearest<IPointerEnterHandler>(go) : null;
+        if (target != pointed)
+        {
+            if (pointed != null)
+                Send<IPointerExitHandler>(pointed, h => h.OnPointerExit(data));
+            pointed = target;
+            if (target != null)
+                Send<IPointerEnterHandler>(target, h => h.OnPointerEnter(data));
+        }
+        return takes;
+    }
+
+    /// <summary>The pointer enters the object without a click (a hover popup), for a frame.</summary>
+    static void Hover(string path)
+    {
+        GameObject go = FindPath(path);
+        if (go == null)
+        {
+            Console.WriteLine("no active object at " + path);
+            return;
+        }
+        Point(go, new PointerEventData(EventSystem.current) { position = Input.mousePosition });
+        Engine.Step(Program.FrameTime);
+    }
+
+    /// <summary>
+    /// A pointer click: the pointer enters the object (see Point), the button goes down for a
+    /// frame (pointer down, OnMouseDown) and up for the next (pointer up and click, OnMouseUp,
+    /// OnMouseUpAsButton). Pointer events go, as the event system sends them, to the nearest
+    /// object up the hierarchy that handles each.
     /// </summary>
     public static void Click(string path)
     {
@@ -93,26 +140,23 @@ public static class Commands
             Console.WriteLine("no active object at " + path);
             return;
         }
-        // Only world objects take OnMouse* messages; a click on the UI leaves the hovered one be.
-        if (hovered != go && !UnderCanvas(go.transform))
-        {
-            if (hovered != null)
-                hovered.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
-            hovered = go;
-            go.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
-        }
         var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
+        bool mouse = Point(go, data);
         Input.SetMouseButton(0, true);
         Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
-        go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+        if (mouse)
+            go.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
         Engine.Step(Program.FrameTime);
         Input.SetMouseButton(0, false);
         if (go == null)
             return;
         Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
         Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
-        go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
-        go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+        if (mouse)
+        {
+            go.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+        }
         Engine.Step(Program.FrameTime);
     }
 
@@ -128,6 +172,15 @@ public static class Commands
             if (Has<Canvas>(t))
                 return true;
         return false;
+    }
+
+    /// <summary>The object itself or the nearest up the hierarchy that has a T, or null.</summary>
+    static GameObject Nearest<T>(GameObject go)
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+            if (Has<T>(t))
+                return t.gameObject;
+        return null;
     }
 
     static void Send<T>(GameObject go, Action<T> call) where T : class
@@ -196,6 +249,7 @@ public static class Commands
             else if (c is Scrollbar bar) sb.Append(" value=").Append(bar.value.ToString("0.##"));
             else if (c is Button button) sb.Append(button.interactable ? " [button]" : " [button disabled]");
             else if (c is CanvasGroup group && group.alpha < 1f) sb.Append(" alpha=").Append(group.alpha.ToString("0.##"));
+            else if (c is CanvasRenderer renderer && renderer.GetAlpha() < 1f) sb.Append(" faded=").Append(renderer.GetAlpha().ToString("0.##"));
         }
         // A form or popup under the canvas shows where its slide tween has put it.
         if (depth == 1 && Has<Canvas>(t.parent) && t.localPosition != Vector3.zero)

@@ -13,7 +13,7 @@ public static class Scenes
 {
     static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action>
     {
-        { "StartGameScene", () => { Common(); Root("GameManager", false, typeof(GameManager)); } },
+        { "StartGameScene", () => { Common(); Root("GameManager", false, typeof(GameManager)); Loader(); } },
         { "MainMenu", Common },
         { "MapScene", () => Map(false) },
         { "GameBoardScene", GameBoard },
@@ -34,7 +34,7 @@ public static class Scenes
         }
     }
 
-    /// <summary>The camera, the event system and the UI canvas that every scene has.</summary>
+    /// <summary>The camera, the event system and the UI canvas that every scene has, and the editor's button wiring.</summary>
     static void Common()
     {
         GameObject camera = Root("Main Camera", false, typeof(Camera));
@@ -42,6 +42,30 @@ public static class Scenes
         camera.GetComponent<Camera>().orthographic = true;
         Root("EventSystem", false, typeof(EventSystem));
         Root("UICanvas", true, typeof(Canvas));
+        Root("ButtonWiring", false, typeof(Prefabs.ButtonWiring));
+    }
+
+    /// <summary>
+    /// The start scene's loading overlay, kept across scenes: a canvas whose group LoaderSplash
+    /// fades, with its spinning image and its input blocker, set before its Awake.
+    /// </summary>
+    static void Loader()
+    {
+        GameObject go = Root("LoaderSplash", false, typeof(Canvas), typeof(CanvasGroup));
+        go.SetActive(false);
+        LoaderSplash splash = go.AddComponent<LoaderSplash>();
+        splash.m_CanvasGroup = go.GetComponent<CanvasGroup>();
+        foreach (string name in new[] { "Image", "UIBlocker" })
+        {
+            var image = new GameObject(name);
+            image.transform.SetParent(go.transform, false);
+            if (name == "Image")
+                splash.m_Image = image.AddComponent<UnityEngine.UI.Image>();
+            else
+                splash.m_UIBlocker = image.AddComponent<UnityEngine.UI.Image>();
+        }
+        go.SetActive(true);
+        UnityEngine.Object.DontDestroyOnLoad(go);
     }
 
     /// <summary>A root object with the given components, a blank placeholder when asked.</summary>

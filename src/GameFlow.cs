@@ -9,15 +9,12 @@
  * their first event (an open request that comes before their setup waits for it). Other forms are
  * made the first time an OnOpenFormNeededEvent asks for them. An open request calls the form's
  * OpenForm with the event data and, when it agrees, shows it; the windows shown are tracked until
- * their OnHideWindowEvent, for IsSomeWindow and CurrentActiveWindowId. Buttons are wired as the
- * editor would: a child "Name" of a form, or of a game component inside it, gets a UIButton when the
- * component has a method "NameOnClick". On the map, the narrated intro that the main form puts up
- * for a player without a horse is started, and after it and its dialogue the horse selection opens.
+ * their OnHideWindowEvent, for IsSomeWindow and CurrentActiveWindowId. On the map, after the
+ * narrated intro and its dialogue, a player without a horse gets the horse selection.
  */
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -88,16 +85,6 @@ public class GameFlow : MonoBehaviour
 	/// Open requests waiting for the form made for the first of them.
 	/// </summary>
 	private readonly Dictionary<UIConsts.FORM_ID, List<EventData>> _pending = new Dictionary<UIConsts.FORM_ID, List<EventData>>();
-	/// <summary>
-	/// Button names ("Name" for each method "NameOnClick") of each component type.
-	/// </summary>
-	private static readonly Dictionary<Type, string[]> _buttonNames = new Dictionary<Type, string[]>();
-
-	/// <summary>
-	/// The intro prefab that MapMainMenuWindowUIController puts under the canvas.
-	/// </summary>
-	private const string INTRO_PREFAB_NAME = "intro";
-	private const int WIRE_EVERY_FRAMES = 30;
 
 	private UIConsts.SCENE_ID _currentScene = UIConsts.SCENE_ID.NONE;
 	private bool _uiReady = false;
@@ -133,12 +120,6 @@ public class GameFlow : MonoBehaviour
 	/// </summary>
 	void Update()
 	{
-		// Parts made after the scene's start (list items, docks) get their buttons too.
-		if (_uiReady && Time.frameCount % WIRE_EVERY_FRAMES == 0)
-		{
-			WireAll();
-		}
-
 		bool escape = Input.GetKey("escape");
 		bool pressed = escape && !_escapeHeld;
 		_escapeHeld = escape;
@@ -385,8 +366,6 @@ public class GameFlow : MonoBehaviour
 		if (serial == _sceneSerial)
 		{
 			_uiReady = true;
-			StartIntro(canvas);
-			WireAll();
 			foreach (UIConsts.FORM_ID window in windows)
 			{
 				List<EventData> requests;
@@ -485,110 +464,6 @@ public class GameFlow : MonoBehaviour
 		go.name = formName;
 		go.transform.SetParent(canvas, false);
 		return go;
-	}
-
-	/// <summary>
-	/// Wires the buttons of every form and popup of the scene.
-	/// </summary>
-	private void WireAll()
-	{
-		foreach (BaseUIController form in new List<BaseUIController>(_forms.Values))
-		{
-			WireButtons(form);
-		}
-		foreach (BasePopUpController popup in new List<BasePopUpController>(_popups.Values))
-		{
-			WireButtons(popup);
-		}
-	}
-
-	/// <summary>
-	/// The buttons that the form's controller and the game's components inside the form answer (a
-	/// method "NameOnClick" for a child "Name" of the component, looked for once they have found
-	/// their parts) get a UIButton, which calls the nearest such method when clicked; the prefab's
-	/// wiring in the editor. A button that has its UIButton is left as it is.
-	/// </summary>
-	private static void WireButtons(Component root)
-	{
-		if (root == null)
-		{
-			return;
-		}
-		Assembly game = typeof(GameFlow).Assembly;
-		foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
-		{
-			if (mb != null && !(mb is UIButton) && mb.GetType().Assembly == game)
-			{
-				WireComponent(mb);
-			}
-		}
-	}
-
-	private static void WireComponent(MonoBehaviour owner)
-	{
-		foreach (string buttonName in ButtonNames(owner.GetType()))
-		{
-			// A component on the button itself answers its own clicks.
-			Transform button = owner.name == buttonName ? owner.transform : FindDeep(owner.transform, buttonName);
-			if (button == null)
-			{
-				button = owner.transform.Find(buttonName);
-			}
-			if (button != null && button.GetComponent<UIButton>() == null)
-			{
-				button.gameObject.AddComponent<UIButton>();
-			}
-		}
-	}
-
-	private static string[] ButtonNames(Type componentType)
-	{
-		string[] names;
-		if (_buttonNames.TryGetValue(componentType, out names))
-		{
-			return names;
-		}
-		List<string> found = new List<string>();
-		for (Type type = componentType; type != null && type != typeof(MonoBehaviour); type = type.BaseType)
-		{
-			MethodInfo[] methods = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			foreach (MethodInfo m in methods)
-			{
-				if (!m.Name.EndsWith("OnClick") || m.Name.Length <= "OnClick".Length || m.GetParameters().Length != 0)
-				{
-					continue;
-				}
-				string buttonName = m.Name.Substring(0, m.Name.Length - "OnClick".Length);
-				if (!found.Contains(buttonName))
-				{
-					found.Add(buttonName);
-				}
-			}
-		}
-		names = found.ToArray();
-		_buttonNames[componentType] = names;
-		return names;
-	}
-
-	private static Transform FindDeep(Transform parent, string childName)
-	{
-		for (int i = 0; i < parent.childCount; i++)
-		{
-			Transform child = parent.GetChild(i);
-			if (child.name == childName)
-			{
-				return child;
-			}
-		}
-		for (int i = 0; i < parent.childCount; i++)
-		{
-			Transform found = FindDeep(parent.GetChild(i), childName);
-			if (found != null)
-			{
-				return found;
-			}
-		}
-		return null;
 	}
 
 	/// <summary>
@@ -742,7 +617,6 @@ public class GameFlow : MonoBehaviour
 			return;
 		}
 
-		WireButtons(form);
 		go.SetActive(true);
 		go.transform.SetAsLastSibling();
 		// As a message, so that a form's own Show runs even when it hides the base one rather than
@@ -851,32 +725,6 @@ public class GameFlow : MonoBehaviour
 	#endregion
 
 	#region Intro
-
-	/// <summary>
-	/// The intro that the map's main form put under the canvas (a player without a horse) is the
-	/// narrated Intro: the prefab's stand-in gets its Intro component and its buttons.
-	/// </summary>
-	private static void StartIntro(Transform canvas)
-	{
-		if (canvas == null)
-		{
-			return;
-		}
-		for (int i = 0; i < canvas.childCount; i++)
-		{
-			Transform child = canvas.GetChild(i);
-			if (child.name != INTRO_PREFAB_NAME && child.name != INTRO_PREFAB_NAME + "(Clone)")
-			{
-				continue;
-			}
-			Intro intro = child.GetComponent<Intro>();
-			if (intro == null)
-			{
-				intro = child.gameObject.AddComponent<Intro>();
-			}
-			WireComponent(intro);
-		}
-	}
 
 	/// <summary>
 	/// After the intro and the dialogue that the map's main form plays after it, a player without a

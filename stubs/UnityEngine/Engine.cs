@@ -69,6 +69,7 @@ namespace UnityEngine
             RunCoroutines(false);
             RunInvokes();
             RunMessage("LateUpdate");
+            RenderCameras();
 
             inEndOfFrame = true;
             RunCoroutines(true);
@@ -120,6 +121,21 @@ namespace UnityEngine
                     continue;
                 if (FindMethod(mb.GetType(), message, 0) != null)
                     Call(mb, message);
+            }
+        }
+
+        /// <summary>Each enabled camera renders (nothing is drawn): its object's scripts hear OnPreRender, then OnPostRender.</summary>
+        static void RenderCameras()
+        {
+            foreach (Object o in FindObjects(typeof(Camera)))
+            {
+                Camera camera = (Camera)o;
+                if (!camera.isActiveAndEnabled)
+                    continue;
+                foreach (string message in new[] { "OnPreRender", "OnPostRender" })
+                    foreach (Component c in camera.gameObject.components.ToArray())
+                        if (c is MonoBehaviour mb && mb.started && mb.isActiveAndEnabled)
+                            Call(mb, message);
             }
         }
 

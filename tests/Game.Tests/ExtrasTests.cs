@@ -95,7 +95,7 @@ namespace Game.Tests
         {
             string knob = "UICanvas/slot_machine/SlotMachineObj/SlotMachine/";
             string[] spin = { "click " + knob + "knobeUp", "wait 12", "click " + knob + "AfterQuestPopup(Clone)/ButtonOk", "wait 3" };
-            string output = HostProcess.Run(Saves.Save(u => u["SlotTokens"] = 2), new[] { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 6",
+            string output = HostProcess.Run(Saves.Save(u => { u["SlotTokens"] = 2; Saves.Put(u, "UpgradesProgress", "Casino", 0); }), new[] { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 6",
                 "down", "click SlotMachineBubble(Clone)", "up", "wait 2" }.Concat(spin).Concat(spin)
                 .Concat(new[] { "screen", "click UICanvas/confirm_window/ButtonYes", "wait 12", "screen" }).ToArray());
             string[] screens = Screens(output);

@@ -272,13 +272,8 @@ namespace Game.Tests
             Assert.Equal(Consts.MAX_LIVES_COUNT + "", TextAt("UICanvas/map_main_menu/HeartDock/CountText"));
         }
 
-        /// <summary>A new player, Alice, to the map with her horse Bolt, past the map's first dialogue.</summary>
-        private static readonly string[] NewPlayerToMap = new[] { "wait 5", Guest, "wait 1", "type " + NameField + " Alice", "click " + NameOk, "wait 2",
-            "click UICanvas/main_menu/ButtonPlay", "wait 6", "click UICanvas/intro(Clone)/ButtonSkip", "wait 20",
-            "click UICanvas/horse_selection/ButtonHorse_1", "wait 2", "type UICanvas/input_window/InputWindowFon/InputField Bolt", "wait 2" }
-            .Concat(Enumerable.Repeat(new[] { "down", "up", "wait 1.5" }, 6).SelectMany(c => c)).ToArray();
-
-        private static readonly string[] OpenSlotMachine = { "down", "click SlotMachineBubble(Clone)", "up", "wait 2" };
+        /// <summary>The casino's upgrade on the map, whose bubble opens the slot machine.</summary>
+        private static readonly string[] OpenSlotMachine = { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 6", "down", "click SlotMachineBubble(Clone)", "up", "wait 2" };
 
         /// <summary>From the main menu to the map, then the commands.</summary>
         private static string ToMap(string prefs, params string[] commands)
@@ -342,11 +337,10 @@ namespace Game.Tests
         [Fact]
         public void Host_Job15_APickedSlotIsCraftedFromHeldMaterials()
         {
-            // the new player's save, with the bomb's materials gathered (the game keeps it as compressed JSON)
-            string prefs = HostProcess.NewPrefs();
-            HostProcess.Run(prefs, NewPlayerToMap);
-            Edit(prefs, user =>
+            // the blacksmith's upgrade on the map, the bomb's materials gathered (the game keeps it as compressed JSON)
+            string prefs = Save(user =>
             {
+                Put(user, "UpgradesProgress", "Blacksmith", 0);
                 user["InventoryItems"]["values"][(int)GameData.ItemType.coal] = 1;
                 user["InventoryItems"]["values"][(int)GameData.ItemType.arcane_cinders] = 1;
                 user["Resources"]["values"][(int)ResourceType.Stone] = 5;
@@ -370,7 +364,7 @@ namespace Game.Tests
         [Fact]
         public void Host_Job19_TodaysRewardIsCollectedFromTheSlotMachinesCalendar()
         {
-            string output = HostProcess.Run(HostProcess.NewPrefs(), NewPlayerToMap.Concat(OpenSlotMachine)
+            string output = HostProcess.Run(Save(u => Put(u, "UpgradesProgress", "Casino", 0)), OpenSlotMachine
                 .Concat(new[] { "click UICanvas/slot_machine/SlotMachineObj/SlotMachine/btnDailyRewards", "wait 3", "screen",
                     "click UICanvas/daily_rewards/SlotsContainer/DailyRewardsSlot_1/ButtonSlot", "wait 3", "screen" }).ToArray());
             string[] screens = Screens(output);
@@ -384,7 +378,7 @@ namespace Game.Tests
         [Fact]
         public void Host_Job20_TheSpinKnobSpendsATokenAndPays()
         {
-            string output = HostProcess.Run(HostProcess.NewPrefs(), NewPlayerToMap.Concat(OpenSlotMachine)
+            string output = HostProcess.Run(Save(u => Put(u, "UpgradesProgress", "Casino", 0)), OpenSlotMachine
                 .Concat(new[] { "screen", "click UICanvas/slot_machine/SlotMachineObj/SlotMachine/knobeUp", "wait 12", "screen" }).ToArray());
             string[] screens = Screens(output);
 

@@ -43,7 +43,7 @@ namespace Game.Tests
         {
             string prefs = HostProcess.NewPrefs();
             string first = HostProcess.Run(prefs, With(NewUser,
-                Play, "wait 6", "screen",
+                Play, "wait 4", "screen",
                 "click UICanvas/intro(Clone)/ButtonSkip", "wait 20", "screen",
                 "click UICanvas/horse_selection/ButtonHorse_1", "wait 2", "screen",
                 "type UICanvas/input_window/InputWindowFon/InputField Bolt", "wait 2", "screen"));
