@@ -79,12 +79,13 @@ namespace Game.Tests
         public void Job06_APointOpensThePlayWindowAndPlayLoadsTheBoard()
         {
             string prefs = Save(u => Progress(u, 2, 3));
-            string output = Run(prefs, "click Points/point_3", "wait 2", "screen",
+            string output = Run(prefs, "click Points/point_3", "wait 2", "hover UICanvas/play_window/PlayWindowStar_1", "wait 1", "screen",
                 "click UICanvas/play_window/PlayWindowPlayButton", "wait 8", "screen");
             string[] screens = Screens(output);
 
             Assert.Contains("LevelText text=\"level 3\"", Part(screens[0], "  play_window"));
             Assert.Contains("PlayWindowPlayButton [button]", screens[0]);
+            Assert.Contains("      Popup\n        Text text=\"", Part(screens[0].Replace("\r", ""), "    PlayWindowStar_1"));   // its points, hovered
             Assert.Contains("match_3_main_menu", screens[1]);
             Assert.Contains("LevelNameFlag", screens[1]);
             Assert.Contains("text=\"level 3\"", Part(screens[1], "    LevelNameFlag"));
@@ -171,13 +172,18 @@ namespace Game.Tests
             string first = Run(prefs, "screen", "click UICanvas/tutor/ButtonOk", "wait 2", "screen", Home, "wait 2");
             string second = Run(prefs, "screen");
             string fresh = Run(Save(u => u["Tutorials"] = true), "screen");
+            // level 9 reached: hint 29 points, once closed, an arrow at the inventory button
+            string inventory = Run(Save(u => { Progress(u, 8, 3); u["Tutorials"] = true; u["TutorialsShowed"] = new JsonArray("17", "18", "19"); }),
+                "screen", "click UICanvas/tutor/ButtonOk", "wait 2", "screen");
 
             Assert.Contains("image=tutor_19", Part(Screens(first)[0], "  tutor"));
             Assert.Null(Part(Screens(first)[1], "  tutor"));
             Assert.Contains("19", Saved(prefs)["TutorialsShowed"].AsArray().Select(t => (string)t));
             Assert.Null(Part(Screens(second)[0], "  tutor"));
             Assert.Contains("    arrow", Part(Screens(fresh)[0], "  point_1"));
-            Assert.DoesNotContain("Exception", first + second + fresh);
+            Assert.Contains("image=tutor_29", Part(Screens(inventory)[0], "  tutor"));
+            Assert.Contains("      arrow", Part(Screens(inventory)[1], "    ButtonInventory"));
+            Assert.DoesNotContain("Exception", first + second + fresh + inventory);
         }
 
         /// <summary>The gate popup's button says whether the gate can be unlocked.</summary>

@@ -178,8 +178,9 @@ namespace Game.Tests
                 "wait 8", Saves.Guest, "wait 1", "type UICanvas/new_user_window/NewUserWindowFon/InputField Bob", "wait 1",
                 "click UICanvas/new_user_window/NewUserButtonOkForce", "wait 3",
                 "click UICanvas/main_menu/ButtonPlay", "wait 30",
-                "key A", "wait 2", "click UICanvas/remove_ads_window/RemoveAdsBuy", "wait 2");
+                "key A", "wait 2", "click UICanvas/remove_ads_window/RemoveAdsBuy", "screen", "wait 2");
 
+            Assert.Contains("purchase_fader", Saves.Screens(output)[0]);
             Assert.Contains("reason=PaymentDeclined", output);
             Assert.DoesNotContain("Purchased:", output);
         }
