@@ -1,5 +1,5 @@
 /*
- * Stand-in for UnityEngine.Component: anything attached to a GameObject. Its name, tag,
+ * Stand-in for UnityEngine.Component: anything attached to a GameObject. Its name,
  * transform, component lookups and messages are those of its GameObject.
  */
 using System;
@@ -30,17 +30,6 @@ namespace UnityEngine
                 else
                     base.name = value;
             }
-        }
-
-        public string tag
-        {
-            get { return gameObjectRef.tag; }
-            set { gameObjectRef.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return gameObjectRef.CompareTag(tag);
         }
 
         public T GetComponent<T>()

@@ -19,7 +19,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float due;
-            public float rate;
             public int frame;
             public bool cancelled;
         }
@@ -167,10 +166,7 @@ namespace UnityEngine
                     e.cancelled = true;
                     continue;
                 }
-                if (e.rate > 0f)
-                    e.due += e.rate;
-                else
-                    e.cancelled = true;
+                e.cancelled = true;
                 MethodInfo m = FindMethod(e.owner.GetType(), e.method, 0);
                 if (m == null)
                 {
@@ -217,11 +213,6 @@ namespace UnityEngine
         internal static void RemoveRoot(GameObject go)
         {
             roots.Remove(go);
-        }
-
-        internal static int RootIndex(GameObject go)
-        {
-            return roots.IndexOf(go);
         }
 
         internal static void SetRootIndex(GameObject go, int index)
@@ -538,9 +529,9 @@ namespace UnityEngine
                     c.Stop();
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.time + time, rate = rate, frame = frame });
+            invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.time + time, frame = frame });
         }
 
         internal static void CancelInvokes(MonoBehaviour owner, string method)

@@ -64,11 +64,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public bool CompareTag(string tag)
-        {
-            return tagValue == tag;
-        }
-
         // ---- Activation ----
 
         public bool activeSelf
@@ -303,26 +298,12 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject go in Engine.AllActiveObjects())
                 if (go.tagValue == tag)
                     return go;
             return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in Engine.AllActiveObjects())
-                if (go.tagValue == tag)
-                    list.Add(go);
-            return list.ToArray();
         }
     }
 }

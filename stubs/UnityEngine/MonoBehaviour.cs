@@ -72,7 +72,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            Engine.AddInvoke(this, methodName, time, -1f);
+            Engine.AddInvoke(this, methodName, time);
         }
 
         public void CancelInvoke()

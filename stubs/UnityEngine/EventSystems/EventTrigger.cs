@@ -1,7 +1,6 @@
 /*
  * Stand-in for Unity's UnityEngine.EventSystems.EventTrigger: a list of entries, each an event
- * type and a callback. It receives the pointer events (enter, exit, down, up, click, begin and
- * end drag) and invokes, in list order, the callback of every entry of that type.
+ * type and a callback. It receives the pointer events (enter, exit, down, up, click) and invokes, in list order, the callback of every entry of that type.
  */
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,7 @@ namespace UnityEngine.EventSystems
 {
     public class EventTrigger : MonoBehaviour,
         IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
-        IPointerClickHandler, IBeginDragHandler, IEndDragHandler
+        IPointerClickHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData>
@@ -73,16 +72,6 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             Execute(EventTriggerType.PointerClick, eventData);
-        }
-
-        public virtual void OnBeginDrag(PointerEventData eventData)
-        {
-            Execute(EventTriggerType.BeginDrag, eventData);
-        }
-
-        public virtual void OnEndDrag(PointerEventData eventData)
-        {
-            Execute(EventTriggerType.EndDrag, eventData);
         }
     }
 }
