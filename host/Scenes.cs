@@ -198,6 +198,14 @@ public static class Scenes
         foreach (string button in new[] { "HeartDock/PlusButton", "GoldDock/PlusButton", "HorseFoodMeterDock/Base/PlusButton", "HorseStaminaMeterDock/Base/PlusButton",
             "HorseAvatarDock/Button_0", "HorseAvatarDock/Button_1", "HorseAvatarDock/Button_2", "HorseAvatarDock/Button_3" })
             menu.Find(button).GetComponent<UIButton>();
+        // the hearts' hint: while lives are missing, how they refill (a popup made from its prefab
+        // beside the dock); with all of them, that they are full (the dock's own popup)
+        PopupTriggerHeartDock hint = menu.Find("HeartDock").GetComponent<PopupTriggerHeartDock>();
+        hint.PopupPrefabVertical = Resources.Load("Prefabs/UI/map_main_menu/HeartDockPopup");
+        hint.PopupVertical = null;
+        hint.TextIdVertical = "HeartDockRefillPopup";
+        hint.TextId = "HeartDockFullPopup";
+        hint.SetPopup(menu.Find("HeartDock/Popup").gameObject);
         SpritesKeeper horses = Resources.Load<GameObject>("Prefabs/UI/horse_state").transform.Find("HorseStateWindowFon").GetComponent<SpritesKeeper>();
         horses.Names = new List<string> { "horse_0", "horse_1", "horse_2" };
         horses.Sprites = horses.Names.ConvertAll(name => Resources.Load<Sprite>("Sprites/Horses/" + name));
