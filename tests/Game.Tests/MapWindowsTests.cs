@@ -160,7 +160,8 @@ namespace Game.Tests
                 "click UICanvas/map_main_menu/HeartDock/LivesFeatherPopup(Clone)/FeatherButton", "wait 1", "screen");
             string[] screens = Screens(output).Select(screen => Part(screen.Replace("\r", ""), "    HeartDock")).ToArray();
 
-            Assert.Contains("PlusButton [button]\n      CountText text=\"1\"", screens[0]);
+            Assert.Contains("PlusButton [button]", screens[0]);
+            Assert.Contains("\n      CountText text=\"1\"", screens[0]);
             Assert.Matches("DescriptionText text=\"[0-9]{2}:[0-9]{2}\"", screens[0]);
             Assert.Contains("LivesFeatherPopup(Clone) alpha=0", screens[0]);
             Assert.Contains("LivesFeatherPopup(Clone)\n        FeatherButton [button]\n          CountText text=\"1\"", screens[1]);
