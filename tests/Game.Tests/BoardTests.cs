@@ -182,7 +182,7 @@ namespace Game.Tests
             Assert.DoesNotContain("Chip_", Part(screens[0], "    Cell_13_9"));    // the vein
             Assert.Contains("ItemRock", Part(screens[0], "    Cell_13_1"));
             Assert.Contains("CrateBlocker", Part(screens[0], "    Cell_12_5"));
-            Assert.Contains("labrlItem text=\"popup_silver_treasure_chest_key 1\"", Part(screens[1], "  treasure_chest_pop-up"));
+            Assert.Contains("labrlItem text=\"Silver keys you have: 1\"", Part(screens[1], "  treasure_chest_pop-up"));
             Assert.Contains("Chip_", Part(screens[2], "    Cell_2_9"));         // opened, filled
             NoErrors(output);
         }
