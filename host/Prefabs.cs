@@ -1,10 +1,11 @@
 /*
  * The host's share of the editor's prefabs: parts of the map windows that the game's code expects
  * and the blank placeholder prefabs lack, put on the cached prefabs before the first scene so that
- * every instance is cloned with them. They are the editor's click wiring that GameFlow can't guess
- * (a Button's onClick or an EventTrigger entry calling a method whose name is not "NameOnClick"),
- * the blacksmith craft button's two hints, and the slot machine's token counter and three reels.
- * ButtonWiring, on an object of every scene, gives the forms their "NameOnClick" buttons.
+ * every instance is cloned with them. They are the editor's click wiring that ButtonWiring can't
+ * guess (a Button's onClick, a Toggle's or an EventTrigger entry calling a method whose name is not
+ * "NameOnClick"), the blacksmith craft button's two hints, the slot machine's token counter and
+ * three reels, and the other editor content listed in Make. ButtonWiring, on an object of every
+ * scene, gives the forms their "NameOnClick" buttons.
  */
 using System;
 using System.Collections.Generic;
