@@ -300,7 +300,7 @@ public class AfterQuestWindowInnerData : MonoBehaviour {
         Image rewardImage = transform.Find("RewardImage").GetComponent<Image>();
         rewardImage.sprite = rewardSprite;
         rewardImage.SetNativeSize();
-        if (rewardImage.sprite.rect.width > 120) {
+        if (rewardImage.sprite != null && rewardImage.sprite.rect.width > 120) {
             rewardImage.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 120);
         }
     }

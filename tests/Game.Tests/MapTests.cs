@@ -5,7 +5,8 @@
  * a quest with items. Each runs the host as a process on a save made for it: a new player's save,
  * written by the host once, with the player's progress edited in (the game keeps its settings as
  * compressed JSON in the prefs file), and reads what `screen` prints and what the game saved. MapTestsInProcess runs the game in this process for what the
- * host's commands can't reach: the levels list and the map editor (26).
+ * host's commands can't reach: the levels list and the map editor (26), a score added while the
+ * board's score counts up, a reward card opened with a reward of no picture of its own.
  */
 using System;
 using System.Linq;
@@ -279,7 +280,8 @@ namespace Game.Tests
     /// <summary>
     /// Map tests with the game in this process: the debug levels list and the map editor (job 26),
     /// scenes that only the editor opens (no button reaches them outside it), loaded as the editor
-    /// would. The tests share the engine, so they run one at a time.
+    /// would; a board opened from the levels list, and a reward card, take events and calls that no
+    /// host command sends. The tests share the engine, so they run one at a time.
     /// </summary>
     [Collection("MapTestsInProcess")]
     public class MapTestsInProcess
@@ -315,6 +317,18 @@ namespace Game.Tests
             Frames(1f);
             Assert.Equal(1, gm.Player.CurrentLevelNumber);
             Assert.Equal(0, gm.Player.RestoreLevelNumberAfterLevelList);
+        }
+
+        [Fact]
+        public void Job12_ARewardWithoutItsOwnPictureStillOpensTheRewardCard()
+        {
+            NewPlayer();
+            UnityEngine.GameObject popup = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/Quests/AfterQuestPopup"));
+            // the one-reel slot machine's gold-bar win
+            popup.GetComponent<AfterQuestPopup>().ShowAfterQuestPopup(GameData.RewardType.RT_HardCurrency, "1");
+            Frames(1f);
+
+            Assert.True(popup.activeSelf);
         }
 
         [Fact]
