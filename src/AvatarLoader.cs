@@ -34,6 +34,7 @@ public class AvatarLoader : Singleton<AvatarLoader>
 	/// Pending downloads in request order. Tasks wait here untouched while the user is logged out.
 	/// </summary>
 	Queue<TaskItem> _taskList;
+	Dictionary<Image, string> _latestRequest;
 
 	CacheItem[] _cache;
 	int _cacheSize;
@@ -49,6 +50,7 @@ public class AvatarLoader : Singleton<AvatarLoader>
 		// Sets the cache capacity once; the array and every loop below use this size.
 		_cacheSize = 100;
 		_taskList = new Queue<TaskItem>();
+		_latestRequest = new Dictionary<Image, string>();
 		_emptyFacebookSprite = Resources.Load<Sprite>("art/common/FacebookBlankPhoto");
 
 		_cache = new CacheItem[_cacheSize];
@@ -76,7 +78,7 @@ public class AvatarLoader : Singleton<AvatarLoader>
 
 					// Unity treats a destroyed Image as null, so tasks for destroyed Images are
 					// dropped.
-					if (task.ImageObject != null)
+					if (task.ImageObject != null && IsLatestRequest(task))
 					{
 						task.ImageObject.sprite = _emptyFacebookSprite;
 
@@ -98,13 +100,19 @@ public class AvatarLoader : Singleton<AvatarLoader>
 
 									// Pivot Vector2.zero puts the sprite's origin at its
 									// bottom-left corner.
-									_cache[oldestItemIndex].AvatarSprite = Sprite.Create(req.texture, new Rect(0, 0, req.texture.width, req.texture.height), Vector2.zero);
+									Texture2D tex = req.texture;
+									_cache[oldestItemIndex].AvatarSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero);
 									_cache[oldestItemIndex].LastUsedTime = Time.time;
 									_cache[oldestItemIndex].FacebookID = task.FacebookID;
 
-									task.ImageObject.sprite = _cache[oldestItemIndex].AvatarSprite;
+									if (IsLatestRequest(task))
+									{
+										task.ImageObject.sprite = _cache[oldestItemIndex].AvatarSprite;
+										_latestRequest.Remove(task.ImageObject);
+									}
 								}
 							}
+							req.Dispose();
 						}
 					}
 				}
@@ -112,6 +120,12 @@ public class AvatarLoader : Singleton<AvatarLoader>
 
 			yield return null;
 		}
+	}
+
+	bool IsLatestRequest(TaskItem task)
+	{
+		string latestId;
+		return _latestRequest.TryGetValue(task.ImageObject, out latestId) && latestId == task.FacebookID;
 	}
 
 	void ClearCache()
@@ -188,6 +202,7 @@ public class AvatarLoader : Singleton<AvatarLoader>
 			TaskItem item = new TaskItem();
 			item.ImageObject = refImage;
 			item.FacebookID = id;
+			_latestRequest[refImage] = id;
 
 			// Struct equality compares both fields, so the same Image and ID are queued only once.
 			// The same ID for a different Image is queued and downloaded again.
@@ -200,6 +215,7 @@ public class AvatarLoader : Singleton<AvatarLoader>
 		else
 		{
 			refImage.sprite = _cache[index].AvatarSprite;
+			_latestRequest.Remove(refImage);
 			// A hit refreshes the slot's time, which keeps it from being evicted.
 			_cache[index].LastUsedTime = Time.time;
 		}

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
 
@@ -61,6 +61,11 @@ namespace UnityEngine
                     return m_Texture;
                 }
             }
+        }
+
+        // The request holds nothing native here; the response bytes go with the object.
+        public void Dispose()
+        {
         }
 
         async Task Run(string address, byte[] body, Dictionary<string, string> headers)
