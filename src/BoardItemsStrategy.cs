@@ -213,7 +213,7 @@ public class BoardItemsStrategy : IBoardStrategy
 					{
 						ItemPlacingBatchData itemPlacingBatchData = new ItemPlacingBatchData();
 						itemPlacingBatchData.AreaIndex = layer.Index;
-						if (layer.Name == "HiddenArea")
+						if (layer.NameWithoutIndex == "HiddenArea")
 						{
 							itemPlacingBatchData.AreaIndex = -2;
 						}
@@ -246,7 +246,7 @@ public class BoardItemsStrategy : IBoardStrategy
 					Cell cell = board.GetCell(i, j);
 					// need ground cell with Hidden item == None
 					// need crate cell with None data
-					if (IsGroundCellForItem(board, cell) || (cell.CellType == CellType.CT_Crate && cell.TileType == TileType.TT_Crate))
+					if (IsGroundCellForItem(board, cell) || (cell != null && cell.CellType == CellType.CT_Crate && cell.TileType == TileType.TT_Crate))
 					{
 						foreach (ItemPlacingBatchData itemPlacingBatchData in _placingJobs)
 						{
@@ -261,8 +261,11 @@ public class BoardItemsStrategy : IBoardStrategy
 			foreach (ItemPlacingBatchData itemPlacingBatchData in _placingJobs)
 			{
 				ProcessPlacementBatch(itemPlacingBatchData);
-				board.MatchBoardData.BadgeStatistic.TotalItems += 1;
-				_board.MatchBoardData.AreaData[itemPlacingBatchData.AreaIndex].BadgeStatistic.TotalItems += 1;
+				board.MatchBoardData.BadgeStatistic.TotalItems += itemPlacingBatchData.ItemsList.Count;
+				if (_board.MatchBoardData.AreaData.ContainsKey(itemPlacingBatchData.AreaIndex))
+				{
+					_board.MatchBoardData.AreaData[itemPlacingBatchData.AreaIndex].BadgeStatistic.TotalItems += itemPlacingBatchData.ItemsList.Count;
+				}
 			}
 			_placingJobs.Clear();
 		}
@@ -438,8 +441,11 @@ public class BoardItemsStrategy : IBoardStrategy
 
 				if (Singleton<GameManager>.Instance.Player.RockArtefactsCounter == 4)
 				{
-					cell.HiddenItem = list6[0];
-					list6.RemoveAt(0);
+					if (list6.Count > 0)
+					{
+						cell.HiddenItem = list6[0];
+						list6.RemoveAt(0);
+					}
 					Singleton<GameManager>.Instance.Player.RockArtefactsCounter = 0;
 				}
 			}
@@ -600,6 +606,10 @@ public class BoardItemsStrategy : IBoardStrategy
 		{
 			foreach (GameData.ItemType itemType in batchData.ItemsList)
 			{
+				if (batchData.CellsList.Count == 0)
+				{
+					break;
+				}
 				Cell cell = batchData.CellsList[UnityEngine.Random.Range(0, batchData.CellsList.Count)];
 				batchData.CellsList.Remove(cell);
 				cell.HiddenItem = itemType;
@@ -699,6 +709,7 @@ public class BoardItemsStrategy : IBoardStrategy
 					Singleton<GameManager>.Instance.Player.GetItemsCount(GameData.ItemType.silver_treasure_chest_key) >= 6))
 			{
 				itemId = MatchHelperTools.GetRandomResourcePot();
+				itemName = GameData.GetStringFromInventoryItem(itemId);
 				cell.HiddenItem = itemId;
 			}
 			else if (IsInstaCharge(itemName))
