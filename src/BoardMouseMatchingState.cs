@@ -20,7 +20,8 @@ public class BoardMouseMatchingState : BoardMouseStateBase
 		
         if (_board.IsTutor37())
         {
-            _board.SetBoardValue(BoardValueType.BVT_OnMouseDownOnCell, 0, 0, cell.BoardPos);
+            if (cell != null)
+                _board.SetBoardValue(BoardValueType.BVT_OnMouseDownOnCell, 0, 0, cell.BoardPos);
             return;
         }
 		
