@@ -96,6 +96,7 @@ public class BoardMousePowerUpState : BoardMouseStateBase
         HighlightCells(cell);
 
         if (_powerupPlacedPos != BoardPos.Zero &&
+            cell != null &&
             _powerupPlacedPos != cell.BoardPos)
         {
             // change flag of dragging

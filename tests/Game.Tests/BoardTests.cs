@@ -212,6 +212,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job08_APlacedPowerUpHeldOffTheBoardThrowsNothing()
+        {
+            const int Bomb = (int)GameData.PowerUpType.Bomb;
+            string prefs = Save(u =>
+            {
+                Put(u, "PowerUpsState", Bomb, 1);
+                Put(u, "PowerUpCounter", Bomb, 2);
+            });
+            // the bomb is put on cell (2, 4), then the pressed pointer leaves the board to the right
+            string output = Play(prefs, 1, "play_window",
+                "click UICanvas/match_3_main_menu/PowerUpsDock/PowerUpBomb", "wait 0.5",
+                "mouse 536 322", "down", "up", "wait 0.3", "down", "mouse 1250 400", "wait 0.3", "screen");
+            NoErrors(output);
+        }
+
+        [Fact]
         public void Job09_ALevelOutOfMovesShowsTheNoMoveWindow()
         {
             // level 3 can't be won without the chest's key: its moves run out
