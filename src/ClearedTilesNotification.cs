@@ -49,6 +49,7 @@ public class ClearedTilesNotification : MonoBehaviour
     private void OnShowLevelTilesClearedNotify(EventData e)
     {
         _nextNotifyType = (NotifyType)e.Data["Type"];
+        StopCoroutine("ShowSequence");
         StartCoroutine("ShowSequence");
     }
 
