@@ -89,10 +89,10 @@ public class CloudsZone : MonoBehaviour
 		
 		if (FullRandom)
 		{
-			// The cast truncates: 7 filled cells at 1.5 per cell give 10 clouds. The minimum is 1.
+			// The cast truncates: 7 filled cells at 1.5 per cell give 10 clouds. The minimum is 1 when any cell is filled.
 			int n = (int) (CloudsPerCell * FilledCells.Count);
 
-			if (n <= 0)
+			if (n <= 0 && FilledCells.Count > 0)
 			{
 				n = 1;
 			}
@@ -101,8 +101,8 @@ public class CloudsZone : MonoBehaviour
 			{
 				Vector2 p = FilledCells[Random.Range(0, FilledCells.Count)];
 
-				float x = Random.Range(p.x, p.x + GridSizeW / 100f) - _dXDy.x;
-				float y = Random.Range(p.y, p.y + GridSizeH / 100f) - _dXDy.y;
+				float x = Random.Range(p.x, p.x + GridSizeW * ScaleFactor / 100f) - _dXDy.x;
+				float y = Random.Range(p.y, p.y + GridSizeH * ScaleFactor / 100f) - _dXDy.y;
 
 				Vector3 pos = new Vector3(x, y, 0f);
 
