@@ -31,7 +31,7 @@ public class CreditsUIController : BaseUIController
     {
 		gameObject.GetComponent<RectTransform>().anchoredPosition3D = UIConsts.START_POSITION;
 
-        GameObject.Find("UICanvas").GetComponent<Canvas>().pixelPerfect = false;
+        GameObject.Find("UICanvas").GetComponent<Canvas>().pixelPerfect = true;
 	}
 
     /// <summary>
