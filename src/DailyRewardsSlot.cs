@@ -280,7 +280,7 @@ public class DailyRewardsSlot : MonoBehaviour {
 		UnityEngine.Object prefab = Resources.Load(@"Prefabs/UI/match_3_main_menu/ResourcePotPopup", typeof(GameObject));
 		GameObject obj = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
 		obj.transform.SetParent (this.transform, false);
-		obj.transform.localPosition = this.transform.position;
+		obj.transform.position = this.transform.position;
 		obj.GetComponent<ResourcePotPopup>().StartAnimation (Icon.sprite.name, dailyReward.Amount);
 		obj.GetComponent<ResourcePotPopup>().PotImage.sprite = Icon.sprite;
 		obj.GetComponent<ResourcePotPopup>().PotImage.preserveAspect = true;
