@@ -117,7 +117,8 @@ public class Fire : PowerUpsBase
             _board.SetBoardValue(BoardValueType.BVT_CollectPortalGem, 0, 0, toCell.BoardPos);
         }
 
-        LeanTween.color(objToBurn, new Color(0.2f, 0.2f, 0.2f), animTime);
+        if (objToBurn != null)
+            LeanTween.color(objToBurn, new Color(0.2f, 0.2f, 0.2f), animTime);
 
         // The closure captures objToBurn, so the ash step acts on the object darkened here.
         _worker.AddParalelAction(new ExecuteAction(() =>
@@ -133,7 +134,8 @@ public class Fire : PowerUpsBase
     /// </summary>
     private void CreateBlackDust(Cell cell, GameObject objToBurn)
     {
-        LeanTween.alpha(objToBurn, 0, 0.2f);
+        if (objToBurn != null)
+            LeanTween.alpha(objToBurn, 0, 0.2f);
 
         var go = MatchAnimFabrik.InstantiateBoardEffect(_board, "Ash", cell.gameObject);
         GameObject.Destroy(go, 1.0f);
