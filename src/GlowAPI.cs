@@ -79,6 +79,10 @@ public class GlowAPI : MonoBehaviour {
 	[DllImport(GLOW_UNITY_SDK_LIBRARY)]
 	private static extern IntPtr glow_unity_sdk_get_client_api_url(IntPtr ctx);
 	
+	// Frees a string returned by the functions above.
+	[DllImport(GLOW_UNITY_SDK_LIBRARY)]
+	private static extern void glow_unity_sdk_free_string(IntPtr str);
+	
 	// Ends communication with the Glow game API. The context object becomes invalid after this function
 	// is called and can't be used any further. 
 	// Must be called on Unity's main thread.
@@ -198,6 +202,8 @@ public class GlowAPI : MonoBehaviour {
 				{
 					IntPtr apiUrl = glow_unity_sdk_get_client_api_url(ctx);
 					clientAPIBaseURL = Marshal.PtrToStringAuto(apiUrl);
+					if(!string.IsNullOrEmpty(clientAPIBaseURL))
+						glow_unity_sdk_free_string(apiUrl);
 				}
 				catch(Exception)
 				{
@@ -252,7 +258,10 @@ public class GlowAPI : MonoBehaviour {
 				for(int i = 0; i < nTouches; ++ i)
 				{
 					IntPtr clientIdPtr = glow_unity_sdk_get_client_id(ctx, i);
-					newClients.Add(new Client(Marshal.PtrToStringAuto( clientIdPtr )));
+					string clientIdStr = Marshal.PtrToStringAuto( clientIdPtr );
+					if(!string.IsNullOrEmpty(clientIdStr))
+						glow_unity_sdk_free_string(clientIdPtr);
+					newClients.Add(new Client(clientIdStr));
 
 					if(i == 0  && clientServiceId != newClients[0].clientServiceId)
 					{
@@ -286,6 +295,7 @@ public class GlowAPI : MonoBehaviour {
 				if (!string.IsNullOrEmpty(clientName))
 					Singleton<GameManager>.Instance.Settings.RenameUser(clientName);
 			}
+			qwe.Dispose();
 		}
 		yield return null;
 	}

@@ -2,8 +2,8 @@
  * Stand-in for the Glow Unity SDK native library (libGlowUnitySDK), the device SDK that GlowAPI.cs
  * imports. It exports exactly the functions GlowAPI declares, with their signatures: it reports
  * API version 3, no touches and no clients, an empty client API URL, and keeps the multi-screen
- * mask it is given (255, every screen, until set). The strings it returns are static and need no
- * freeing. Built by Plugins.csproj (target BuildGlowUnitySDK) with the machine's C compiler.
+ * mask it is given (255, every screen, until set). The strings it returns are static, so freeing one
+ * does nothing. Built by Plugins.csproj (target BuildGlowUnitySDK) with the machine's C compiler.
  */
 #include <stddef.h>
 
@@ -68,6 +68,11 @@ GLOW_EXPORT const char *glow_unity_sdk_get_client_api_url(void *ctx)
 {
 	(void)ctx;
 	return g_empty;
+}
+
+GLOW_EXPORT void glow_unity_sdk_free_string(const char *str)
+{
+	(void)str;
 }
 
 GLOW_EXPORT void glow_unity_sdk_end(void *ctx)
