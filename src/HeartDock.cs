@@ -172,11 +172,14 @@ public class HeartDock : MonoBehaviour
             _descriptionText.text = string.Format("{0:00}:{1:00}", newTime.Minutes, newTime.Seconds);
             if (newTime.Minutes <= 0 && newTime.Seconds <= 0)
             {
-                GameManager.Instance.Settings.User.Lives++;
-                MelvedexAnalyticsWrapper.AddResource("Live", 1, "TimedRestoreLive", "LiveReward");
-                GameManager.Instance.Settings.User.LivesStartCounterTime = System.DateTime.Now.Ticks;
+                UserData user = GameManager.Instance.Settings.User;
+                int earned = Mathf.Max(1, (int)elapsedTime.TotalMinutes / MINUTES_FOR_NEW_LIFE);
+                int added = Mathf.Min(earned, Consts.MAX_LIVES_COUNT - user.Lives);
+                user.Lives += added;
+                MelvedexAnalyticsWrapper.AddResource("Live", added, "TimedRestoreLive", "LiveReward");
+                user.LivesStartCounterTime += (long)earned * MINUTES_FOR_NEW_LIFE * TimeSpan.TicksPerMinute;
                 GameManager.Instance.EventManager.CallOnLivesCountChangedEvent(new EventData("OnLivesCountChangedEvent"));
-                _effectCount = 1;
+                _effectCount = added;
             }
         }
     }

@@ -107,6 +107,22 @@ namespace Game.Tests
             Assert.Equal(feathers + 1, user.Feathers);
         }
 
+        [Fact]
+        public void Job22_EveryLifeEarnedWhileAwayIsGivenAtOnce()
+        {
+            UserData user = OnMap(u =>
+            {
+                u.Lives = 1;
+                u.LivesStartCounterTime = DateTime.Now.Ticks;
+            });
+            // back after two refill periods and a half: two lives, and the half period still runs
+            user.LivesStartCounterTime = DateTime.Now.AddMinutes(-65).AddSeconds(-30).Ticks;
+            Frames(0.5f);
+
+            Assert.Equal(3, user.Lives);
+            Assert.InRange(new TimeSpan(DateTime.Now.Ticks - user.LivesStartCounterTime).TotalMinutes, 5, 6);
+        }
+
         /// <summary>The casino's upgrade on the map, whose bubble opens the slot machine.</summary>
         private static readonly string[] OpenSlotMachine = { "wait 5", "click UICanvas/main_menu/ButtonPlay", "wait 6", "down", "click SlotMachineBubble(Clone)", "up", "wait 2" };
 
