@@ -111,6 +111,6 @@ public class Intro : MonoBehaviour {
         Destroy(gameObject, 0.1f);
         MusicManager.PlayMapTrack();
 
-        GameObject.Find("UICanvas").GetComponent<Canvas>().pixelPerfect = false;
+        GameObject.Find("UICanvas").GetComponent<Canvas>().pixelPerfect = true;
     }
 }
