@@ -356,7 +356,7 @@ public class ItemSlotUIController : MonoBehaviour
 
     private void CollectRewardAnim(ShopRewardType atype)
     {
-        Vector3 start = transform.position;
+        Vector3 start = transform.parent.parent.parent.parent.InverseTransformPoint(transform.position);
         Vector3 stop = new Vector3(1024f, 768f, 0f);
         GameObject currentTreasureImage = addRewardImage(start, atype.ToString());
 
@@ -387,6 +387,7 @@ public class ItemSlotUIController : MonoBehaviour
         image.sprite = transform.Find("DescriptionImage").GetComponent<Image>().sprite;
         image.SetNativeSize();
         image.transform.localScale = new Vector3(1f, 1f, 1f);
+        container.transform.localPosition = pos;
         container.transform.SetAsLastSibling();
         return container;
     }
