@@ -444,6 +444,7 @@ public class LeaderBoardList : MonoBehaviour
                 LeaderboardData temp = _leaders[i];
                 _leaders[i] = _leaders[i + 1];
                 _leaders[i + 1] = temp;
+                _playersPlace = i;
             }
             else
             {
