@@ -409,9 +409,9 @@ public class MapBubble : MonoBehaviour
 		
 		_isOver = false;
 
-		// Both Normal and Down end in ToNormal, which also cancels a press whose pointer left the
+		// Both Over and Down end in ToNormal, which also cancels a press whose pointer left the
 		// bubble before release.
-		if (_mouseState == MouseState.Normal)
+		if (_mouseState == MouseState.Over)
 		{
 			
 			ToNormal();
@@ -426,7 +426,7 @@ public class MapBubble : MonoBehaviour
 	public bool IsMouseOver()
 	{
 
-		return ((_mouseState == MouseState.Normal) || (_mouseState == MouseState.Down));
+		return ((_mouseState == MouseState.Over) || (_mouseState == MouseState.Down));
 	}
 	
 	public virtual void HideBubbleForce()
@@ -560,7 +560,7 @@ public class MapBubble : MonoBehaviour
 	
 	/// <summary>
 	/// Compares last frame's UI-pointer flag with this frame's. When the pointer has just left a UI
-	/// element while still over the bubble, and the state is not Normal, ToOver restores the hover
+	/// element while still over the bubble, ToOver restores the hover
 	/// look that the UI had suppressed. EventSystem.current must exist in the scene.
 	/// </summary>
 	private void Update()
@@ -569,7 +569,7 @@ public class MapBubble : MonoBehaviour
 		bool isPointerOver = _isOverGameObject;
 		_isOverGameObject = UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject();
 		
-		if (_mouseState == MouseState.Normal)
+		if (_mouseState != MouseState.Normal)
 		{
 			if (_isOverGameObject)
 			{

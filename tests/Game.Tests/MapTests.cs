@@ -54,6 +54,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job05_TheMapScrollsWithAQuestBubbleOnIt()
+        {
+            string prefs = Save(u => { Progress(u, 5, 3); u["CurrentQuests"] = new JsonArray("MillersBread"); });
+            float x = (float)Saved(prefs)["MapLastPosX"];
+            string output = Run(prefs, "screen", "mouse 900 400", "down", "mouse 700 400", "mouse 300 400", "up", "wait 1", Home, "wait 2");
+
+            Assert.NotNull(Part(Screens(output)[0], "QuestBubble(Clone)"));
+            Assert.True((float)Saved(prefs)["MapLastPosX"] > x + 5f, "map scrolled from " + x + " to " + Saved(prefs)["MapLastPosX"]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void Job05_UpgradesBoatAndCautionFollowTheSave()
         {
             string weak = Run(Save(u =>
