@@ -143,7 +143,7 @@ public class MapCaution : MonoBehaviour
 		
 		_isOver = false;
 
-		if (_mouseState == MouseState.Normal)
+		if (_mouseState == MouseState.Over)
 		{
 			ToNormal();
 		}
@@ -156,7 +156,7 @@ public class MapCaution : MonoBehaviour
 
 	public bool IsMouseOver()
 	{
-		return ((_mouseState == MouseState.Normal) || (_mouseState == MouseState.Down));
+		return ((_mouseState == MouseState.Over) || (_mouseState == MouseState.Down));
 	}
 
 	private void Update()

@@ -66,6 +66,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job05_TheCautionPopupShowsOnHoverAndClosesWhenThePointerLeaves()
+        {
+            string prefs = Save(u => { Progress(u, 9, 3); u["HorseFoodTimer"] = 1f; });
+            string output = Run(prefs, "hover Caution", "wait 1", "screen", "hover Points/point_9", "wait 1", "screen");
+            string[] screens = Screens(output);
+
+            Assert.DoesNotContain("alpha=0", Part(screens[0], "  caution_pop-up"));
+            Assert.Contains("CautionPopUpFon alpha=0", Part(screens[1], "  caution_pop-up"));
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void Job05_UpgradesBoatAndCautionFollowTheSave()
         {
             string weak = Run(Save(u =>
