@@ -57,7 +57,7 @@ public class MapPoint : MonoBehaviour
     public void SetBlocked(bool blocked)
     {
         _blocked = blocked;
-        _canBeClicked = true;
+        _canBeClicked = !blocked;
     }
 
     public string GetId()
