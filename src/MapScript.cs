@@ -141,6 +141,7 @@ public class MapScript : MonoBehaviour
         }
 
         TransitionKit.onTransitionComplete -= OnTransitionComplete;
+        SceneManager.sceneLoaded -= OnSceneLoaded;
         EventManager.OnUpgradeUnlockedEvent -= OnUpgradeUnlocked;
         EventManager.OnQuestCompletedEvent -= OnQuestCompleted;
     }
