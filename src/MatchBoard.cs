@@ -506,12 +506,12 @@ public class MatchBoard : ZActionWorker
 	//---------------------------------------------------------------------
 	public void GoToNextArea()
 	{
-		MatchBoardData.ActiveArea++;
-		if (MatchBoardData.ActiveArea >= MatchBoardData.AreaData.Count)
+		int nextArea = MatchBoardData.ActiveArea + 1;
+		if (nextArea >= MatchBoardData.AreaData.Count)
 		{
-			MatchBoardData.ActiveArea = 0;
+			nextArea = 0;
 		}
-		MoveCameraToArea(MatchBoardData.ActiveArea);
+		MoveCameraToArea(nextArea);
 	}
 
 	//---------------------------------------------------------------------
@@ -698,8 +698,7 @@ public class MatchBoard : ZActionWorker
 			
 			MatchCore.GetCanMatch(this, cellList, rect, false);
 
-			if (cellList.Count < 2)
-			     hasMatch=true;
+			hasMatch = cellList.Count < 2;
 				
 			countReshuffle++;
 		}while(hasMatch && countReshuffle<5);
