@@ -14,6 +14,8 @@ using UnityEngine;
 using Rect = UnityEngine.Vector4;
 
 public class MatchHelperTools : MonoBehaviour {
+    private static readonly System.Random chanceRandom = new System.Random();
+
     public static GameData.ItemType GetRandomResourcePot() {
         List<GameData.ItemType> res = new List<GameData.ItemType>();
         res.Add(GameData.ItemType.RP_food);
@@ -175,7 +177,7 @@ public class MatchHelperTools : MonoBehaviour {
         // percent is divided by 100 and compared strictly with NextDouble, which falls in [0,1). A
         // value of 0 or below never succeeds, 100 or above always does, and 25 succeeds when the
         // draw is under 0.25.
-        System.Random rand = new System.Random();
+        System.Random rand = chanceRandom;
         double chance = ((double)percent) / 100;
         return rand.NextDouble() < chance;
     }
