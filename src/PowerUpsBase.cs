@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class PowerUpsBase : ZAction
 {
-	protected static List<PowerUpsBase> _powerUps = null;
+	protected static List<PowerUpsBase> _powerUps = new List<PowerUpsBase>();
 
 	protected float _timer =0f;
 	protected GameData.PowerUpType _type;
@@ -12,7 +12,6 @@ public class PowerUpsBase : ZAction
 
 	public PowerUpsBase()
 	{
-		_powerUps = new List<PowerUpsBase>();
 	}
 
 	public GameData.PowerUpType GetPowerUpType()
