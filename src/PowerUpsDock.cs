@@ -735,12 +735,12 @@ public class PowerUpsDock : MonoBehaviour
 
     public void ActivateTriggers()
     {
-        _PowerUpJump.GetComponent<PopupTrigger>().SetActive(false);
-        _PowerUpBomb.GetComponent<PopupTrigger>().SetActive(false);
-        _PowerUpLightning.GetComponent<PopupTrigger>().SetActive(false);
-        _PowerUpTornado.GetComponent<PopupTrigger>().SetActive(false);
-        _PowerUpMorningstar.GetComponent<PopupTrigger>().SetActive(false);
-        _PowerUpFire.GetComponent<PopupTrigger>().SetActive(false);
+        _PowerUpJump.GetComponent<PopupTrigger>().SetActive(true);
+        _PowerUpBomb.GetComponent<PopupTrigger>().SetActive(true);
+        _PowerUpLightning.GetComponent<PopupTrigger>().SetActive(true);
+        _PowerUpTornado.GetComponent<PopupTrigger>().SetActive(true);
+        _PowerUpMorningstar.GetComponent<PopupTrigger>().SetActive(true);
+        _PowerUpFire.GetComponent<PopupTrigger>().SetActive(true);
     }
 
     public void DeactivateTriggers()
