@@ -74,7 +74,7 @@ public class QuestPopup : MonoBehaviour
    {
       // GetMouseButtonDown is true only on the frame of the press, so holding the button schedules
       // a single hide.
-      if(_isShowing && Input.GetMouseButtonDown(0))
+      if(_isShowing && !IsInvoking("HidePopup") && Input.GetMouseButtonDown(0))
       {
          Invoke("HidePopup", 0.1f);
       }
