@@ -189,6 +189,7 @@ public class ScoreDock : MonoBehaviour
 	void OnPointsCountChanged2(EventData e)
 	{
 		int count = Singleton<GameManager>.Instance.Player.MatchBoardData.Scores.StarPoints;
+		LeanTween.cancel(gameObject);
 		SetPointsForce(count);
 	}
 

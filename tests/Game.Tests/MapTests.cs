@@ -344,6 +344,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job09_AForcedScoreAddDuringTheCountUpShowsTheWholeScore()
+        {
+            GameManager gm = NewPlayer();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("LevelsListScene");
+            Frames(0.5f);
+            UnityEngine.GameObject.Find("LevelsList").transform.Find("LevelBtn_1").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Frames(6f);
+            int before = gm.Player.MatchBoardData.Scores.StarPoints;
+
+            // a chip's points count up, then the statistic window's move bonus comes in at once
+            EventData add = new EventData("OnAddScorePoints");
+            add.Data["x"] = 0;
+            add.Data["y"] = 0;
+            add.Data["points"] = 100;
+            add.Data["dontneedanim"] = true;
+            gm.EventManager.CallOnAddScorePoints(add);
+            EventData bonus = new EventData("OnAddScorePoints");
+            bonus.Data["x"] = 0;
+            bonus.Data["y"] = 0;
+            bonus.Data["points"] = 50;
+            bonus.Data["dontneedanim"] = true;
+            bonus.Data["force"] = true;
+            gm.EventManager.CallOnAddScorePoints(bonus);
+            Frames(2f);
+
+            UnityEngine.UI.Text points = UnityEngine.Object.FindObjectOfType<ScoreDock>().transform.Find("PointsText").GetComponent<UnityEngine.UI.Text>();
+            Assert.Equal((before + 150).ToString(), points.text);
+        }
+
+        [Fact]
         public void Job12_ARewardWithoutItsOwnPictureStillOpensTheRewardCard()
         {
             NewPlayer();
