@@ -55,6 +55,8 @@ public class SelectFriendsUIController : BaseUIController
 		else
         {
 			_windowMode = WindowMode.None;
+			_selectFriendsWindow.m_WindowMode = _windowMode;
+			_selectFriendsWindow.m_ShowAllFriends = false;
 			Debug.Log ("WindowMode=None");
 		}
 
