@@ -88,7 +88,7 @@ public class SequenceDock : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.S))
+		if (Activated < Sequence.Count && Input.GetKeyDown(KeyCode.S))
 		{
 			OnMatch(Sequence[Activated], Sequence[Activated]);
 		}
