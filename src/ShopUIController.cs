@@ -35,6 +35,11 @@ public class ShopUIController : BaseUIController
 	{
 		EventManager.OnGoldCountChangedEvent += OnGoldCountChanged;
 	}
+
+	private void OnDisable()
+	{
+		EventManager.OnGoldCountChangedEvent -= OnGoldCountChanged;
+	}
 	
 	protected override void OnDestroy()
 	{
@@ -479,9 +484,10 @@ public class ShopUIController : BaseUIController
 		Vector3 startPos = _itemsSlotsContainers[_currentTab].GetComponent<RectTransform>().anchoredPosition3D;
 		Vector3 endPos = new Vector3(SLOT_WIDTH * -slotNumber + (_itemsSlotsContainers[_currentTab].GetComponent<RectTransform>().rect.width) / 2f - ((SLOT_WIDTH) / 2f), 0, 0);
 
-		LeanTween.value(_itemsSlotsContainers[_currentTab], startPos, endPos, UIConsts.SCROLL_TIME).setEase(UIConsts.SCROLL_EASE).setOnUpdate((Vector3 val) =>
+		Int32 tweenTab = _currentTab;
+		LeanTween.value(_itemsSlotsContainers[tweenTab], startPos, endPos, UIConsts.SCROLL_TIME).setEase(UIConsts.SCROLL_EASE).setOnUpdate((Vector3 val) =>
 		{
-			_itemsSlotsContainers[_currentTab].GetComponent<RectTransform>().anchoredPosition3D = val;
+			_itemsSlotsContainers[tweenTab].GetComponent<RectTransform>().anchoredPosition3D = val;
 		});
 
 		UpdateArrowButtons();
