@@ -80,6 +80,7 @@ public class SlotMachineController : MonoBehaviour
     {
         // Cached here because OnEnable, which Unity runs before Start, already reads the user.
         _user = GameManager.Instance.Settings.User;
+        isFirstSpinMade = _user.IsTutorialShowed("24");
     }
 
     void Start()
