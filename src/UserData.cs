@@ -807,13 +807,15 @@ public class UserData
 
     public void UpdateLifeReceiver(string receiverID)
     {
+        // middle of the current day, so float storage still lands on the same day
+        long dayTicks = DateTime.Now.Date.Ticks + TimeSpan.TicksPerDay / 2;
         if (LifeReceivers.ContainsKey(receiverID))
         {
-            LifeReceivers[receiverID] = DateTime.Now.Ticks;
+            LifeReceivers[receiverID] = dayTicks;
         }
         else
         {
-            LifeReceivers.Add(receiverID, DateTime.Now.Ticks);
+            LifeReceivers.Add(receiverID, dayTicks);
         }
     }
 }
