@@ -221,7 +221,10 @@ public sealed class ZPlayerSettings
 
         if (GameManager.Instance.Facebook.IsLoggedIn())
         {
-            GameManager.Instance.Player.LastOnlineSaveTimeStamp = sData.SaveTimeStamp;
+            if (sData != null)
+            {
+                GameManager.Instance.Player.LastOnlineSaveTimeStamp = sData.SaveTimeStamp;
+            }
             GameManager.Instance.Settings.User.FacebookID = GameManager.Instance.Facebook.GetMyID();
             SaveLocal();
             GameManager.Instance.Facebook.SendEventAfterLogin("Succesfull");
@@ -232,7 +235,7 @@ public sealed class ZPlayerSettings
 
     private void UpgradeSavedData(ref StandaloneSavedData data)
     {
-        if (data.StructureVersion < 82)
+        if (data.StructureVersion < 83)
         {
             Debug.Log("XX->83");
             data.StructureVersion = 83;
@@ -893,7 +896,10 @@ public sealed class ZPlayerSettings
 
         foreach (GameData.ItemType type in removeList)
         {
-            result[type] -= User.GetItemsCount(type);
+            if (type >= GameData.ItemType.HouseWinderfall)
+            {
+                result[type] -= User.GetItemsCount(type);
+            }
         }
 
         for (int i = 0; i < removeList.Count; i++)

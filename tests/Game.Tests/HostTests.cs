@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.Json.Nodes;
 using Xunit;
 using static Game.Tests.Saves;
 
@@ -33,6 +34,22 @@ namespace Game.Tests
             Assert.DoesNotContain("No saved settings found", second);
             Assert.Contains("Welcome, Alice!", second);
             Assert.DoesNotContain("new_user_window", second);
+        }
+
+        [Fact]
+        public void ASaveOfAnOlderStructureIsUpgradedAndLoaded()
+        {
+            string prefs = Save();
+            JsonNode file = JsonNode.Parse(File.ReadAllText(prefs));
+            JsonNode settings = JsonNode.Parse(GZipHelper.Decompress((string)file["strings"]["SilverTale"]));
+            settings["StructureVersion"] = 82;
+            file["strings"]["SilverTale"] = GZipHelper.Compress(settings.ToJsonString());
+            File.WriteAllText(prefs, file.ToJsonString());
+            string output = HostProcess.Run(prefs, "wait 5", "screen");
+
+            Assert.Contains("XX->83", output);
+            Assert.Contains("83->84", output);
+            Assert.Contains("Welcome, Alice!", output);
         }
     }
 }

@@ -143,6 +143,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job24_ALoggedInPlayerWithAnUnreadableSaveGetsNewSettings()
+        {
+            string prefs = HostProcess.NewPrefs();
+            File.WriteAllText(prefs, "{\"ints\": {\"SettingsVersion\": 100}, \"floats\": {}, \"strings\": {\"SilverTale\": \"not a save\"}}");
+            string output = RunHost(SocialFile(NewId(), NewId(), true), prefs, "wait 5", "screen");
+
+            Assert.Contains("creating new settings", output);
+            Assert.Contains("main_menu", Saves.Screens(output)[0]);
+            Assert.DoesNotContain("Exception", output);
+        }
+
+        [Fact]
         public void Job24_LifeAndArtifactSentToAFriend()
         {
             string me = NewId(), anna = NewId();
