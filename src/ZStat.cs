@@ -104,5 +104,6 @@ public class ZStat
             EventData evd = new EventData("OnStatisticSendFail");
             Singleton<GameManager>.Instance.EventManager.CallOnStatisticSendFail(evd);
         }
+        www.Dispose();
     }
 }
