@@ -461,9 +461,9 @@ public class SlotMachineController : MonoBehaviour
         }
         else if (itemKeys.Count == 1)
         {
-            // Three-of-a-kind amounts are multiples of flag: at 1, that gives 20 gold, 5 feathers
+            // Three-of-a-kind amounts are multiples of the multiplier: at 1, that gives 20 gold, 5 feathers
             // or 5 power-ups, while royal commendations are a fixed 2.
-            int flag = 1;
+            int multiplier = 1;
             
             // Three sevens become the three-of-a-kind reward of a random one of the other four
             // icons.
@@ -476,15 +476,15 @@ public class SlotMachineController : MonoBehaviour
             {
                 case (int)icons.GoldBar:
                     {
-                        StartCoroutine(ShowRewardPopup(GameData.RewardType.RT_Gold, (flag * 20).ToString()));
-                        MelvedexAnalyticsWrapper.AddResource(ItemSlotUIController.ShopRewardType.Gold.ToString(), flag * 20, "SlotMachine", ItemSlotUIController.ShopRewardType.Gold.ToString());
+                        StartCoroutine(ShowRewardPopup(GameData.RewardType.RT_Gold, (multiplier * 20).ToString()));
+                        MelvedexAnalyticsWrapper.AddResource(ItemSlotUIController.ShopRewardType.Gold.ToString(), multiplier * 20, "SlotMachine", ItemSlotUIController.ShopRewardType.Gold.ToString());
                         break;
                     }
                 case (int)icons.PhoenixFeather:
                     {
-                        StartCoroutine(ShowRewardPopup(GameData.RewardType.RT_CraftItem, "PhoenixFeather " + (flag * 5).ToString()));
-                        _user.Feathers += flag * 5;
-                        MelvedexAnalyticsWrapper.AddResource(ItemSlotUIController.ShopRewardType.Pheather.ToString(), flag * 5, "SlotMachine", GameData.ShopItemType.PhoenixFeather.ToString());
+                        StartCoroutine(ShowRewardPopup(GameData.RewardType.RT_CraftItem, "PhoenixFeather " + (multiplier * 5).ToString()));
+                        _user.Feathers += multiplier * 5;
+                        MelvedexAnalyticsWrapper.AddResource(ItemSlotUIController.ShopRewardType.Pheather.ToString(), multiplier * 5, "SlotMachine", GameData.ShopItemType.PhoenixFeather.ToString());
                         break;
                     }
                 case (int)icons.RoyalCommendation:
@@ -496,7 +496,7 @@ public class SlotMachineController : MonoBehaviour
                     }
                 case (int)icons.PowerUps:
                     {
-                        AddRandomPowerUp(flag * 5);
+                        AddRandomPowerUp(multiplier * 5);
                         break;
                     }
             }
