@@ -49,10 +49,10 @@ public class BoardItemsStrategy : IBoardStrategy
 
 	private List<Cell> GenerateItemsForCells(List<GameData.ItemType> itemsSource, List<Cell> cells, Dictionary<GameData.ItemType, int> itemsNeededDict)
 	{
-		List<Cell> cellList1 = new List<Cell>();
-		int num = cells.Count;
+		List<Cell> filledCells = new List<Cell>();
+		int cellsLeft = cells.Count;
 
-		if (num > 0)
+		if (cellsLeft > 0)
 		{
 			List<GameData.ItemType> list = new List<GameData.ItemType>();
 			list.AddRange(itemsSource);
@@ -103,13 +103,13 @@ public class BoardItemsStrategy : IBoardStrategy
 				{
 					if (list[j] == itemType)
 					{
-						if (itemsNeededDict[itemType] > 0 && MatchHelperTools.GetChance(chance) && num > 0)
+						if (itemsNeededDict[itemType] > 0 && MatchHelperTools.GetChance(chance) && cellsLeft > 0)
 						{
 							GameData.ItemType itemType2 = list[j];
 							list.RemoveAt(j);
 							list.Insert(0, itemType2);
 							itemsNeededDict[itemType]--;
-							num--;
+							cellsLeft--;
 						}
 
 						break;
@@ -127,11 +127,11 @@ public class BoardItemsStrategy : IBoardStrategy
 				}
 
 				list.RemoveAt(0);
-				cellList1.Add(cell);
+				filledCells.Add(cell);
 			}
 		}
 
-		return cellList1;
+		return filledCells;
 	}
 
 	private List<GameData.ItemType> RemoveArtefactsFromList(List<GameData.ItemType> sourceList, float percent)
@@ -150,9 +150,9 @@ public class BoardItemsStrategy : IBoardStrategy
 			}
 		}
 
-		int num = (int)(artefactsList.Count * percent);
+		int removeCount = (int)(artefactsList.Count * percent);
 
-		for (int j = 0; j < num; ++j)
+		for (int j = 0; j < removeCount; ++j)
 		{
 			resultList.Remove(artefactsList[j]);
 		}
@@ -170,10 +170,10 @@ public class BoardItemsStrategy : IBoardStrategy
 			_instaForThisLevel = GameData.ItemType.None;
 		}
 
-		List<Cell> cellList1 = new List<Cell>();
-		bool flag1 = true;
+		List<Cell> chestAndRockCells = new List<Cell>();
+		bool artefactAllowed = true;
 
-		flag1 = !Singleton<GameManager>.Instance.Player.IsAllArtifactsCollected();
+		artefactAllowed = !Singleton<GameManager>.Instance.Player.IsAllArtifactsCollected();
 
 		MapPointData data = null;
 		if (Singleton<GameManager>.Instance.Player.MapPointsData.TryGetValue(Singleton<GameManager>.Instance.Player.CurrentLevelNumber.ToString(), out data))
@@ -184,7 +184,7 @@ public class BoardItemsStrategy : IBoardStrategy
 			}
 		}
 
-		int num1 = 0;
+		int putItemCount = 0;
 
 		foreach (Layer layer in board.MapData.Layers)
 		{
@@ -205,7 +205,7 @@ public class BoardItemsStrategy : IBoardStrategy
 							}
 
 							list.Add(key);
-							++num1;
+							++putItemCount;
 						}
 					}
 
@@ -322,7 +322,7 @@ public class BoardItemsStrategy : IBoardStrategy
 
 		Dictionary<GameData.ItemType, int> itemsNeededDict = Singleton<GameManager>.Instance.Settings.GetItemsNeeded();
 
-		bool flag2 = false;
+		bool blacksmithItemsNeeded = false;
 		UserData player = Singleton<GameManager>.Instance.Player;
 		if (player.CurrentLevelNumber == 2 && player.GetItemsCount(GameData.ItemType.arcane_cinders) <= 0 && player.GetItemsCount(GameData.ItemType.coal) <= 0)
 		{
@@ -331,18 +331,18 @@ public class BoardItemsStrategy : IBoardStrategy
 				itemsNeededDict.Clear();
 				itemsNeededDict.Add(GameData.ItemType.arcane_cinders, 1);
 				itemsNeededDict.Add(GameData.ItemType.coal, 1);
-				flag2 = true;
+				blacksmithItemsNeeded = true;
 			}
 		}
 		string msg = "Needed items befor placement: ";
-		List<GameData.ItemType> list2 = new List<GameData.ItemType>();
+		List<GameData.ItemType> neededItems = new List<GameData.ItemType>();
 		if (itemsNeededDict.Count > 0)
 		{
 			foreach (KeyValuePair<GameData.ItemType, int> keyValuePair in itemsNeededDict)
 			{
 				for (int i = 0; i < keyValuePair.Value; ++i)
 				{
-					list2.Add(keyValuePair.Key);
+					neededItems.Add(keyValuePair.Key);
 					msg = msg + keyValuePair.Key.ToString() + ", ";
 				}
 			}
@@ -352,7 +352,7 @@ public class BoardItemsStrategy : IBoardStrategy
 		GenerateItemsForCells(collectableItems.ItemsInSilverTreasureChest, cellListSilverTC, itemsNeededDict);
 
 		float percent = 1.0f;
-		if (flag1)
+		if (artefactAllowed)
 		{
 			if (_levelAlreadyPlayed)
 			{
@@ -364,8 +364,8 @@ public class BoardItemsStrategy : IBoardStrategy
 			}
 		}
 
-		List<GameData.ItemType> list4 = RemoveArtefactsFromList(collectableItems.ItemsInGoldTreasureChest, percent);
-		cellList1.AddRange(GenerateItemsForCells(list4, cellListGoldTC, itemsNeededDict));
+		List<GameData.ItemType> goldChestItems = RemoveArtefactsFromList(collectableItems.ItemsInGoldTreasureChest, percent);
+		chestAndRockCells.AddRange(GenerateItemsForCells(goldChestItems, cellListGoldTC, itemsNeededDict));
 
 		foreach (GameData.ItemType itemType in collectableItems.ItemsInGoldTreasureChest)
 		{
@@ -378,17 +378,17 @@ public class BoardItemsStrategy : IBoardStrategy
 			{
 				// if currently artefact was in treasure
 				// chest, then decrease chance of getting more in current level
-				flag1 = false;
+				artefactAllowed = false;
 			}
 
 		}
 
-		List<GameData.ItemType> list5 = new List<GameData.ItemType>();
-		list5.InsertRange(0, collectableItems.ItemsInRocks);
+		List<GameData.ItemType> rockItems = new List<GameData.ItemType>();
+		rockItems.InsertRange(0, collectableItems.ItemsInRocks);
 		List<GameData.ItemType> list6 = new List<GameData.ItemType>();
-		List<Cell> cellList7 = new List<Cell>();
+		List<Cell> rockCells = new List<Cell>();
 
-		foreach (GameData.ItemType itemType in list5)
+		foreach (GameData.ItemType itemType in rockItems)
 		{
 			if (GameData.IsItemArtefact(itemType))
 			{
@@ -398,18 +398,18 @@ public class BoardItemsStrategy : IBoardStrategy
 
 		foreach (GameData.ItemType itemType in list6)
 		{
-			list5.Remove(itemType);
+			rockItems.Remove(itemType);
 		}
 
 		SharpTools.Shuffle<Cell>(cellListGroundRock);
-		foreach (KeyValuePair<GameData.ItemType, int> keyValuePair2 in Singleton<GameManager>.Instance.Player.ArtefactItems)
+		foreach (KeyValuePair<GameData.ItemType, int> ownedArtefact in Singleton<GameManager>.Instance.Player.ArtefactItems)
 		{
-			list6.Remove(keyValuePair2.Key);
+			list6.Remove(ownedArtefact.Key);
 		}
 		SharpTools.Shuffle<GameData.ItemType>(list6);
 
-		cellList7.InsertRange(0, GenerateItemsForCells(list5, cellListGroundRock, itemsNeededDict));
-		foreach (Cell cell in cellList7)
+		rockCells.InsertRange(0, GenerateItemsForCells(rockItems, cellListGroundRock, itemsNeededDict));
+		foreach (Cell cell in rockCells)
 		{
 			// if level already replayed, set resource pot instead of one of the artefacts
 			if (_levelAlreadyPlayed && MatchHelperTools.GetChance(60))
@@ -417,26 +417,26 @@ public class BoardItemsStrategy : IBoardStrategy
 				cell.HiddenItem = MatchHelperTools.GetRandomResourcePot();
 			}
 
-			bool flag2_copy = true;
+			bool placeArtefact = true;
 
 			// disable random artefacts if level already replayed
 			if (_levelAlreadyPlayed)
 			{
-				flag2_copy = false;
+				placeArtefact = false;
 			}
 			else
 			{
-				flag2_copy = MatchHelperTools.GetChance(15);
+				placeArtefact = MatchHelperTools.GetChance(15);
 			}
 
-			if (!flag1)
+			if (!artefactAllowed)
 			{
-				flag2_copy = false;
+				placeArtefact = false;
 			}
 
-			if (flag2_copy)
+			if (placeArtefact)
 			{
-				flag1 = false;
+				artefactAllowed = false;
 				++Singleton<GameManager>.Instance.Player.RockArtefactsCounter;
 
 				if (Singleton<GameManager>.Instance.Player.RockArtefactsCounter == 4)
@@ -453,23 +453,23 @@ public class BoardItemsStrategy : IBoardStrategy
 			cell.UpdateItemInRock();
 		}
 
-		cellList1.AddRange(cellList7);
+		chestAndRockCells.AddRange(rockCells);
 
 		// cells on the ground
 		if (_board.MatchBoardData.LevelType == LevelType.Normal)
 		{
-			int num5 = Mathf.FloorToInt(Mathf.Min(20f, cellListGround.Count * 0.025f));
+			int groundItemCount = Mathf.FloorToInt(Mathf.Min(20f, cellListGround.Count * 0.025f));
 
-			if (flag2)
+			if (blacksmithItemsNeeded)
 			{
-				num5 = 2;
+				groundItemCount = 2;
 			}
 
 			SharpTools.Shuffle<Cell>(cellListGround);
 
-			List<Cell> cellList8 = new List<Cell>();
+			List<Cell> groundItemCells = new List<Cell>();
 
-			for (int i = 0; i < num5; ++i)
+			for (int i = 0; i < groundItemCount; ++i)
 			{
 				Cell cell = cellListGround[0];
 				cellListGround.RemoveAt(0);
@@ -486,52 +486,52 @@ public class BoardItemsStrategy : IBoardStrategy
 					}
 				}
 
-				cellList8.Add(cell);
+				groundItemCells.Add(cell);
 			}
 
 			if (_levelAlreadyPlayed)
 			{
-				int num4 = cellList8.Count / 3;
-				if (num4 > 0)
+				int droppedCount = groundItemCells.Count / 3;
+				if (droppedCount > 0)
 				{
-					cellList8.RemoveRange(0, num4);
+					groundItemCells.RemoveRange(0, droppedCount);
 				}
 			}
 
-			GenerateItemsForCells(collectableItems.ItemsInGroundTiles, cellList8, itemsNeededDict);
+			GenerateItemsForCells(collectableItems.ItemsInGroundTiles, groundItemCells, itemsNeededDict);
 		}
 
-		int num6 = Mathf.FloorToInt(Mathf.Min(20f, cellListCrate.Count * 0.05f));
+		int crateItemCount = Mathf.FloorToInt(Mathf.Min(20f, cellListCrate.Count * 0.05f));
 		if (_levelAlreadyPlayed)
 		{
-			num6 /= 3;
+			crateItemCount /= 3;
 		}
 
-		List<Cell> cellList9 = new List<Cell>();
+		List<Cell> crateItemCells = new List<Cell>();
 		SharpTools.Shuffle<Cell>(cellListCrate);
-		for (int i = 0; i < num6; ++i)
+		for (int i = 0; i < crateItemCount; ++i)
 		{
 			Cell cell = cellListCrate[0];
 			cellListCrate.RemoveAt(0);
-			cellList9.Add(cell);
+			crateItemCells.Add(cell);
 		}
-		GenerateItemsForCells(collectableItems.ItemsInCrates, cellList9, itemsNeededDict);
+		GenerateItemsForCells(collectableItems.ItemsInCrates, crateItemCells, itemsNeededDict);
 
 		msg = "Needed items after placement: ";
-		list2 = new List<GameData.ItemType>();
+		neededItems = new List<GameData.ItemType>();
 		if (itemsNeededDict.Count > 0)
 		{
 			foreach (KeyValuePair<GameData.ItemType, int> keyValuePair in itemsNeededDict)
 			{
 				for (int i = 0; i < keyValuePair.Value; ++i)
 				{
-					list2.Add(keyValuePair.Key);
+					neededItems.Add(keyValuePair.Key);
 					msg = msg + keyValuePair.Key.ToString() + ", ";
 				}
 			}
 		}
 
-		PrioritizeArtifactsCollection(cellList1);
+		PrioritizeArtifactsCollection(chestAndRockCells);
 	}
 
 	// Sometimes get one of the artifacts, which player didn't open, because of exist chest's
