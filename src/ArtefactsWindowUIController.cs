@@ -241,8 +241,8 @@ public class ArtefactsWindowUIController : BaseUIController
         foreach (var chunk in Singleton<GameManager>.Instance.GameData.XMLartifactSetsData)
         {
             id++;
-            page = (int)id / 3;
-            inPage = (int)id % 3;
+            page = id / 3;
+            inPage = id % 3;
             Transform t = (Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject).transform;
             t.parent = transform;
             t.SetAsLastSibling();

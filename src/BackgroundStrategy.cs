@@ -42,7 +42,7 @@ public class BackgroundStrategy : IBoardStrategy
 		}
 
         SpriteRenderer spriteRenderer = _backgroundObject.GetComponent<SpriteRenderer>();
-        Rect backRect = ((Sprite)spriteRenderer.sprite).rect;
+        Rect backRect = spriteRenderer.sprite.rect;
         _backSize = new Vector2(backRect.xMax, backRect.yMax);
 
         if (_backSize.x == 1024 && _backSize.y == 512) //WIDTH and HEIGHT back

@@ -203,8 +203,8 @@ public class BlacksmithUIController : BaseUIController
     	BlacksmithSlot s = (BlacksmithSlot)obj;
     	s.SelectSlot();
     	GameData.CraftItemType type = s.ItemType;
-    	bool isNew = ( (int)GameManager.Instance.Settings.User.CraftItemsProgress[type].Y == 1);
-    	int currentCircles = (int)GameManager.Instance.Settings.User.CraftItemsProgress[type].X;
+    	bool isNew = ( GameManager.Instance.Settings.User.CraftItemsProgress[type].Y == 1);
+    	int currentCircles = GameManager.Instance.Settings.User.CraftItemsProgress[type].X;
     	if (isNew)
         {
         	GameManager.Instance.Settings.User.CraftItemsProgress[type] = new SerVect2i(currentCircles, -1);
@@ -256,7 +256,7 @@ public class BlacksmithUIController : BaseUIController
     	
     	Invoke("OnCraftingEnded", 5.01f);
     	
-    	int currentCount = (int)GameManager.Instance.Settings.User.CraftItemsProgress[_craftedType].X;
+    	int currentCount = GameManager.Instance.Settings.User.CraftItemsProgress[_craftedType].X;
     	
     	if (currentCount > 0)
         {

@@ -227,7 +227,7 @@ public class BoardItemsStrategy : IBoardStrategy
 							}
 							else
 							{
-								Debug.LogError((object)("BoardItemsStrategy: ItemPlacingBatchData error item name <" + key + ">"));
+								Debug.LogError("BoardItemsStrategy: ItemPlacingBatchData error item name <" + key + ">");
 							}
 						}
 						_placingJobs.Add(itemPlacingBatchData);
@@ -881,7 +881,7 @@ public class BoardItemsStrategy : IBoardStrategy
 			type = ResourceType.Wood;
 		}
 
-		int count = (int)UnityEngine.Random.Range(50, 100);
+		int count = UnityEngine.Random.Range(50, 100);
 		if (_levelAlreadyPlayed)
 		{
 			count /= 2;

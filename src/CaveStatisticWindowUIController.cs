@@ -60,7 +60,7 @@ public class CaveStatisticWindowUIController : BaseUIController {
     {
 		transform.localScale = Vector3.one;
 		Transform window = transform.Find ("CaveStatisticWindowFon");
-		_check = (CanvasGroup)window.Find ("Check").GetComponent<CanvasGroup> ();
+		_check = window.Find ("Check").GetComponent<CanvasGroup> ();
 
 		LevelText = window.Find ("LevelText").GetComponent<Text>();
         BadgeBack = window.Find("BadgeBack").gameObject;

@@ -154,7 +154,7 @@ public class ChallengePlayWindowController : BaseUIController {
 
 		Transform play = transform.Find("PlayWindowPlayButton");
 		_playButton = play.GetComponent<UIButton> ();
-		_playButtonText = (Text)play.Find ("Text").GetComponent<Text> ();
+		_playButtonText = play.Find ("Text").GetComponent<Text> ();
 		PopupTrigger pt = _playButton.GetComponent<PopupTrigger> ();
 		// The play button's popup trigger starts off, and only OpenForm turns it on when lives run
 		// out.

@@ -76,7 +76,7 @@ public class ChallengeStatisticWindowController : BaseUIController
         TokenRedCross.alpha = 0f;
 
         // Only the no-token branch uses this, to hide the badge image at once.
-        Image badgeImage = (Image)BadgeBack.transform.Find("Badge").GetComponent<Image>();
+        Image badgeImage = BadgeBack.transform.Find("Badge").GetComponent<Image>();
 
         MatchHelperTools.FadeInCanvasGroup(isAllMovesUsed ? GreenCheck : RedCross, 0.3f).setDelay(1f);
 
@@ -162,23 +162,23 @@ public class ChallengeStatisticWindowController : BaseUIController
     private void Start()
     {
         transform.localScale = Vector3.one;
-        Transform ChallengeStatisticWindowFon = (Transform)transform.Find("ChallengeStatisticWindowFon");
+        Transform ChallengeStatisticWindowFon = transform.Find("ChallengeStatisticWindowFon");
 
-        LevelText = (Text)ChallengeStatisticWindowFon.Find("LevelText").GetComponent<Text>();
-        FewestMovesText = (Text)ChallengeStatisticWindowFon.Find("FewestMovesText").GetComponent<Text>();
-        FewestMovesCounterText = (Text)ChallengeStatisticWindowFon.Find("FewestMovesCounterText").GetComponent<Text>();
-        MovesUsedText = (Text)ChallengeStatisticWindowFon.Find("MovesUsedText").GetComponent<Text>();
-        MovesUsedCounterText = (Text)ChallengeStatisticWindowFon.Find("MovesUsedCounterText").GetComponent<Text>();
+        LevelText = ChallengeStatisticWindowFon.Find("LevelText").GetComponent<Text>();
+        FewestMovesText = ChallengeStatisticWindowFon.Find("FewestMovesText").GetComponent<Text>();
+        FewestMovesCounterText = ChallengeStatisticWindowFon.Find("FewestMovesCounterText").GetComponent<Text>();
+        MovesUsedText = ChallengeStatisticWindowFon.Find("MovesUsedText").GetComponent<Text>();
+        MovesUsedCounterText = ChallengeStatisticWindowFon.Find("MovesUsedCounterText").GetComponent<Text>();
 
-        GreenCheck = (CanvasGroup)ChallengeStatisticWindowFon.Find("MovesCheck").GetComponent<CanvasGroup>();
-        RedCross = (CanvasGroup)ChallengeStatisticWindowFon.Find("MovesCross").GetComponent<CanvasGroup>();
-        TokenGreenCheck = (CanvasGroup)ChallengeStatisticWindowFon.Find("TokenCheck").GetComponent<CanvasGroup>();
-        TokenRedCross = (CanvasGroup)ChallengeStatisticWindowFon.Find("TokenCross").GetComponent<CanvasGroup>();
+        GreenCheck = ChallengeStatisticWindowFon.Find("MovesCheck").GetComponent<CanvasGroup>();
+        RedCross = ChallengeStatisticWindowFon.Find("MovesCross").GetComponent<CanvasGroup>();
+        TokenGreenCheck = ChallengeStatisticWindowFon.Find("TokenCheck").GetComponent<CanvasGroup>();
+        TokenRedCross = ChallengeStatisticWindowFon.Find("TokenCross").GetComponent<CanvasGroup>();
 
-        RewardIcon = (CanvasGroup)ChallengeStatisticWindowFon.Find("RewardIcon").GetComponent<CanvasGroup>();
+        RewardIcon = ChallengeStatisticWindowFon.Find("RewardIcon").GetComponent<CanvasGroup>();
 
         ReplayButton = transform.Find("ChallengeStatisticRestartButton").gameObject;
-        BadgeBack = (GameObject)ChallengeStatisticWindowFon.Find("BadgeBack").gameObject;
+        BadgeBack = ChallengeStatisticWindowFon.Find("BadgeBack").gameObject;
 
         // The badge popup is built only while some badge stage remains. After the last stage,
         // _popupTrigger stays null and UpdateBadgePopoup does nothing.

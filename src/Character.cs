@@ -126,7 +126,7 @@ public class Character : MonoBehaviour {
 
         newBubble.name = bubbleSize;
 
-        m_Bubble = (DialogBubble)newBubble.GetComponent<DialogBubble>();
+        m_Bubble = newBubble.GetComponent<DialogBubble>();
 
         m_Bubble.InitBubble();
 

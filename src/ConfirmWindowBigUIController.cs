@@ -39,10 +39,10 @@ public class ConfirmWindowBigUIController : BaseUIController {
     void Start()
     {        
         //Init
-        _buttonYes = (UIButton)transform.Find("ButtonBigYes").GetComponent<UIButton>();        
-        _buttonNo = (UIButton)transform.Find("ButtonBigNo").GetComponent<UIButton>();
+        _buttonYes = transform.Find("ButtonBigYes").GetComponent<UIButton>();        
+        _buttonNo = transform.Find("ButtonBigNo").GetComponent<UIButton>();
 
-        _caption = (Text)transform.Find("ConfirmWindowBigFon/CaptionText").GetComponent<Text>();
+        _caption = transform.Find("ConfirmWindowBigFon/CaptionText").GetComponent<Text>();
 
 	    gameObject.SetActive(false);
     }

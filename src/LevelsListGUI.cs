@@ -18,7 +18,7 @@ public class LevelsListGUI : MonoBehaviour {
 	Vector2 margin = new Vector2 (2, 2);
 
 	void Start () {
-		Font ArialFont = (Font)Resources.GetBuiltinResource<Font>("Arial.ttf");
+		Font ArialFont = Resources.GetBuiltinResource<Font>("Arial.ttf");
 		for (int i = 1; i <= 200; i++ ){
 			GameObject obj = new GameObject ();
 			obj.name = "LevelBtn_" + i;

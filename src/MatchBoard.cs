@@ -188,7 +188,7 @@ public class MatchBoard : ZActionWorker
 					{
 						if (!MatchBoardData.AreaData.ContainsKey(cell.AreaIndex))
 							MatchBoardData.AreaData[cell.AreaIndex] = new FieldAreaData();
-						FieldAreaData areaData = (FieldAreaData)MatchBoardData.AreaData[cell.AreaIndex];
+						FieldAreaData areaData = MatchBoardData.AreaData[cell.AreaIndex];
 						areaData.Index = cell.AreaIndex;
 						// area data init
 						areaData.BoundRectTL.x = Mathf.Min(cell.BoardPos.x, areaData.BoundRectTL.x);

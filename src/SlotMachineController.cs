@@ -244,11 +244,11 @@ public class SlotMachineController : MonoBehaviour
             // reels 0 and 1 match with 0.4 + 0.6 × 0.2 = 0.52 chance.
             if (i == 1)
             {
-                winPositions[i] = Random.Range(0f, 1f) < 0.4f ? winPositions[i - 1] : (int)Random.Range(0, 5);
+                winPositions[i] = Random.Range(0f, 1f) < 0.4f ? winPositions[i - 1] : Random.Range(0, 5);
             
             }
             else
-            winPositions[i] = (int)Random.Range(0, 5);
+            winPositions[i] = Random.Range(0, 5);
             // The stop index is set before StartTween, which ignores the call if that reel is
             // already spinning.
             sc.winPosition = winPositions[i];            

@@ -30,7 +30,7 @@ public class StartLevelAnim : MonoBehaviour {
 		_skipped = false;
 		// Moving by 1.2 times the design width puts the texts fully off screen; HideAnim moves
 		// them to the negative of this value.
-		_moveDelta = (float)UIConsts.DESIGN_RESOLUTION.x * 1.2f;
+		_moveDelta = UIConsts.DESIGN_RESOLUTION.x * 1.2f;
 		CanvasGroup.alpha = 0f;
 		TextsContainer.GetComponent<RectTransform>().anchoredPosition = new Vector3(_moveDelta, 0f, 0f);
 		LevelNameText.text = string.Format("{0} {1}", Localer.GetText("level"), Singleton<GameManager>.Instance.Player.CurrentLevelNumber);

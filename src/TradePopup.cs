@@ -146,7 +146,7 @@ public class TradePopup : MonoBehaviour
         MusicManager.playSound("buy_item_from_shop");
         Singleton<GameManager>.Instance.Player.Resources[rType] -= Consts.ConvertResourcesRate;
         var eventData = new EventData("OnResourceCollectedEvent");
-        eventData.Data["type"] = (object)rType;
+        eventData.Data["type"] = rType;
         // The event carries the new remaining amount, cast to int, not the amount spent.
         eventData.Data["amount"] = (int)Singleton<GameManager>.Instance.Player.Resources[rType];
         Singleton<GameManager>.Instance.EventManager.CallOnResourceCollectedEvent(eventData);

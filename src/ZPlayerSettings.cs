@@ -655,19 +655,19 @@ public sealed class ZPlayerSettings
 
         if (atype == GameData.CraftItemType.Horseshoe)
         {
-            User.HorseStaminaTimer += MapConsts.HORSE_STAMINA_SPEED_HORSESHOE * (float)MapConsts.HORSE_STAMINA_MAX_TIME;
+            User.HorseStaminaTimer += MapConsts.HORSE_STAMINA_SPEED_HORSESHOE * MapConsts.HORSE_STAMINA_MAX_TIME;
         }
         else if (atype == GameData.CraftItemType.Saddle)
         {
-            User.HorseStaminaTimer += MapConsts.HORSE_STAMINA_SPEED_SADDLE * (float)MapConsts.HORSE_STAMINA_MAX_TIME;
+            User.HorseStaminaTimer += MapConsts.HORSE_STAMINA_SPEED_SADDLE * MapConsts.HORSE_STAMINA_MAX_TIME;
         }
         else if (atype == GameData.CraftItemType.Reins)
         {
-            User.HorseStaminaTimer += MapConsts.HORSE_STAMINA_SPEED_REINS * (float)MapConsts.HORSE_STAMINA_MAX_TIME;
+            User.HorseStaminaTimer += MapConsts.HORSE_STAMINA_SPEED_REINS * MapConsts.HORSE_STAMINA_MAX_TIME;
         }
         else if (atype == GameData.CraftItemType.Brush)
         {
-            User.HorseStaminaTimer += MapConsts.HORSE_STAMINA_SPEED_BRUSH * (float)MapConsts.HORSE_STAMINA_MAX_TIME;
+            User.HorseStaminaTimer += MapConsts.HORSE_STAMINA_SPEED_BRUSH * MapConsts.HORSE_STAMINA_MAX_TIME;
         }
 
         User.HorseStaminaTimer = Mathf.Min(User.HorseStaminaTimer, MapConsts.HORSE_STAMINA_MAX_TIME);

@@ -83,7 +83,7 @@ namespace UnityEngine
             object value = f.GetValue(owner);
             if (typeof(Object).IsAssignableFrom(ft))
             {
-                if ((object)value == null)
+                if (value == null)
                     f.SetValue(owner, Make(owner, ft, f.Name, f.Name));
             }
             else if (ft.IsArray && ft.GetArrayRank() == 1 && typeof(Object).IsAssignableFrom(ft.GetElementType()))
