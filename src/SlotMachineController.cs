@@ -396,7 +396,7 @@ public class SlotMachineController : MonoBehaviour
             int rewardType = Random.Range(0, 4);
 
             // At 5 or more lives the life reward (case 3) is left out of the draw.
-            if(_user.Lives >= 5)
+            if(_user.Lives >= Consts.MAX_LIVES_COUNT)
             {
                 rewardType = Random.Range(0, 3);
             }
