@@ -177,7 +177,7 @@ public class PlayWindowUIController : BaseUIController
     private void HideStars() 
     {
         _starsBacks.SetActive(false);
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < MapConsts.STARS_TO_WIN; i++)
         {
             _stars[i].SetActive(false);
         }
@@ -245,7 +245,7 @@ public class PlayWindowUIController : BaseUIController
             _stars[i].GetComponent<PopupTrigger>().SetText(_pointsForStars[i].ToString() + " " + Localer.GetText("pts"));
         }
 
-        for (int j = i; j < 3; j++)
+        for (int j = i; j < MapConsts.STARS_TO_WIN; j++)
         {
             _stars[j].SetActive(true);
             var clr = _stars[j].GetComponent<Image>().color;
@@ -801,7 +801,7 @@ public class PlayWindowUIController : BaseUIController
         }
 
         _pointsForStars.Clear();
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < MapConsts.STARS_TO_WIN; i++)
         {
             _pointsForStars.Add(mapData.Scores.StarPointsNeeded[i]);
         }
@@ -825,7 +825,7 @@ public class PlayWindowUIController : BaseUIController
         }
 
         _pointsForStars.Clear();
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < MapConsts.STARS_TO_WIN; i++)
         {
             _pointsForStars.Add(levelInfo.Scores.StarPointsNeeded[i]);
         }

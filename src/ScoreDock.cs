@@ -232,12 +232,12 @@ public class ScoreDock : MonoBehaviour
 	private void ResetScores()
 	{
 		StarsObtained.Clear();
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < BaseMatchBoardController.MAX_STARS; i++)
 		{
 			StarsObtained.Add(false);
 		}
 
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < BaseMatchBoardController.MAX_STARS; i++)
 		{
 			Glows[i].SetActive(false);
 		}
@@ -248,7 +248,7 @@ public class ScoreDock : MonoBehaviour
 		PopupTriggers = new List<PopupTrigger>();
 		string text = Localer.GetText("PointsNeeded");
 		int needed = 0;
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < BaseMatchBoardController.MAX_STARS; i++)
 		{
 			PopupTrigger trigger = transform.Find("SPP_" + i.ToString()).GetComponent<PopupTrigger>();
 			PopupTriggers.Add(trigger);
@@ -268,7 +268,7 @@ public class ScoreDock : MonoBehaviour
 		_currentCount = points;
 		_pointsText.text = points.ToString();
 
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < BaseMatchBoardController.MAX_STARS; i++)
 		{
 			UpdateStar(i, points);
 		}

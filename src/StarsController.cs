@@ -17,7 +17,7 @@ public class StarsController : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < BaseMatchBoardController.MAX_STARS; i++)
 		{
 			Stars[i].SetActive(false);
 		}
@@ -26,7 +26,7 @@ public class StarsController : MonoBehaviour
 	public void PlayStars(int starsCount)
 	{
 		_pointsForStars = new List<int>();
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < BaseMatchBoardController.MAX_STARS; i++)
 		{
 			_pointsForStars.Add(Singleton<GameManager>.Instance.Player.MatchBoardData.Scores.StarPointsNeeded[i]);
 		}
@@ -97,12 +97,12 @@ public class StarsController : MonoBehaviour
 		{
 			StarsPopups[i].GetComponent<PopupTrigger>().SetText(_pointsForStars[i].ToString() + " " + Localer.GetText("pts"));
 		}
-		for (int j = i; j < 3; j++)
+		for (int j = i; j < BaseMatchBoardController.MAX_STARS; j++)
 		{
 			StarsPopups[j].GetComponent<PopupTrigger>().SetText(_pointsForStars[j].ToString() + " " + Localer.GetText("pts"));
 		}
 
-		if (starsCount >= 3)
+		if (starsCount >= BaseMatchBoardController.MAX_STARS)
 		{
 			for (int i1 = 0; i1 < _targetScorePopups.Count; i1++)
 			{
