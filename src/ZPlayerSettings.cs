@@ -831,11 +831,11 @@ public sealed class ZPlayerSettings
 
             for (int i = 0; i < craftItemDataCount; i++)
             {
-                int num = IsEnoughItems(craftItemData.RequiredItems[i].Id, craftItemData.RequiredItems[i].Count);
+                int missing = GetMissingItemsCount(craftItemData.RequiredItems[i].Id, craftItemData.RequiredItems[i].Count);
 
-                if (num > 0)
+                if (missing > 0)
                 {
-                    result[craftItemData.RequiredItems[i].Id] = num;
+                    result[craftItemData.RequiredItems[i].Id] = missing;
                 }
             }
         }
@@ -856,17 +856,17 @@ public sealed class ZPlayerSettings
 
                     for (int k = 0; k < craftItemDataCount; k++)
                     {
-                        int num = IsEnoughItems(craftItemData.RequiredItems[k].Id, craftItemData.RequiredItems[k].Count);
+                        int missing = GetMissingItemsCount(craftItemData.RequiredItems[k].Id, craftItemData.RequiredItems[k].Count);
 
-                        if (num > 0)
+                        if (missing > 0)
                         {
                             if (!result.ContainsKey(craftItemData.RequiredItems[k].Id))
                             {
-                                result[craftItemData.RequiredItems[k].Id] = num;
+                                result[craftItemData.RequiredItems[k].Id] = missing;
                             }
                             else
                             {
-                                result[craftItemData.RequiredItems[k].Id] += num;
+                                result[craftItemData.RequiredItems[k].Id] += missing;
                             }
                         }
                     }
@@ -913,7 +913,7 @@ public sealed class ZPlayerSettings
         return result;
     }
 
-    public int IsEnoughItems(GameData.ItemType itemType, int itemsNeeded)
+    public int GetMissingItemsCount(GameData.ItemType itemType, int itemsNeeded)
     {
         if (itemType == GameData.ItemType.Wood || itemType == GameData.ItemType.Stone || itemType == GameData.ItemType.Food)
         {
