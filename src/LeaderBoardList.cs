@@ -163,10 +163,10 @@ public class LeaderBoardList : MonoBehaviour
         string myName = user.Name;
 
 
-        foreach (var user07 in GameManager.Instance.Settings.Users)
+        foreach (var localUser in GameManager.Instance.Settings.Users)
         {
             LeaderboardData userData = new LeaderboardData();
-            userData.Name = user07.Key;
+            userData.Name = localUser.Key;
             userData.UniqueId = uniqueID;
 
             userData.Points = GameManager.Instance.Player.MatchBoardData.Scores.StarPoints;
@@ -174,10 +174,10 @@ public class LeaderBoardList : MonoBehaviour
             userData.AvatarId = GameManager.Instance.Settings.Users[userData.Name].AvatarId;
 
             string levelStr = _level.ToString();
-            if (user07.Value.MapPointsData.ContainsKey(levelStr) &&
-                userData.Points < user07.Value.MapPointsData[levelStr].MaxPoints)
+            if (localUser.Value.MapPointsData.ContainsKey(levelStr) &&
+                userData.Points < localUser.Value.MapPointsData[levelStr].MaxPoints)
             {
-                userData.Points = user07.Value.MapPointsData[levelStr].MaxPoints; // All Zones
+                userData.Points = localUser.Value.MapPointsData[levelStr].MaxPoints; // All Zones
             }
 
 
@@ -287,10 +287,10 @@ public class LeaderBoardList : MonoBehaviour
         }
         string myName = user.Name;
 
-        foreach (var user07 in GameManager.Instance.Settings.Users)
+        foreach (var localUser in GameManager.Instance.Settings.Users)
         {
             LeaderboardData userData = new LeaderboardData();
-            userData.Name = user07.Key;
+            userData.Name = localUser.Key;
             userData.UniqueId = uniqueID;
 			if(_loadFacebookFriends && GameManager.Instance.Facebook.FriendsList.Count > uniqueID){
 				userData.FacebookId = GameManager.Instance.Facebook.FriendsList[uniqueID].id;
@@ -301,10 +301,10 @@ public class LeaderBoardList : MonoBehaviour
             userData.AvatarId = GameManager.Instance.Settings.Users[userData.Name].AvatarId;
 
             string levelStr = _level.ToString();
-            if (user07.Value.MapPointsData.ContainsKey(levelStr) &&
-                userData.Points < user07.Value.MapPointsData[levelStr].MaxPoints)
+            if (localUser.Value.MapPointsData.ContainsKey(levelStr) &&
+                userData.Points < localUser.Value.MapPointsData[levelStr].MaxPoints)
             {
-                userData.Points = user07.Value.MapPointsData[levelStr].MaxPoints; // All Zones
+                userData.Points = localUser.Value.MapPointsData[levelStr].MaxPoints; // All Zones
             }
 
             if (userData.Name == myName)
