@@ -75,40 +75,40 @@ public class HorseStateUIController : BaseUIController
         // HorseType is used directly as an index into the sprite list on the background object.
         Icon.sprite = Fon.GetComponent<SpritesKeeper>().Sprites[GameManager.Instance.Settings.User.HorseType];
 
-        string temp1 = string.Empty, temp2 = string.Empty;
+        string stateText = string.Empty, bonusLine = string.Empty;
 
         if (state == GameData.HorseState.Healthy)
         {
-            temp1 = string.Format(Localer.GetText("HorseNameIsHealthy"), GameManager.Instance.Player.HorseName);
+            stateText = string.Format(Localer.GetText("HorseNameIsHealthy"), GameManager.Instance.Player.HorseName);
             // Only the healthy bonus gets an explicit "+" prefix; the other states pass their
             // constant unchanged.
-            temp2 = string.Format(Localer.GetText("HorseStateBonus_Halthy"),"+" + MatchConsts.HORSE_HEALTHY_MOVES_BONUS);
+            bonusLine = string.Format(Localer.GetText("HorseStateBonus_Halthy"),"+" + MatchConsts.HORSE_HEALTHY_MOVES_BONUS);
         }
         else
             if (state == GameData.HorseState.Normal)
         {
-            temp1 = string.Format(Localer.GetText("HorseNameIsNormal"), GameManager.Instance.Player.HorseName);
-            temp2 = string.Format(Localer.GetText("HorseStateBonus_Normal"), MatchConsts.HORSE_NORMAL_MOVES_BONUS);
+            stateText = string.Format(Localer.GetText("HorseNameIsNormal"), GameManager.Instance.Player.HorseName);
+            bonusLine = string.Format(Localer.GetText("HorseStateBonus_Normal"), MatchConsts.HORSE_NORMAL_MOVES_BONUS);
 
         }
         else
             if (state == GameData.HorseState.Malnourished)
         {
-            temp1 = string.Format(Localer.GetText("HorseNameIsMalnourished"), GameManager.Instance.Player.HorseName);
-            temp2 = string.Format(Localer.GetText("HorseStateBonus_Malnourished"), MatchConsts.HORSE_MALNOURISHED_MOVES_BONUS.ToString());
+            stateText = string.Format(Localer.GetText("HorseNameIsMalnourished"), GameManager.Instance.Player.HorseName);
+            bonusLine = string.Format(Localer.GetText("HorseStateBonus_Malnourished"), MatchConsts.HORSE_MALNOURISHED_MOVES_BONUS.ToString());
 
         }
         else
         {
             // Any state other than the three checked above is shown with the dying texts.
-            temp1 = string.Format(Localer.GetText("HorseNameIsDying"), GameManager.Instance.Player.HorseName);
-            temp2 = string.Format(Localer.GetText("HorseStateBonus_Dying"), MatchConsts.HORSE_DYING_MOVES_BONUS.ToString());
+            stateText = string.Format(Localer.GetText("HorseNameIsDying"), GameManager.Instance.Player.HorseName);
+            bonusLine = string.Format(Localer.GetText("HorseStateBonus_Dying"), MatchConsts.HORSE_DYING_MOVES_BONUS.ToString());
         }
 
         // The final text is the name line, then the bonus line, then the shared closing text,
         // joined with no separators added here.
-        temp1 += temp2;
-        temp1 += Localer.GetText("KeepHorseHealthy");
-        AText.text = temp1;
+        stateText += bonusLine;
+        stateText += Localer.GetText("KeepHorseHealthy");
+        AText.text = stateText;
     }
 }
