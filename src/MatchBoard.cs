@@ -982,9 +982,9 @@ public class MatchBoard : ZActionWorker
 	}
 
 	//---------------------------------------------------------------------
-	public int		GetCellId(int i1, int i2)
+	public int		GetCellId(int x, int y)
 	{
-		var cell = GetCell(i1, i2);
+		var cell = GetCell(x, y);
 		if (cell && cell.IsChip())
 		    return cell.ChipType;
 		return -1;
