@@ -385,18 +385,18 @@ public class BoardItemsStrategy : IBoardStrategy
 
 		List<GameData.ItemType> rockItems = new List<GameData.ItemType>();
 		rockItems.InsertRange(0, collectableItems.ItemsInRocks);
-		List<GameData.ItemType> list6 = new List<GameData.ItemType>();
+		List<GameData.ItemType> rockArtefacts = new List<GameData.ItemType>();
 		List<Cell> rockCells = new List<Cell>();
 
 		foreach (GameData.ItemType itemType in rockItems)
 		{
 			if (GameData.IsItemArtefact(itemType))
 			{
-				list6.Add(itemType);
+				rockArtefacts.Add(itemType);
 			}
 		}
 
-		foreach (GameData.ItemType itemType in list6)
+		foreach (GameData.ItemType itemType in rockArtefacts)
 		{
 			rockItems.Remove(itemType);
 		}
@@ -404,9 +404,9 @@ public class BoardItemsStrategy : IBoardStrategy
 		SharpTools.Shuffle<Cell>(cellListGroundRock);
 		foreach (KeyValuePair<GameData.ItemType, int> ownedArtefact in Singleton<GameManager>.Instance.Player.ArtefactItems)
 		{
-			list6.Remove(ownedArtefact.Key);
+			rockArtefacts.Remove(ownedArtefact.Key);
 		}
-		SharpTools.Shuffle<GameData.ItemType>(list6);
+		SharpTools.Shuffle<GameData.ItemType>(rockArtefacts);
 
 		rockCells.InsertRange(0, GenerateItemsForCells(rockItems, cellListGroundRock, itemsNeededDict));
 		foreach (Cell cell in rockCells)
@@ -441,10 +441,10 @@ public class BoardItemsStrategy : IBoardStrategy
 
 				if (Singleton<GameManager>.Instance.Player.RockArtefactsCounter == 4)
 				{
-					if (list6.Count > 0)
+					if (rockArtefacts.Count > 0)
 					{
-						cell.HiddenItem = list6[0];
-						list6.RemoveAt(0);
+						cell.HiddenItem = rockArtefacts[0];
+						rockArtefacts.RemoveAt(0);
 					}
 					Singleton<GameManager>.Instance.Player.RockArtefactsCounter = 0;
 				}
