@@ -177,8 +177,7 @@ public class MatchHelperTools : MonoBehaviour {
         // percent is divided by 100 and compared strictly with NextDouble, which falls in [0,1). A
         // value of 0 or below never succeeds, 100 or above always does, and 25 succeeds when the
         // draw is under 0.25.
-        System.Random rand = chanceRandom;
         double chance = ((double)percent) / 100;
-        return rand.NextDouble() < chance;
+        return chanceRandom.NextDouble() < chance;
     }
 }
